@@ -1,0 +1,592 @@
+using Assets.PeltaLor.support;
+using Assets.PeltaLor.utils;
+using Assets.Scripts.Data;
+using Assets.Scripts.define;
+using Assets.Scripts.Gamelogic;
+using Assets.Scripts.UIController.ScrollView;
+using Assets.Scripts.Utils;
+using DG.Tweening;
+using Facebook.Unity;
+using Framework.SQLite3;
+using Framework.Tools;
+using Spine.Unity;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+using Utility = Framework.Tools.Utility;
+namespace Assets.Scripts.UIController
+{
+  /// <summary>
+  /// Builds the current planet's level map and milestones, places the avatar on the current level
+  /// and offers the sale, rating and social popups in that order.
+  /// </summary>
+  public class MapController : MonoBehaviour
+  {
+    public Camera Camera;
+    private Transform levelMap;
+    private Transform mapLv;
+    private Transform mileStone;
+    private Transform figureIcon;
+    private Transform panelItem;
+    private Transform bgSelect;
+    private Vector3 move_pos = new Vector3(0.0f, 140f, 0.0f);
+    private List<Level> levels = new List<Level>();
+    private Image imageFace;
+    private Image iconBorder;
+    private Image bgGuang;
+    private Image bgGuang2;
+    private GameObject canvas;
+    private SaleBundle saleBundle;
+    public float MoveSpeed = 0.8f;
+    private float realWidth;
+    private bool isPopSale;
+    private bool isPopRate;
+    private bool isPopFb;
+    private bool isFigureMoving;
+
+    private void Awake()
+    {
+      canvas = GameObject.Find("MapCanvas");
+      Transform transform1 = this.transform.Find("MapScroll/Panel");
+      panelItem = transform1.Find("Item");
+      levelMap = panelItem.Find("LevelMap");
+      bgSelect = levelMap.Find("BGselect");
+      bgGuang = transform1.Find("bg_guang").GetComponent<Image>();
+      bgGuang2 = transform1.Find("bg_guang/bg_guang2").GetComponent<Image>();
+      // Screen width rescaled to a 1080-high reference, e.g. 1920x1080 gives 1920 and 2340x1080
+      // gives 2340.
+      realWidth = (float) ((double) Screen.width * 1080.0 / (double) Screen.height);
+      // The scroll panel is 3840 wide less the visible width, so a 1920-wide screen leaves 1920 of
+      // scroll range.
+      transform1.GetComponent<RectTransform>().sizeDelta = new Vector2(3840f - realWidth, 1080f);
+      panelItem.GetComponent<RectTransform>().sizeDelta = new Vector2(3840f - realWidth, 1080f);
+      panelItem.localPosition = new Vector3(0.0f, panelItem.localPosition.y, 0.0f);
+      mapLv = levelMap.Find("Maps");
+      mileStone = levelMap.Find("MileStone");
+      figureIcon = panelItem.Find("LevelMap/Figure_Icon");
+      imageFace = figureIcon.Find("Image_Face").GetComponent<Image>();
+      iconBorder = figureIcon.Find("Image").GetComponent<Image>();
+    }
+
+    public void StartMap(float moveTime = 0f)
+    {
+      isFigureMoving = false;
+      MainFrontController.Instance.LoadMapScene();
+      StartCoroutine(InitMap(moveTime));
+    }
+
+    /// <summary>
+    /// The wait happens after the map is built, so the avatar is placed only once moveTime has
+    /// passed.
+    /// </summary>
+    private IEnumerator InitMap(float moveTime)
+    {
+      LoadMap();
+      yield return new WaitForSeconds(moveTime);
+      InitFigurePos();
+      UpdatePhoto(Player.Instance.IconId, Player.Instance.IconId);
+      UpdateBorder(Player.Instance.BorderId, Player.Instance.BorderId);
+    }
+
+    /// <summary>
+    /// Handlers added here are removed in OnDisable, so a disabled map never gets avatar updates.
+    /// </summary>
+    private void OnEnable()
+    {
+      Player.Instance.Register(PlayerEnum.BorderId, UpdateBorder);
+      Player.Instance.Register(PlayerEnum.IconId, UpdatePhoto);
+      FacebookSup.FbLoginHandler2 += FbLoginSuccess;
+      FacebookSup.FbLogoutHandler += FbLogoutHandler;
+    }
+
+    private void OnDisable()
+    {
+      Player.Instance.UnRegister(PlayerEnum.BorderId, UpdateBorder);
+      Player.Instance.UnRegister(PlayerEnum.IconId, UpdatePhoto);
+      FacebookSup.FbLoginHandler2 -= FbLoginSuccess;
+      FacebookSup.FbLogoutHandler -= FbLogoutHandler;
+    }
+
+    private void UpdatePhoto(object oldIconId, object newIconId)
+    {
+      // Icon id 0 means the head picture of the first friend entry is used instead of a figure
+      // sprite; with no id on that entry the face is left unchanged.
+      int num = (int) newIconId;
+      if (num == 0)
+      {
+        FriendData friendDataByIndex = DynamicData.GetInstance().GetFriendDataByIndex(0);
+        if (friendDataByIndex == null || friendDataByIndex.fb_id.Equals(string.Empty))
+          return;
+        ImageUtil.Instance.SetHeadImage(friendDataByIndex.fb_id, imageFace);
+      }
+      else
+      {
+        Item itemById = StaticData.GetInstance().GetItemById(num);
+        imageFace.sprite = Resources.Load("Texture/figure/" + itemById.Icon, typeof (Sprite)) as Sprite;
+      }
+    }
+
+    private void UpdateBorder(object oldIconId, object newIconId)
+    {
+      Item itemById = StaticData.GetInstance().GetItemById((int) newIconId);
+      if (iconBorder == null)
+        iconBorder = figureIcon.Find("Image").GetComponent<Image>();
+      iconBorder.sprite = Resources.Load("Texture/figure/" + itemById.Icon + "_small", typeof (Sprite)) as Sprite;
+    }
+
+    public void LoadMap()
+    {
+      levels = StaticData.GetInstance().GetLevelsByPlanetId(Constants.planet_index);
+      Planet planetByIndex = StaticData.GetInstance().GetPlanetByIndex(Constants.planet_index);
+      // The map layout asset is found by the planet's resId, while the error below prints
+      // planet_index + 1.
+      MapInfoCollection collection = LoadCollection("Map_" + planetByIndex.resId);
+      ReadyMap();
+      ClearMileStone();
+      if ((Object) null != (Object) collection)//判断丢失的对象是否为空
+      {
+        // MapResource holds the glow colour as "r|g|b" with each part 0 to 255, e.g. "255|128|0"
+        // gives (1, 0.5, 0).
+        string[] strArray1 = planetByIndex.MapResource.Split('|');
+        Color color = new Color(int.Parse(strArray1[0]) / (float) byte.MaxValue, int.Parse(strArray1[1]) / (float) byte.MaxValue, int.Parse(strArray1[2]) / (float) byte.MaxValue);
+        bgGuang.color = color;
+        bgGuang2.color = color;
+        SkeletonAnimation component = bgSelect.GetComponent<SkeletonAnimation>();
+        SkeletonDataAsset skeletonDataAsset = Resources.Load("Spine/BGselect/BGselect_" + planetByIndex.resId + "/SkeletonData", typeof (SkeletonDataAsset)) as SkeletonDataAsset;
+
+        component.skeletonDataAsset = skeletonDataAsset;
+        component.Initialize(true);
+        component.AnimationName = "animation";
+        bool flag = false;
+        string[] strArray2 = null;
+        string[] strArray3 = null;
+        string evetIcon = string.Empty;
+        FestivalTime festivalTime = PlayerPrefsUtility.GetT<FestivalTime>();
+        // Event markers are shown only while the stored timestamp lies inside the festival's start
+        // and end, both ends included.
+        if (festivalTime != null)
+        {
+          long result1 = long.Parse(festivalTime.StartTime);
+          long result2 = long.Parse(festivalTime.EndTime);
+          long timeStamp = TimeUtil.GetTimeStamp();
+          if (timeStamp >= result1 && timeStamp <= result2)
+          {
+            ChristmasEvent festivalByPlanet1 = StaticData.GetInstance().GetChristmasEventByPlanet(planetByIndex.ID);
+            if (festivalByPlanet1 != null)
+            {
+              evetIcon = StaticData.GetInstance().GetItemById(festivalByPlanet1.ToolID).Icon;
+              Festival festivalByPlanet2 = DynamicData.GetInstance().GetFestivalByPlanet(planetByIndex.ID);
+              // The first visit in the window stores a new festival record, so later loads read
+              // its progress.
+              if (festivalByPlanet2 == null)
+              {
+                festivalByPlanet2 = DynamicData.GetInstance().CreateFestival(festivalByPlanet1);
+                DynamicData.GetInstance().Insert(festivalByPlanet2);
+              }
+              flag = festivalByPlanet2.IsFinish == 1;
+              strArray2 = festivalByPlanet2.Levels.Split('|');
+              strArray3 = festivalByPlanet2.State.Split('|');
+            }
+          }
+        }
+        // The level index passed on is the position in mapInfos and is also used to index levels,
+        // so both lists must follow the same order.
+        int siblingIndex1 = 0;
+        foreach (MapInfo inInfo in collection.mapInfos)
+          CreateLevel(siblingIndex1++, inInfo, strArray2, strArray3, evetIcon, flag);
+        MapInfo[] mileStones = collection.mileStones;
+        if (mileStones != null)
+        {
+          int siblingIndex2 = 0;
+          foreach (MapInfo inInfo in mileStones)
+            CreateMileStone(siblingIndex2++, inInfo, planetByIndex.ID);
+        }
+      }
+      else
+        Debug.LogError("关卡 Map_" + (Constants.planet_index + 1) + "配置信息为空！");
+    }
+
+    public void RefreshMailStone()
+    {
+      // Constants.milestone is used as a child index, so it must be below the milestone count or
+      // nothing plays.
+      if (!((Object) this.mileStone != (Object) null) || this.mileStone.childCount <= Constants.milestone)
+        return;
+      Transform child = this.mileStone.GetChild(Constants.milestone);
+      if (!((Object) child != (Object) null) || !((Object) child.GetComponent<ItemStone>() != (Object) null))
+        return;
+      child.GetComponent<ItemStone>().PlayLock();
+    }
+
+    public void ReadyMap()
+    {
+      if ((Object) this.mapLv == (Object) null)
+        mapLv = this.canvas.transform.Find("MapScroll/Panel/Item/LevelMap/Maps");
+      Utility.clearPanel(this.mapLv);
+      panelItem.localRotation = Quaternion.identity;
+      canvas.transform.Find("MapScroll/bg").gameObject.SetActive(false);
+      panelItem.Find("LevelMap/map").gameObject.SetActive(false);
+      this.bgSelect.gameObject.SetActive(true);
+      // Planets from index 5 on use their own background layout; planet 6 shows the static map
+      // instead of the Spine background.
+      if (Constants.planet_index >= 5)
+      {
+        bgSelect.localScale = Vector3.one;
+        bgSelect.localPosition = new Vector3(0.0f, -400f, 0.0f);
+        if (Constants.planet_index == 5)
+          this.bgGuang.transform.localPosition = new Vector3(0.0f, -100f, 0.0f);
+        else
+          this.bgGuang.transform.localPosition = new Vector3(0.0f, -192f, 0.0f);
+        if (Constants.planet_index == 6)
+        {
+          canvas.transform.Find("MapScroll/bg").gameObject.SetActive(true);
+          panelItem.Find("LevelMap/map").gameObject.SetActive(true);
+          bgSelect.gameObject.SetActive(false);
+        }
+      }
+      else
+      {
+        panelItem.localRotation = Quaternion.identity;
+        bgSelect.localScale = Vector3.one * 1.2f;
+        bgSelect.localPosition = Vector3.zero;
+        this.bgGuang.transform.localPosition = new Vector3(0.0f, -10f, 0.0f);
+      }
+    }
+
+    public void ClearMileStone()
+    {
+      if ((Object) null == (Object) mileStone && (Object) canvas != (Object) null)
+        mileStone = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/MileStone");
+      Utility.clearPanel(mileStone);
+    }
+
+    public void ClearMap()
+    {
+      if ((Object) mapLv == (Object) null)
+        mapLv = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/Maps");
+      Utility.clearPanel(mapLv);
+      panelItem.localRotation = Quaternion.identity;
+    }
+
+    private MapInfoCollection LoadCollection(string inLevel)
+    {
+      //Resources.Load<MapInfoCollection>(inLevel):泛型方法 动态加载
+      MapInfoCollection assetBundle = Resources.Load<MapInfoCollection>("MapData/" + inLevel);
+      // The loaded asset is cloned and then unloaded, so only the clone is used by the caller.
+      if ((Object) null != (Object) assetBundle)
+      {
+        MapInfoCollection mapInfoCollection = assetBundle.Clone();
+        Resources.UnloadAsset((Object) assetBundle);//从内存中卸载资源
+        return mapInfoCollection;
+      }
+      return (MapInfoCollection) null;
+    }
+
+    private void CreateMileStone(int index, MapInfo inInfo, int planetId)
+    {
+      if ((Object) null == (Object) canvas)
+        CreateCanvas();
+      if ((Object) null == (Object) mileStone && (Object) canvas != (Object) null)
+        mileStone = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/MileStone");
+      GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefab/Item_stone")) as GameObject;
+      if ((Object) gameObject != (Object) null)
+      {
+        // Parenting is decided by mapLv, not mileStone, so with mapLv missing the milestone stays
+        // at the root.
+        if ((Object) this.mapLv != (Object) null)
+          gameObject.transform.SetParent(this.mileStone.transform);
+        gameObject.transform.SetSiblingIndex(inInfo.SiblingIndex);
+        gameObject.transform.localPosition = inInfo.Position;
+        gameObject.transform.localScale = Vector3.one;
+        gameObject.transform.localRotation = inInfo.Rotation;
+        ItemStone component = gameObject.transform.GetComponent<ItemStone>();
+        component.InitData(index, planetId, new System.Action<int, MileStone>(OnMileStoneClick));
+      }
+    }
+
+    private void OnMileStoneClick(int index, MileStone data)
+    {
+      if (this.isFigureMoving)
+        return;
+      Constants.milestone = index;
+      MainFrontController.Instance.OnWheelClick(data);
+    }
+
+    private void CreateLevel(int index, MapInfo inInfo, string[] levelEvents, string[] levelState, string evetIcon, bool isFinished)
+    {
+      if ((Object) null == (Object) canvas)
+        CreateCanvas();
+      if ((Object) null == (Object) mapLv && (Object) canvas != (Object) null)
+        mapLv = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/Maps");
+      GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefab/game_level")) as GameObject;
+      if ((Object) gameObject != (Object) null)
+      {
+        if ((Object) this.mapLv != (Object) null)
+          gameObject.transform.SetParent(this.mapLv.transform);
+        gameObject.transform.SetSiblingIndex(inInfo.SiblingIndex);
+        gameObject.transform.localPosition = inInfo.Position;
+        gameObject.transform.localScale = inInfo.Scale;
+        gameObject.transform.localRotation = inInfo.Rotation;
+        GameLevel component = gameObject.transform.GetComponent<GameLevel>();
+        bool showEvent = false;
+        if (levelEvents != null)
+        {
+          for (int index1 = 0; index1 < levelEvents.Length; ++index1)
+          {
+            // A level shows the event marker when its ID is in the festival list, its state at the
+            // same position is "0" and the festival is not finished.
+            if (levelEvents[index1].Equals(levels[index].ID + string.Empty) && levelState[index1].Equals("0") && !isFinished)
+            {
+              showEvent = true;
+              break;
+            }
+          }
+        }
+        component.InitData(index, levels[index], showEvent, evetIcon);
+      }
+    }
+
+    private void CreateCanvas()
+    {
+      this.canvas = GameObject.Find("MapCanvas");
+      if (!((Object) null == (Object) this.canvas))
+        return;
+      this.canvas = UnityEngine.Object.Instantiate(Resources.Load("Editor/MapCanvas")) as GameObject;
+    }
+
+    private void InitFigurePos()
+    {
+      // With no level nodes built the player is sent back to the planet view.
+      if (mapLv.childCount < 1)
+      {
+        MainFrontController.Instance.OnBackToPlanetClick();
+      }
+      else
+      {
+        int levelIndex = LocalDynamicData.GetInstance().GetCurrentLevelIndex();
+
+        SaleBundle sale = PlayerPrefsUtility.GetT<SaleBundle>();
+        if ((Object) null == (Object) this.mapLv && (Object) canvas != (Object) null)
+          mapLv = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/Maps");
+        Vector3 vector3;
+        Quaternion quaternion;
+        // The avatar sits on the node for levelIndex - 1; an index out of range falls back to the
+        // last node.
+        if (mapLv.childCount > levelIndex && levelIndex >= 1)
+        {
+          vector3 = mapLv.GetChild(levelIndex - 1).transform.localPosition;
+          quaternion = mapLv.GetChild(levelIndex - 1).transform.localRotation;
+        }
+        else
+        {
+          vector3 = mapLv.GetChild(mapLv.childCount - 1).transform.localPosition;
+          quaternion = mapLv.GetChild(mapLv.childCount - 1).transform.localRotation;
+        }
+        StaticData.GetInstance().ContainsMileStone();
+        bool flag = false;
+        isPopSale = LocalDynamicData.GetInstance().IsPopSale();
+        isPopRate = false;
+        isPopFb = false;
+        if (isPopSale)
+          flag = true;
+        if (Constants.is_success_level)
+        {
+          Constants.is_success_level = false;
+          // sale is read from prefs without a null check, so a stored SaleBundle is needed once a
+          // level was won.
+          isPopRate = LocalDynamicData.GetInstance().IsPopRate(sale.RateLevel);
+          if (isPopRate)
+            flag = true;
+          //是否弹出fb
+          isPopFb = Player.Instance.Level == sale.FBLevel;
+          if (isPopFb)
+            flag = true;
+          // With no popup due, the avatar starts on the previous level and walks to the current
+          // one, then EnterNextLevel runs.
+          if (!flag && levelIndex > 1)
+          {
+            //levelIndex : 玩家当前星球关卡
+            int index = levelIndex - 1;//玩家上一关 
+            Vector3 vector35;
+            Quaternion quaternion2;
+            if (this.mapLv.childCount > index - 1 && index >= 1)
+            {
+              vector35 = this.mapLv.GetChild(index - 1).transform.localPosition;
+              quaternion2 = this.mapLv.GetChild(index - 1).transform.localRotation;
+            }
+            else
+            {
+              vector35 = this.mapLv.GetChild(this.mapLv.childCount - 1).transform.localPosition;
+              quaternion2 = this.mapLv.GetChild(this.mapLv.childCount - 1).transform.localRotation;
+            }
+            // move_pos is rotated with the node, so the avatar stands 140 units above the node
+            // along its own up direction.
+            figureIcon.localPosition = vector35 + quaternion2 * move_pos;
+            figureIcon.localRotation = quaternion2;
+            MoveFigure(vector3 + quaternion * move_pos, quaternion, new TweenCallback(EnterNextLevel));
+          }
+          else
+          {
+            figureIcon.localPosition = vector3 + quaternion * move_pos;
+            figureIcon.localRotation = quaternion;
+          }
+        }
+        else
+        {
+          figureIcon.localPosition = vector3 + quaternion * move_pos;
+          figureIcon.localRotation = quaternion;
+        }
+        SetMapRotate(quaternion); //设置地图朝向
+        SetMapPosition(vector3);
+        // The popups chain: sale, then rating, then social reward, each starting the next only
+        // when the one before it finishes.
+        if (isPopSale)
+          MainFrontController.Instance.CheckSale(new System.Action(JudgeRate));
+        else
+          JudgeRate();
+      }
+    }
+
+    /// <summary>
+    /// 弹出评价
+    /// </summary>
+    private void JudgeRate()
+    {
+      if (isPopRate)
+        MainFrontController.Instance.PopRate(new System.Action(JudgeFb));
+      else
+        JudgeFb();
+    }
+
+    /// <summary>
+    /// 弹出FB立即领取
+    /// </summary>
+    private void JudgeFb()
+    {
+      if (isPopFb)
+      {
+        MainFrontController.Instance.PopFbReward((System.Action) null);
+      }
+    }
+
+    /// <summary>
+    /// 设置地图旋转
+    /// </summary>
+    private void SetMapRotate(Quaternion rotateNew)
+    {
+      // The map turns against the node's angle, capped at 24.5 degrees (28 on planet 6); e.g. a
+      // node at 30 degrees turns the map to -24.5.
+      float limit_rotate = 24.5f;
+      if (Constants.planet_index == 6)
+        limit_rotate = 28f;
+      Vector3 eulerAngles = rotateNew.eulerAngles;
+      float num = eulerAngles.z;
+      if ((double) num < 180.0)
+        num = -eulerAngles.z;
+      else
+        num = 360f - eulerAngles.z;
+      //限制地图旋转角度
+      if ((double) eulerAngles.z < 180.0 && (double) num < -(double) limit_rotate)
+        num = -limit_rotate;
+      else if ((double) eulerAngles.z > 180.0 && (double) num > (double) limit_rotate)
+        num = limit_rotate;
+      Vector3 euler = new Vector3(eulerAngles.x, eulerAngles.y, num);
+      this.panelItem.localRotation = Quaternion.Euler(euler);
+    }
+
+    private void SetMapPosition(Vector3 postionNew)
+    {
+      // Planets from index 5 on are not scrolled to the node.
+      if (Constants.planet_index >= 5)
+        return;
+      Vector3 localPosition = canvas.transform.Find("MapScroll/Panel").localPosition;
+      // The panel is moved so the node ends up 300 units right of centre, then clamped to half the
+      // surplus width, e.g. (1920 - 1600) / 2 = 160.
+      localPosition.x = 300f - postionNew.x;
+
+      float num = (1920f - realWidth) / 2f;            
+      if ((double) postionNew.x < 0.0 && (double) localPosition.x > (double) num)
+        localPosition.x = num;
+      else if ((double) postionNew.x > 0.0 && (double) localPosition.x < -(double) num)
+        localPosition.x = -num;
+
+      this.canvas.transform.Find("MapScroll/Panel").localPosition = localPosition;
+    }
+
+    /// <summary>
+    /// 进入下一关
+    /// </summary>
+    private void EnterNextLevel()
+    {
+      // Goes on to the next level only when continue is set and no milestone is pending.
+      if (!Constants.is_success_continue || StaticData.GetInstance().ContainsMileStone())
+        return;
+      isFigureMoving = false;
+      OnLevelClick(LocalDynamicData.GetInstance().CurrentLevel);
+    }
+
+    public void OnLevelClick(int levelid)
+    {
+      if (isFigureMoving)
+        return;
+      if (LocalDynamicData.GetInstance().CurrentLevel != levelid)
+      {
+        Vector3 vector3;
+        Quaternion quaternion;
+        // The last four digits of the level id give its 1-based position on the map, e.g. 10003 is
+        // child 2; an id out of range uses the last node.
+        if (mapLv.childCount > levelid % 10000)
+        {
+          vector3 = mapLv.GetChild(levelid % 10000 - 1).transform.localPosition;
+          quaternion = mapLv.GetChild(levelid % 10000 - 1).transform.localRotation;
+        }
+        else
+        {
+          vector3 = mapLv.GetChild(mapLv.childCount - 1).transform.localPosition;
+          quaternion = mapLv.GetChild(mapLv.childCount - 1).transform.localRotation;
+        }
+        MoveFigure(vector3 + quaternion * move_pos, quaternion, new TweenCallback(MainFrontController.Instance.PopPlayBoard));
+        // The current level is stored at once, before the move finishes.
+        LocalDynamicData.GetInstance().CurrentLevel = levelid;
+      }
+      else
+        MainFrontController.Instance.PopPlayBoard();
+    }
+
+    private void MoveFigure(Vector3 posNew, Quaternion rotateNew, TweenCallback action)
+    {
+      // Clicks are blocked for MoveSpeed seconds; the tweens run on unscaled time, while the
+      // unblocking wait uses scaled time.
+      isFigureMoving = true;
+      figureIcon.DOLocalMove(posNew, MoveSpeed, false).SetEase(Ease.Linear).SetAutoKill(true).OnComplete(action).SetUpdate(true);
+      figureIcon.DOLocalRotateQuaternion(rotateNew, MoveSpeed).SetEase(Ease.Linear).SetAutoKill(true).SetUpdate(true);
+      StartCoroutine(WaitComplete());
+    }
+
+    private IEnumerator WaitComplete()
+    {
+      yield return new WaitForSeconds(MoveSpeed);
+      isFigureMoving = false;
+    }
+
+    private void FbLogoutHandler()
+    {
+      UpdatePhoto(Player.Instance.IconId, Player.Instance.IconId);
+    }
+
+    /// <summary>
+    /// Even after a login event, the Facebook picture is only used if the SDK still reports a
+    /// login.
+    /// </summary>
+    private void FbLoginSuccess(string actoken, string fbid)
+    {
+      if (FB.IsLoggedIn)
+        ImageUtil.Instance.SetHeadImage(fbid, imageFace);
+      else
+        FbLogoutHandler();
+    }
+  }
+}
