@@ -31,4 +31,17 @@ namespace Assets.Scripts.Bean
         public int UnlockLevel;
         public int LotteryTime;
     }
+
+    /// <summary>
+    /// A mail as JSON gives it; item ids and counts are '|' separated text.
+    /// </summary>
+    public class EmailMap
+    {
+        public string Name;
+        public string Description;
+        public string ItemID;
+        public string ItemNum;
+        public string SendTime;
+        public string ReceiveTime;
+    }
 }
