@@ -144,22 +144,24 @@ namespace Framework.SQLite3
 
         public bool FieldExists(string InTable, string InField)
         {
-            if (!TableExists(InTable))
-            {
-                return false;
-            }
+            return TableColumns(InTable).Contains(InField);
+        }
+
+        /// <summary>
+        /// The column names of a table (none when it is missing).
+        /// </summary>
+        private HashSet<string> TableColumns(string InTable)
+        {
+            HashSet<string> columns = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             using (SqliteCommand command = Command("PRAGMA table_info(" + Quote(InTable) + ")", null))
             using (SqliteDataReader reader = command.ExecuteReader())
             {
                 while (reader.Read())
                 {
-                    if (string.Equals(reader.GetString(1), InField, StringComparison.OrdinalIgnoreCase))
-                    {
-                        return true;
-                    }
+                    columns.Add(reader.GetString(1));
                 }
             }
-            return false;
+            return columns;
         }
 
         /// <summary>
@@ -313,17 +315,22 @@ namespace Framework.SQLite3
         // ------------------------------------------------------------------ writes
 
         /// <summary>
-        /// Inserts the row, creating T's table first if it is missing. A row whose ID is taken
-        /// throws.
+        /// Inserts the row, creating T's table first if it is missing. Only the columns that the
+        /// table holds are written. A row whose ID is taken throws.
         /// </summary>
         public void InsertT<T>(T InRow) where T : Base
         {
             TableInfo info = TableInfo.Of(InRow.GetType());
             CreateTableOf(info);
+            HashSet<string> present = TableColumns(info.Name);
             List<SqliteParameter> parameters = new List<SqliteParameter>();
             List<string> names = new List<string>();
             for (int i = 0; i < info.Columns.Length; i++)
             {
+                if (!present.Contains(info.Columns[i].Name))
+                {
+                    continue;
+                }
                 names.Add(Quote(info.Columns[i].Name));
                 parameters.Add(new SqliteParameter("@p" + i, ToDb(info.Columns[i].GetValue(InRow))));
             }
@@ -347,7 +354,8 @@ namespace Framework.SQLite3
         }
 
         /// <summary>
-        /// Writes every column of the row whose ID matches InRow's. Returns the rows changed.
+        /// Writes every column (that the table holds) of the row whose ID matches InRow's.
+        /// Returns the rows changed.
         /// </summary>
         public int UpdateT<T>(T InRow) where T : Base
         {
@@ -356,11 +364,12 @@ namespace Framework.SQLite3
             {
                 return 0;
             }
+            HashSet<string> present = TableColumns(info.Name);
             List<SqliteParameter> parameters = new List<SqliteParameter>();
             List<string> sets = new List<string>();
             for (int i = 0; i < info.Columns.Length; i++)
             {
-                if (info.Columns[i] == info.Key)
+                if (info.Columns[i] == info.Key || !present.Contains(info.Columns[i].Name))
                 {
                     continue;
                 }
