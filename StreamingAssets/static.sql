@@ -102,6 +102,7 @@ INSERT INTO Planet VALUES (10020000, 'Mars', 2, '255|128|64');
 INSERT INTO Planet VALUES (10030000, 'Coming Soon', 3, '128|128|255');
 
 CREATE TABLE Level (ID INTEGER PRIMARY KEY NOT NULL, Name, StageCostGold, UsableCardNum, JokerCardNum, ExtraCardNum, ExtraGetCardNum, HandCardBombNum, HandCardBombTime, BombRemoveCardNum, StarScore, CountdownTime, SelectableTool, CardRemoveInitial, CardRemovePara, ExtraCardCost, CostInterval, CostThreshold, BackoutCost, BackoutCostInterval, BackoutCostThreshold, CardRemoveBasePoint, StreakPointInterval, HandCardPoint, HandCardGold, HandCardInterval, AddGoldInterval, AddGoldLimit, PointPerSecond, StreakBonus, NewCardSpace);
+INSERT INTO Level VALUES (10000000, '10000000', 0, 11, 0, 0, 0, 0, 10, 3, '0|0|0', 0, '', 10, 1.2, 100, 50, 500, 50, 25, 300, 100, 50, 200, 5, 1, 1, 500, 10, '1|2|3', 0);
 INSERT INTO Level VALUES (10010001, '10010001', 100, 20, 0, 5, 0, 0, 10, 3, '3500|6500|10000', 0, '20200001|20200002|20200003', 10, 1.2, 100, 50, 500, 50, 25, 300, 100, 50, 200, 5, 1, 1, 500, 10, '1|2|3', 0);
 INSERT INTO Level VALUES (10010002, '10010002', 100, 20, 0, 5, 0, 0, 10, 3, '4000|7000|11000', 0, '20200001|20200002|20200003', 10, 1.2, 100, 50, 500, 50, 25, 300, 100, 50, 200, 5, 1, 1, 500, 10, '1|2|3', 0);
 INSERT INTO Level VALUES (10010003, '10010003', 100, 20, 1, 5, 1, 0, 10, 3, '4500|7500|12000', 0, '20200001|20200002|20200003', 10, 1.2, 100, 50, 500, 50, 25, 300, 100, 50, 200, 5, 1, 1, 500, 10, '1|2|3', 1);

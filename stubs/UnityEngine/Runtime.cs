@@ -206,7 +206,20 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        private static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace };
+        private static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace, ContractResolver = new EngineContracts() };
+
+        /// <summary>As the engine's serializer: a class without a parameterless constructor is made without calling one.</summary>
+        private class EngineContracts : Newtonsoft.Json.Serialization.DefaultContractResolver
+        {
+            protected override Newtonsoft.Json.Serialization.JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                var contract = base.CreateObjectContract(objectType);
+                if (contract.DefaultCreator == null && !objectType.IsAbstract && !objectType.IsInterface)
+                    contract.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
+                return contract;
+            }
+        }
+
         public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj, settings); }
         public static string ToJson(object obj, bool prettyPrint) { return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings); }
         public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, settings); }
