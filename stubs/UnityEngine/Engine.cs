@@ -34,7 +34,12 @@ namespace UnityEngine
         public static bool MouseDown, MouseUp;
         public static Vector3 MousePosition;
         public static readonly HashSet<KeyCode> KeysDown = new HashSet<KeyCode>();
+        /// <summary>The IMGUI button label the host pressed in this frame: GUILayout.Button(label) answers true.</summary>
         public static string PressedGuiLabel;
+        /// <summary>Text the host typed in this frame: every GUILayout.TextField answers it.</summary>
+        public static string TypedGuiText;
+        /// <summary>Text the host typed in this frame, keyed by the GUILayout.Label drawn just before the text field.</summary>
+        public static readonly Dictionary<string, string> TypedGuiTexts = new Dictionary<string, string>();
 
         private class InvokeEntry
         {
@@ -383,6 +388,8 @@ namespace UnityEngine
             MouseDown = MouseUp = false;
             KeysDown.Clear();
             PressedGuiLabel = null;
+            TypedGuiText = null;
+            TypedGuiTexts.Clear();
             if (pendingScene != null)
             {
                 string scene = pendingScene;
