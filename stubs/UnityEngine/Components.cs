@@ -1,5 +1,4 @@
-// Stand-in for Unity's built-in components that the game touches (Animator, Animation, Camera, Renderer,
-// ParticleSystem) and the Android bridge (AndroidJavaClass, AndroidJavaObject): plain, deterministic state.
+// Stand-in for Unity's built-in components that the game touches (Animator, Animation, Camera, MeshRenderer, ParticleSystem) and the Android bridge (AndroidJavaClass, AndroidJavaObject).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,24 +11,16 @@ namespace UnityEngine
         private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
         public bool isInitialized { get { return isActiveAndEnabled; } }
-        public float speed { get; set; } = 1f;
 
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
     }
 
-    /// <summary>Play answers true and remembers the clip name; nothing moves.</summary>
+    /// <summary>Play answers true; nothing moves.</summary>
     public class Animation : Behaviour
     {
-        public string playing { get; private set; }
-
-        public bool Play(string animation)
-        {
-            playing = animation;
-            return true;
-        }
+        public bool Play(string animation) { return true; }
     }
 
     public class Camera : Behaviour

@@ -1,5 +1,4 @@
-// Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUISkin, GUIStyle): nothing is drawn; a button
-// answers true in the frame in which the host pressed its label, a text field answers what the host typed.
+// Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUISkin, GUIStyle): nothing is drawn; a button answers true in the frame in which the host pressed its label, a text field answers what the host typed.
 using System;
 using System.Collections.Generic;
 

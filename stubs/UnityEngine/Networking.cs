@@ -1,5 +1,4 @@
-// Stand-in for Unity's web requests (UnityEngine.Networking.UnityWebRequest, WWW, WWWForm): no traffic leaves
-// this machine. Only hosts that GAME_HOST_MAP maps to a loopback address are reached; file:// reads the file.
+// Stand-in for Unity's web requests (UnityWebRequest, WWW, WWWForm): no traffic leaves this machine; only hosts that GAME_HOST_MAP maps to a loopback address are reached; file:// reads the file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,12 +38,17 @@ namespace UnityEngine.Networking
             Timeout = Timeout.InfiniteTimeSpan,
         };
 
-        /// <summary>The current map, read from GAME_HOST_MAP; entries whose address is not loopback are left out with an error.</summary>
-        public static Dictionary<string, string> Read()
+        private static string readValue;
+        private static Dictionary<string, string> readMap;
+
+        /// <summary>The current map, read from GAME_HOST_MAP; entries whose address is not loopback are left out, with one error each time the setting changes.</summary>
+        internal static Dictionary<string, string> Read()
         {
+            string value = Environment.GetEnvironmentVariable(Variable) ?? "";
+            if (readMap != null && value == readValue) return readMap;
             var map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            string value = Environment.GetEnvironmentVariable(Variable);
-            if (string.IsNullOrWhiteSpace(value)) return map;
+            readValue = value;
+            readMap = map;
             foreach (string entry in value.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
             {
                 int eq = entry.IndexOf('=');
@@ -89,7 +93,7 @@ namespace UnityEngine.Networking
             return s.Length > 1 && s[0] == ':' && ushort.TryParse(s.Substring(1), out ushort port) && port > 0;
         }
 
-        internal static WebAnswer Fetch(string url, string method, byte[] body, string contentType, int timeoutSeconds)
+        internal static WebAnswer Fetch(string url, string method, int timeoutSeconds)
         {
             var response = new WebAnswer();
             if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || string.IsNullOrEmpty(uri.Scheme) || (url ?? "").IndexOf("://", StringComparison.Ordinal) < 0)
@@ -112,11 +116,6 @@ namespace UnityEngine.Networking
             try
             {
                 var message = new HttpRequestMessage(new HttpMethod(method ?? "GET"), local);
-                if (body != null && method != "GET" && method != "HEAD")
-                {
-                    message.Content = new ByteArrayContent(body);
-                    if (contentType != null) message.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
-                }
                 using (var cts = new CancellationTokenSource(timeoutSeconds > 0 ? TimeSpan.FromSeconds(timeoutSeconds) : TimeSpan.FromSeconds(100)))
                 using (HttpResponseMessage answer = client.Send(message, cts.Token))
                 {
@@ -157,23 +156,17 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         internal byte[] received = new byte[0];
         public byte[] data { get { return received; } }
         public string text { get { return Encoding.UTF8.GetString(received); } }
-        public void Dispose() { }
     }
 
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
 
-    public sealed class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
-
     /// <summary>Send runs the request at once (see WebHostMap) and answers an operation that is already done, so a coroutine that yields it goes on next frame.</summary>
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public UnityWebRequest(string url, string method)
         {
@@ -188,21 +181,17 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public long responseCode { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get; private set; }
 
         public AsyncOperation Send()
         {
-            WebAnswer answer = WebHostMap.Fetch(url, method, null, null, timeout);
+            WebAnswer answer = WebHostMap.Fetch(url, method, timeout);
             responseCode = answer.code;
             error = answer.error;
             if (downloadHandler != null) downloadHandler.received = answer.data;
-            isDone = true;
-            var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            var op = new AsyncOperation();
             op.Complete();
             return op;
         }
-
-        public void Dispose() { }
     }
 }
 
@@ -222,11 +211,9 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
-            answer = WebHostMap.Fetch(url, "GET", null, null, 0);
+            answer = WebHostMap.Fetch(url, "GET", 0);
         }
 
-        public string url { get; private set; }
         public bool isDone { get { return true; } }
         public float progress { get { return 1f; } }
         public string error { get { return answer.error; } }
