@@ -1,6 +1,4 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUISkin, GUIStyle): nothing is drawn; a button answers true in the frame in which the host pressed its label, a text field answers what the host typed.
-using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -11,18 +9,12 @@ namespace UnityEngine
 
     public sealed class GUISkin : ScriptableObject
     {
-        public GUIStyle box { get; set; } = new GUIStyle();
         public GUIStyle button { get; set; } = new GUIStyle();
-        public GUIStyle label { get; set; } = new GUIStyle();
-        public GUIStyle textField { get; set; } = new GUIStyle();
-        public GUIStyle window { get; set; } = new GUIStyle();
     }
 
     public sealed class GUILayoutOption
     {
-        internal readonly string kind;
-        internal readonly float value;
-        internal GUILayoutOption(string kind, float value) { this.kind = kind; this.value = value; }
+        internal GUILayoutOption() { }
     }
 
     public static class GUI
@@ -57,7 +49,7 @@ namespace UnityEngine
 
     public static class GUILayout
     {
-        public static GUILayoutOption Width(float width) { return new GUILayoutOption("width", width); }
+        public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
 
         public static bool Button(string text, params GUILayoutOption[] options)
         {
