@@ -124,7 +124,7 @@ namespace Host
                 Button button = go.GetComponents<Button>().FirstOrDefault();
                 if (button != null)
                 {
-                    if (button.interactable && button.enabled) button.onClick.Invoke();
+                    if (button.enabled) button.onClick.Invoke();
                 }
                 else
                 {
