@@ -55,6 +55,7 @@ namespace Host
                 Debug.LogError("Host: no scene named " + scene);
                 return;
             }
+            Console.WriteLine("Host: scene " + scene);
             var made = new List<GameObject>();
             foreach (Root r in roots)
             {

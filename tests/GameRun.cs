@@ -53,6 +53,13 @@ namespace Tests
             }
         }
 
+        public void SetPref(string key, int value)
+        {
+            JObject prefs = Prefs;
+            prefs[key] = value;
+            File.WriteAllText(Path.Combine(DataDir, "playerprefs.json"), prefs.ToString());
+        }
+
         /// <summary>The first column of the first row of a query on a database file in the data folder.</summary>
         public object Scalar(string dbFile, string sql)
         {
