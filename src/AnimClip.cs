@@ -27,4 +27,5 @@ public enum AnimClip
     CardUp_in,
     CardUp_out,
     CardUp_spin,
+    DisplayEmpty,
 }

@@ -67,6 +67,9 @@ public enum AudioName
     Addtime,              //56Fantasy_Addtime
     Achievement,              //57Fantasy_Achievement
     Dailyreward,              //58Fantasy_Dailyreward
+    MainBGM3,              //59Fantasy_MainBGM3
+    MainBGM4,              //60Fantasy_MainBGM4
+    MapBirdFlyToward0,              //61Fantasy_MapBirdFlyToward0
 }
 /// <summary>
 /// This enum's values restart at 0 and overlap those of AnimClip.

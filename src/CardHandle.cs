@@ -1,6 +1,5 @@
 #pragma warning disable 0618
 #pragma warning disable 0649
-using Assets.Scripts.Constants;
 using Assets.Scripts.Data;
 using Assets.Scripts.define;
 using Assets.Scripts.SDKController;

@@ -17,5 +17,6 @@ public enum CardPlace
 	/// <summary>
 	/// Count sentinel, 3, and not a real layer.
 	/// </summary>
-	Max
+	Max,
+	Head
 }

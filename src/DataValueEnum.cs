@@ -25,6 +25,9 @@ public enum CardType
     CardGetCoin,
     AlmightyRewardCard,
     BackRewardCard,
+    SuccessToFail,
+    FailToSuccess,
+    BombAlmightyCard,
 }
 
 /// <summary>

@@ -18,7 +18,7 @@ namespace Assets.Scripts.UIController
 		/// <summary>
 		/// Border was added later, so any code that branches on the type needs a border case too.
 		/// </summary>
-		public enum CostType{cardFront, cardBack, photo, border};//这个consttype增加了个border. 所以查看下面两个类型
+		public enum CostType{cardFront, cardBack, photo, border, CardFront = cardFront, CardBack = cardBack, ICON = photo, ICON_BORDER = border};//这个consttype增加了个border. 所以查看下面两个类型
         CostType costType;
 
         void Awake()

@@ -15,6 +15,7 @@ namespace Assets.Scripts.define
             Tutorial = 2,
             Lobby = 3,
             Main = 4,
+            MainFront = Lobby,
         }
 
         public enum AchieveInfo
