@@ -13,7 +13,6 @@ namespace Framework { }
 namespace Framework.FrameWork { }
 namespace Framework.Update { }
 namespace Framework.Sound { }
-namespace Framework.Define { }
 namespace Framework.UI { }
 namespace Framework.UnityPlugin.Sound { }
 namespace Framework.CommonSystem.ResourceManagement { }
