@@ -377,7 +377,7 @@ namespace Assets.Scripts.Gamelogic
             StaticData.GetInstance();
             // The tutorial opens only if it was never played and the level is still at or below
             // the first-level id.
-            GameSceneManager.Instance.LoadScene(PlayerPrefs.GetInt("IsPlayedTutorial", 0) == 0 && Player.Instance.Level <= 10010001 ? Constants.Scene.Tutorial : Constants.Scene.MainFront);
+            GameSceneManager.Instance.LoadScene(PlayerPrefs.GetInt("IsPlayedTutorial", 0) == 0 && Player.Instance.Level <= 10010001 ? Constants.Scene.Tutorial : Constants.Scene.Lobby);
         }
 
         private void Update()

@@ -1,0 +1,4 @@
+// Imported by the game's files; nothing in it is used here.
+namespace Assets.PeltaLor.adjust
+{
+}

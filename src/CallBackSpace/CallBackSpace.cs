@@ -1,0 +1,4 @@
+// Imported by BaseLog.cs; nothing in it is used here.
+namespace CallBackSpace
+{
+}
