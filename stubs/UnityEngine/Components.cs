@@ -1,4 +1,4 @@
-// Stand-in for Unity's built-in components that the game touches (Animator, Animation, Camera, MeshRenderer, ParticleSystem) and the Android bridge (AndroidJavaClass, AndroidJavaObject).
+// Stand-in for Unity's built-in components that the game touches (Animator, Animation, Camera, MeshRenderer, ParticleSystem).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,35 +107,4 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>
-    /// The Android bridge of a device on which no other app is installed: static fields and calls
-    /// that answer objects give blank objects, except getLaunchIntentForPackage, which answers null.
-    /// </summary>
-    public class AndroidJavaObject : IDisposable
-    {
-        internal readonly string className;
-
-        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
-
-        public T Call<T>(string methodName, params object[] args)
-        {
-            if (methodName == "getLaunchIntentForPackage") return default(T);
-            return Answer<T>(methodName);
-        }
-
-        public T GetStatic<T>(string fieldName) { return Answer<T>(fieldName); }
-
-        internal static T Answer<T>(string name)
-        {
-            if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(name);
-            return default(T);
-        }
-
-        public void Dispose() { }
-    }
-
-    public class AndroidJavaClass : AndroidJavaObject
-    {
-        public AndroidJavaClass(string className) : base(className) { }
-    }
 }

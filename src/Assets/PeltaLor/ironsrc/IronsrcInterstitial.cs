@@ -10,7 +10,7 @@ namespace Assets.PeltaLor.ironsrc
     /// </summary>
     public class IronsrcInterstitial
     {
-        public const string AppKey = "tripeaks-ironsource";
+        public const string AppKey = "game-ironsource";
 
         public static event Action<bool> ShowResult;
 
