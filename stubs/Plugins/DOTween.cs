@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace DG.Tweening.Core
 {
@@ -453,6 +454,30 @@ namespace DG.Tweening
                     target.localPosition = Lerp(points[i - 1], points[i], f);
                 };
             });
+        }
+
+        private static Tweener GraphicColor(Graphic target, float duration, Func<Color, bool, Color> end)
+        {
+            return new Tweener(target, duration, rel =>
+            {
+                Color from = target.color;
+                Color to = end(from, rel);
+                return t => target.color = new Color(from.r + (to.r - from.r) * t, from.g + (to.g - from.g) * t,
+                    from.b + (to.b - from.b) * t, from.a + (to.a - from.a) * t);
+            });
+        }
+
+        /// <summary>Fades the colour's alpha of an Image or Text.</summary>
+        public static Tweener DOFade(this Graphic target, float endValue, float duration)
+        {
+            return GraphicColor(target, duration, (from, rel) => new Color(from.r, from.g, from.b, rel ? from.a + endValue : endValue));
+        }
+
+        /// <summary>Moves the colour of an Image or Text to the end colour.</summary>
+        public static Tweener DOColor(this Graphic target, Color endValue, float duration)
+        {
+            return GraphicColor(target, duration, (from, rel) =>
+                rel ? new Color(from.r + endValue.r, from.g + endValue.g, from.b + endValue.b, from.a + endValue.a) : endValue);
         }
 
         /// <summary>Shakes the local rotation around its start (a fixed, repeatable wave) and returns to it at the end.</summary>
