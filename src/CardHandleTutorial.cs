@@ -1516,7 +1516,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 			{
 				propDict.Remove(InFrontIndex);
 				poolItems[InFrontIndex].ChangeType(CardType.Normal);
-				allNodes[InFrontIndex].ChangeToNormal(InChangeType: CardType.Normal);
+				allNodes[InFrontIndex].ChangeToNormal(InType: CardType.Normal);
 			};
 
 		};

@@ -357,7 +357,7 @@ public class CardNode : MonoBehaviour, IPointerClickHandler {
         content.DOLocalMove(Vector3.zero, 0.5f);
     }
 
-    public void PlayShakeAnim(Action InComplete) {
+    public void PlayShakeAnim(Action InComplete = null) {
         float duration = 0.6f;
 
         Vector3 strenth = Vector3.forward * 30;

@@ -80,7 +80,7 @@ public class CardPools : MonoSingleton<CardPools>
         }
         return anItem;
     }
-    public void BackGameObject(CardPoolItem InItem,System.Action<CardPoolItem> InReleaseAction)
+    public void BackGameObject(CardPoolItem InItem,System.Action<CardPoolItem> InReleaseAction = null)
     {
         if(null != InItem)
         {

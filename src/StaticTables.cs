@@ -135,7 +135,7 @@ public class Highscore : Base
     {
     }
 
-    public Highscore(int InID, int InStageId, int InHighscore, int InTimeCost)
+    public Highscore(int InID, int InStageId, int InHighscore, float InTimeCost)
     {
         ID = InID;
         stage_id = InStageId;
@@ -146,7 +146,7 @@ public class Highscore : Base
     [Sync(0)] public int ID { get; set; }
     [Sync(1)] public int stage_id { get; set; }
     [Sync(2)] public int highscore { get; set; }
-    [Sync(3)] public int time_cost { get; set; }
+    [Sync(3)] public float time_cost { get; set; }
 }
 
 /// <summary>

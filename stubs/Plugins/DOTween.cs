@@ -481,7 +481,7 @@ namespace DG.Tweening
         }
 
         /// <summary>Shakes the local rotation around its start (a fixed, repeatable wave) and returns to it at the end.</summary>
-        public static Tweener DOShakeRotation(this Transform target, float duration, float strength = 90f, int vibrato = 10,
+        public static Tweener DOShakeRotation(this Transform target, float duration, Vector3 strength, int vibrato = 10,
             float randomness = 90f, bool fadeOut = true)
         {
             return new Tweener(target, duration, rel =>
@@ -490,9 +490,8 @@ namespace DG.Tweening
                 return t =>
                 {
                     if (t >= 1f) { target.localRotation = from; return; }
-                    float amplitude = strength * (fadeOut ? 1f - Mathf.Clamp01(t) : 1f);
-                    float wave = (float)Math.Sin(t * vibrato * 2 * Math.PI) * amplitude;
-                    target.localRotation = from * Quaternion.Euler(wave * 0.5f, wave * -0.35f, wave);
+                    float wave = (float)Math.Sin(t * vibrato * 2 * Math.PI) * (fadeOut ? 1f - Mathf.Clamp01(t) : 1f);
+                    target.localRotation = from * Quaternion.Euler(strength * wave);
                 };
             });
         }

@@ -21,6 +21,7 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         public bool Play(string animation) { return true; }
+        public void Stop() { }
     }
 
     public class Camera : Behaviour
