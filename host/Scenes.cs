@@ -18,6 +18,8 @@ namespace Host
             public string[] Components = new string[0];
             /// <summary>Component field name to the path of the object it points at.</summary>
             public Dictionary<string, string> Fields = new Dictionary<string, string>();
+            /// <summary>Kept across scene loads, as the scene's own marker would keep it.</summary>
+            public bool Kept;
         }
 
         private static Root R(string name, params string[] components) { return new Root { Name = name, Components = components }; }
@@ -27,7 +29,7 @@ namespace Host
             ["Splash"] = new[] { R("Splash", "Assets.Scripts.Gamelogic.Splash") },
             ["Init"] = new[]
             {
-                R("PeltaLor"),
+                new Root { Name = "PeltaLor", Kept = true },
                 R("Music"),
                 R("AudioClipSet"),
                 new Root { Name = "DontDestroy", Components = new[] { "InitDontDestroyGo" },
@@ -62,6 +64,7 @@ namespace Host
                 if (GameObject.Find(r.Name) != null) continue; // kept from an earlier scene
                 var go = new GameObject(r.Name);
                 go.SetActive(false);
+                if (r.Kept) UnityEngine.Object.DontDestroyOnLoad(go);
                 made.Add(go);
                 foreach (string c in r.Components)
                 {
