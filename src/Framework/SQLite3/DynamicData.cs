@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Microsoft.Data.Sqlite;
 using Assets.Scripts.Data;
 using Assets.Scripts.Extension;
 using Assets.Scripts.SQLite3;
@@ -224,7 +225,7 @@ namespace Framework.SQLite3
 
         private ItemData OwnedRow(int InItemID, int InTemp)
         {
-            List<ItemData> rows = handle.SelectListT<ItemData>("itemID = " + InItemID + " AND ifnull(isTemp, 0) = " + InTemp + " ORDER BY ID");
+            List<ItemData> rows = handle.SelectListT<ItemData>("itemID = @item AND ifnull(isTemp, 0) = @temp ORDER BY ID", new SqliteParameter("@item", InItemID), new SqliteParameter("@temp", InTemp));
             return rows != null && rows.Count > 0 ? rows[0] : null;
         }
 
@@ -257,7 +258,7 @@ namespace Framework.SQLite3
         /// </summary>
         public AchievementData GetAchievementDataById(int InAchiId)
         {
-            List<AchievementData> rows = handle.SelectListT<AchievementData>("achiId = " + InAchiId + " ORDER BY ID");
+            List<AchievementData> rows = handle.SelectListT<AchievementData>("achiId = @achi ORDER BY ID", new SqliteParameter("@achi", InAchiId));
             if (rows != null && rows.Count > 0)
             {
                 return rows[0];
@@ -372,7 +373,7 @@ namespace Framework.SQLite3
         /// </summary>
         public bool EverPlayWheel(int InUnlockLevel)
         {
-            List<MileStoneData> rows = handle.SelectListT<MileStoneData>("UnlockLevel = " + InUnlockLevel + " AND LotteryTime > 0");
+            List<MileStoneData> rows = handle.SelectListT<MileStoneData>("UnlockLevel = @level AND LotteryTime > 0", new SqliteParameter("@level", InUnlockLevel));
             return rows != null && rows.Count > 0;
         }
 
@@ -602,7 +603,7 @@ namespace Framework.SQLite3
 
         private void DeleteItemRows(int InItemID)
         {
-            foreach (ItemData row in handle.SelectListT<ItemData>("itemID = " + InItemID) ?? new List<ItemData>())
+            foreach (ItemData row in handle.SelectListT<ItemData>("itemID = @item", new SqliteParameter("@item", InItemID)) ?? new List<ItemData>())
             {
                 handle.DeleteT(row);
             }

@@ -190,9 +190,9 @@ namespace Framework.SQLite3
         /// <summary>
         /// Every row of T's table that InWhere selects (empty: all rows, in ID order). InWhere is
         /// the condition, with or without a leading WHERE, and may go on with ORDER BY or LIMIT
-        /// (or be only those). Null when the table does not exist.
+        /// (or be only those); its values are bound from InParams. Null when the table does not exist.
         /// </summary>
-        public List<T> SelectListT<T>(string InWhere) where T : Base
+        public List<T> SelectListT<T>(string InWhere, params SqliteParameter[] InParams) where T : Base
         {
             TableInfo info = TableInfo.Of(typeof(T));
             if (!TableExists(info.Name))
@@ -208,7 +208,7 @@ namespace Framework.SQLite3
                     where.StartsWith("limit ", StringComparison.OrdinalIgnoreCase);
                 sql += clause ? " " + where : " WHERE " + where;
             }
-            return Query<T>(sql);
+            return Query<T>(sql, InParams);
         }
 
         /// <summary>

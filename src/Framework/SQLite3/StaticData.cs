@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Microsoft.Data.Sqlite;
 using Assets.Scripts.Data;
 using UnityEngine;
 
@@ -129,7 +130,7 @@ namespace Framework.SQLite3
 
         private List<Item> ItemsBetween(int InFrom, int InTo)
         {
-            return handle.SelectListT<Item>("ID >= " + InFrom + " AND ID <= " + InTo + " ORDER BY ID") ?? new List<Item>();
+            return handle.SelectListT<Item>("ID >= @from AND ID <= @to ORDER BY ID", new SqliteParameter("@from", InFrom), new SqliteParameter("@to", InTo)) ?? new List<Item>();
         }
 
         // ------------------------------------------------------------------ planets and levels
@@ -162,7 +163,7 @@ namespace Framework.SQLite3
         public List<Level> GetLevelsByPlanetId(int InPlanetIndex)
         {
             int planetId = PlanetIdOfIndex(InPlanetIndex);
-            return handle.SelectListT<Level>("ID > " + planetId + " AND ID < " + (planetId + 10000) + " ORDER BY ID") ?? new List<Level>();
+            return handle.SelectListT<Level>("ID > @planet AND ID < @planet + 10000 ORDER BY ID", new SqliteParameter("@planet", planetId)) ?? new List<Level>();
         }
 
         /// <summary>
@@ -170,7 +171,7 @@ namespace Framework.SQLite3
         /// </summary>
         public Level GetNextLevel(int InID)
         {
-            List<Level> levels = handle.SelectListT<Level>("ID > " + InID + " ORDER BY ID LIMIT 1");
+            List<Level> levels = handle.SelectListT<Level>("ID > @id ORDER BY ID LIMIT 1", new SqliteParameter("@id", InID));
             return levels != null && levels.Count > 0 ? levels[0] : null;
         }
 
@@ -272,7 +273,7 @@ namespace Framework.SQLite3
         /// </summary>
         public MileStone GetMileStone(int InIndex, int InPlanetId)
         {
-            List<MileStone> stones = handle.SelectListT<MileStone>("Planet = " + InPlanetId + " ORDER BY UnlockLevel");
+            List<MileStone> stones = handle.SelectListT<MileStone>("Planet = @planet ORDER BY UnlockLevel", new SqliteParameter("@planet", InPlanetId));
             return stones != null && InIndex >= 0 && InIndex < stones.Count ? stones[InIndex] : null;
         }
 
@@ -281,7 +282,7 @@ namespace Framework.SQLite3
         /// </summary>
         public bool ContainsMileStone()
         {
-            List<MileStone> stones = handle.SelectListT<MileStone>("UnlockLevel <= " + Player.Instance.Level);
+            List<MileStone> stones = handle.SelectListT<MileStone>("UnlockLevel <= @level", new SqliteParameter("@level", Player.Instance.Level));
             if (stones == null)
             {
                 return false;
@@ -308,7 +309,7 @@ namespace Framework.SQLite3
         /// </summary>
         public List<Achievement> GetAchieveByType(int InType)
         {
-            return handle.SelectListT<Achievement>("Type = " + InType + " ORDER BY ID") ?? new List<Achievement>();
+            return handle.SelectListT<Achievement>("Type = @type ORDER BY ID", new SqliteParameter("@type", InType)) ?? new List<Achievement>();
         }
 
         /// <summary>
@@ -339,7 +340,7 @@ namespace Framework.SQLite3
 
         public ChristmasEvent GetChristmasEventByPlanet(int InPlanetId)
         {
-            List<ChristmasEvent> events = handle.SelectListT<ChristmasEvent>("Planet = " + InPlanetId);
+            List<ChristmasEvent> events = handle.SelectListT<ChristmasEvent>("Planet = @planet", new SqliteParameter("@planet", InPlanetId));
             return events != null && events.Count > 0 ? events[0] : null;
         }
 

@@ -153,7 +153,7 @@ namespace Assets.PeltaLor.Analysis
 
         private IEnumerator Upload()
         {
-            List<LogCache> rows = DynamicData.Handle.SelectListT<LogCache>("ORDER BY \"ID\" LIMIT " + UploadBatch);
+            List<LogCache> rows = DynamicData.Handle.SelectListT<LogCache>("ORDER BY \"ID\" LIMIT @batch", new SqliteParameter("@batch", UploadBatch));
             bool ok = true;
             if (rows != null)
             {
