@@ -37,7 +37,15 @@ namespace Host
                 R("Canvas", "Assets.Scripts.Gamelogic.Init"),
             },
             ["Tutorial"] = new[] { R("PeltaLor"), R("TopCanvas"), R("Canvas", "CardHandleTutorial") },
-            ["Lobby"] = new[] { R("PeltaLor"), R("TopCanvas"), R("MapCanvas"), R("ScreenCanvas"), R("Planet"), R("MainFront", "Assets.Scripts.UIController.MainFrontController") },
+            // Lobby: the bar and the shop are kept across scenes (DontDestroyOnLoad); Planet holds the
+            // planet list and its child MapCanvas (found by GlobalController and MapController) the map.
+            ["Lobby"] = new[]
+            {
+                R("PeltaLor"), R("TopCanvas"), R("ScreenCanvas"), R("ShadowCanvas"), R("ScreenCamera"),
+                R("Shop", "Assets.Scripts.UIController.ShopController"),
+                R("CommonFront", "Assets.Scripts.UIController.MainFrontController"),
+                R("Planet", "Assets.Scripts.UIController.GlobalController"),
+            },
             ["Main"] = new[] { R("PeltaLor"), R("TopCanvas"), R("ScreenCanvas"), R("Canvas", "CardHandle", "Card.UI.MainUI") },
         };
 

@@ -416,12 +416,18 @@ public class Player
     }
 
     /// <summary>
-    /// Claimable achievement stages per tab (three counts).
+    /// Claimable achievement stages per tab (three counts). The listeners (the red dots) are told
+    /// whether any stage is claimable, before and after.
     /// </summary>
     public List<int> AchiList
     {
         get { return achiList; }
-        set { List<int> old = achiList; achiList = value; Notify(PlayerEnum.AchiList, old, value); }
+        set { List<int> old = achiList; achiList = value; Notify(PlayerEnum.AchiList, AnyAchi(old), AnyAchi(value)); }
+    }
+
+    private static bool AnyAchi(List<int> InList)
+    {
+        return InList != null && InList.Exists(n => n > 0);
     }
 
     // ------------------------------------------------------------------ gold
