@@ -26,6 +26,7 @@ namespace Host
         public void Start(string firstScene = "Splash")
         {
             Engine.SceneBuilder = Scenes.Build;
+            Engine.PrefabBuilder = Scenes.BuildPrefab;
             Engine.DoLoadScene(firstScene);
             Engine.Tick();
         }

@@ -20,9 +20,12 @@ namespace Host
             public Dictionary<string, string> Fields = new Dictionary<string, string>();
             /// <summary>Kept across scene loads, as the scene's own marker would keep it.</summary>
             public bool Kept;
+            /// <summary>Made again on each load although an earlier copy is kept: its own Awake keeps the first and drops the new one.</summary>
+            public bool Again;
         }
 
         private static Root R(string name, params string[] components) { return new Root { Name = name, Components = components }; }
+        private static Root Again(string name, params string[] components) { return new Root { Name = name, Components = components, Again = true }; }
 
         public static readonly Dictionary<string, Root[]> Table = new Dictionary<string, Root[]>
         {
@@ -42,11 +45,13 @@ namespace Host
             ["Lobby"] = new[]
             {
                 R("PeltaLor"), R("TopCanvas"), R("ScreenCanvas"), R("ShadowCanvas"), R("ScreenCamera"),
-                R("Shop", "Assets.Scripts.UIController.ShopController"),
-                R("CommonFront", "Assets.Scripts.UIController.MainFrontController"),
+                Again("Shop", "Assets.Scripts.UIController.ShopController"),
+                Again("CommonFront", "Assets.Scripts.UIController.MainFrontController"),
+                R("CommonFront/Menu/Set", "Assets.Scripts.UIController.SetBool"),
                 R("Planet", "Assets.Scripts.UIController.GlobalController"),
+                R("Planet/MapCanvas/MapScroll", "Assets.Scripts.Utils.ScrollDragUtil"),
             },
-            ["Main"] = new[] { R("PeltaLor"), R("TopCanvas"), R("ScreenCanvas"), R("Canvas", "CardHandle", "Card.UI.MainUI") },
+            ["Main"] = new[] { R("PeltaLor"), R("TopCanvas"), R("ScreenCanvas"), R("ShadowCanvas"), R("Canvas", "CardHandle", "Card.UI.MainUI"), R("Canvas/UIAboveTheCard/Anchor/RewardAnchor") },
         };
 
         private static Assembly game;
@@ -56,6 +61,23 @@ namespace Host
             if (game == null) game = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == "Game") ?? Assembly.Load("Game");
             return game.GetType(name) ?? game.GetTypes().FirstOrDefault(t => t.Name == name);
         }
+
+        /// <summary>
+        /// The prefabs that Resources.Load gives (by path): the game components the unwritten prefab
+        /// held and their wired fields (a child path, or child paths joined by ',' for an array).
+        /// </summary>
+        public static readonly Dictionary<string, Root> Prefabs = new Dictionary<string, Root>
+        {
+            ["prefab/UI/PlayBoard"] = new Root
+            {
+                Components = new[] { "Assets.Scripts.UIController.PlayBoardController" },
+                Fields =
+                {
+                    ["Stars"] = "animator/Level_Info/Stars/Star_1,animator/Level_Info/Stars/Star_2,animator/Level_Info/Stars/Star_3",
+                    ["Props"] = "animator/Level_Info/Props/Prop_1,animator/Level_Info/Props/Prop_2,animator/Level_Info/Props/Prop_3",
+                },
+            },
+        };
 
         /// <summary>Builds the scene: every root first (inactive), then the components and fields, then all are woken in order.</summary>
         public static void Build(string scene)
@@ -69,21 +91,63 @@ namespace Host
             var made = new List<GameObject>();
             foreach (Root r in roots)
             {
-                if (GameObject.Find(r.Name) != null) continue; // kept from an earlier scene
-                var go = new GameObject(r.Name);
-                go.SetActive(false);
-                if (r.Kept) UnityEngine.Object.DontDestroyOnLoad(go);
-                made.Add(go);
-                foreach (string c in r.Components)
+                GameObject go;
+                int slash = r.Name.LastIndexOf('/');
+                if (slash > 0)
                 {
-                    Type t = FindType(c);
-                    if (t == null) { Console.WriteLine("Host: " + c + " is not in the build; " + r.Name + " goes without it"); continue; }
-                    Component comp = go.AddComponent(t);
-                    foreach (var f in r.Fields)
-                        t.GetField(f.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.SetValue(comp, Find(f.Value, made));
+                    // A child of a root made above, where the scene's script sits below the root.
+                    GameObject parent = Find(r.Name.Substring(0, r.Name.IndexOf('/')), made);
+                    if (parent == null || !made.Contains(parent)) continue;
+                    go = parent.transform.Find(r.Name.Substring(r.Name.IndexOf('/') + 1)).gameObject;
                 }
+                else
+                {
+                    if (!r.Again && GameObject.Find(r.Name) != null) continue; // kept from an earlier scene
+                    go = new GameObject(r.Name);
+                    go.SetActive(false);
+                    if (r.Kept) UnityEngine.Object.DontDestroyOnLoad(go);
+                    made.Add(go);
+                }
+                AddComponents(go, r, path => Find(path, made));
             }
             foreach (GameObject go in made) go.SetActive(true);
+        }
+
+        /// <summary>Fills a prefab that the prefab table names.</summary>
+        public static void BuildPrefab(string path, GameObject prefab)
+        {
+            if (Prefabs.TryGetValue(path, out Root r))
+                AddComponents(prefab, r, child => prefab.transform.Find(child).gameObject);
+        }
+
+        private static void AddComponents(GameObject go, Root r, Func<string, GameObject> find)
+        {
+            foreach (string c in r.Components)
+            {
+                Type t = FindType(c);
+                if (t == null) { Console.WriteLine("Host: " + c + " is not in the build; " + r.Name + " goes without it"); continue; }
+                Component comp = go.AddComponent(t);
+                foreach (var f in r.Fields)
+                {
+                    FieldInfo field = t.GetField(f.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    if (field != null) field.SetValue(comp, Value(field.FieldType, f.Value, find));
+                }
+            }
+        }
+
+        /// <summary>The object at the path, as the field's type: a GameObject, one of its components, or an array of them.</summary>
+        private static object Value(Type type, string paths, Func<string, GameObject> find)
+        {
+            if (type.IsArray)
+            {
+                string[] parts = paths.Split(',');
+                Array array = Array.CreateInstance(type.GetElementType(), parts.Length);
+                for (int i = 0; i < parts.Length; i++) array.SetValue(Value(type.GetElementType(), parts[i], find), i);
+                return array;
+            }
+            GameObject go = find(paths);
+            if (go == null || type.IsAssignableFrom(typeof(GameObject))) return go;
+            return go.GetComponent(type);
         }
 
         private static GameObject Find(string name, List<GameObject> made)

@@ -20,6 +20,8 @@ namespace UnityEngine
 
         /// <summary>Builds the named scene's root objects; set by the host.</summary>
         public static Action<string> SceneBuilder;
+        /// <summary>Fills a prefab loaded from Resources (path, blank asset) with what the unwritten prefab held; set by the host.</summary>
+        public static Action<string, GameObject> PrefabBuilder;
         /// <summary>Called once per frame after Update, for plug-ins that animate (tweens, skeletons).</summary>
         public static event Action FrameUpdate;
         /// <summary>Called when all objects are dropped, for plug-ins that keep state per run.</summary>
@@ -501,6 +503,14 @@ namespace UnityEngine
                     object v = f.GetValue(from);
                     if (v is UnityEngine.Events.UnityEventBase) continue;
                     if (v is Object o && map.TryGetValue(o, out Object mapped)) v = mapped;
+                    else if (v is Object[] arr)
+                    {
+                        // References into the copied tree point at the copies, in arrays too.
+                        var copy = (Object[])Array.CreateInstance(arr.GetType().GetElementType(), arr.Length);
+                        for (int i = 0; i < arr.Length; i++)
+                            copy[i] = arr[i] != null && map.TryGetValue(arr[i], out Object m) ? m : arr[i];
+                        v = copy;
+                    }
                     f.SetValue(to, v);
                 }
             }

@@ -346,7 +346,12 @@ namespace UnityEngine
                     if (File.Exists(file + ext)) return new TextAsset { name = last, text = File.ReadAllText(file + ext) };
                 return null;
             }
-            if (type == typeof(GameObject) || type == typeof(Object)) return new GameObject(last, true);
+            if (type == typeof(GameObject) || type == typeof(Object))
+            {
+                var prefab = new GameObject(last, true);
+                Engine.PrefabBuilder?.Invoke(path, prefab);
+                return prefab;
+            }
             if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) return null;
             Object asset = (Object)Activator.CreateInstance(type);
             asset.name = last;
