@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>J4 and J5: the planet map with its level stones, the level board, its tools and Play.</summary>
+    public class LobbyTests
+    {
+        private const string Stones = "Planet/MapCanvas/MapScroll/Panel/Item/LevelMap/Maps";
+        private const string Board = "PlayBoard/animator/Level_Info";
+        private const string ToMap = "wait 8; tap; wait 2; click EmailBox/animator/root/Button_close; wait 1; "
+            + "click Planet/PlanetScroll/Panel/Item_chapter(Clone); wait 2; ";
+
+        /// <summary>A first short run makes the player; the tutorial is marked played, so the next start goes to the lobby.</summary>
+        private static void NewPlayerPastTheTutorial(GameRun run, int gold = -1)
+        {
+            run.Play("wait 8");
+            run.SetPref("IsPlayedTutorial", 1);
+            if (gold >= 0) run.Scalar("player.db", "UPDATE PlayerInfo SET Gold = " + gold);
+        }
+
+        [Fact]
+        public void ANewPlayerSeesTheFirstPlanetsStonesWithTheFirstOpenAndTheRestLocked()
+        {
+            using (var run = new GameRun())
+            {
+                NewPlayerPastTheTutorial(run);
+                string output = run.Play(ToMap + "show Planet/PlanetScroll/Panel; drag Planet/MapCanvas/MapScroll -200 0; "
+                    + "show " + Stones);
+                Assert.DoesNotContain("Exception", output);
+                Assert.Contains("Text_star [text: 0/9]", output); // the first planet: three levels, no stars yet
+                List<string> stones = Blocks(output, "show " + Stones, "game_level(Clone)");
+                Assert.Equal(new[] { "1", "2", "3" }, stones.Select(s => Between(s, "Text_Level [text: ", "]")));
+                Assert.DoesNotContain("Lock", stones[0]);
+                Assert.All(stones.Skip(1), s => Assert.Contains("Lock", s));
+            }
+        }
+
+        [Fact]
+        public void AToolBoughtOnTheBoardCostsItsGoldIsSavedAndPlayLoadsTheLevel()
+        {
+            using (var run = new GameRun())
+            {
+                NewPlayerPastTheTutorial(run);
+                string output = run.Play(ToMap + "click " + Stones + "/game_level(Clone); wait 2; show " + Board + "; "
+                    + "click " + Board + "/Props/Prop_1; wait 1; show Props; click Props/animator/root/Button_buy; wait 1; "
+                    + "show " + Board + "/Props/Prop_1; click " + Board + "/Props/Prop_1; click " + Board + "/Button_Play; wait 2");
+                Assert.DoesNotContain("Exception", output);
+                Assert.Contains("Text_Level [text: 1]", output);
+                Assert.Contains("gold [text: 100]", output);      // the level's cost
+                Assert.Contains("Image [image: tool_3]", output); // its three tools
+                Assert.Contains("Text_coin [text: 100]", output); // the tool's price
+                Assert.Contains("Text [text: 1]", output.Substring(output.IndexOf("show " + Board + "/Props/Prop_1")));
+                Assert.EndsWith("Host: scene Main", output.Substring(0, output.IndexOf("> wait 2", output.IndexOf("Button_Play"))).Trim());
+                Assert.Equal(1L, run.Scalar("player.db", "SELECT Count FROM ItemData WHERE ItemId = 20200001"));
+                Assert.Equal(1L, run.Scalar("player.db", "SELECT State FROM PropInfo WHERE ID = 20200001"));
+                Assert.Equal(25000L - 100 - 100, run.Scalar("player.db", "SELECT Gold FROM PlayerInfo"));
+                Assert.Equal(10010001, (int)run.Prefs["LDD_CurrentLevel"]);
+            }
+        }
+
+        [Fact]
+        public void WithoutTheGoldNeitherTheToolNorThePlayIsPaidAndTheBuyGoldWindowOpens()
+        {
+            using (var run = new GameRun())
+            {
+                NewPlayerPastTheTutorial(run, 50);
+                string output = run.Play(ToMap + "click " + Stones + "/game_level(Clone); wait 2; "
+                    + "click " + Board + "/Props/Prop_1; wait 1; click Props/animator/root/Button_buy; wait 1; show NeedGold; "
+                    + "click NeedGold/animator/root/Button_no; wait 1; click " + Board + "/Button_Play; wait 2; show NeedGold");
+                Assert.DoesNotContain("Exception", output);
+                Assert.Contains("Status=PopNeedGold", output);
+                Assert.Contains("Status=OnHeartPurchaseClick", output);
+                Assert.DoesNotContain("Host: scene Main", output);
+                Assert.Equal(2, output.Split("Button_yes").Length - 1);
+                Assert.Null(run.Scalar("player.db", "SELECT Count FROM ItemData WHERE ItemId = 20200001"));
+                Assert.Equal(50L, run.Scalar("player.db", "SELECT Gold FROM PlayerInfo"));
+            }
+        }
+
+        /// <summary>The blocks of a show's output that start with the named object, each with its lines below.</summary>
+        private static List<string> Blocks(string output, string command, string name)
+        {
+            string shown = output.Substring(output.IndexOf("> " + command));
+            shown = shown.Substring(0, shown.IndexOf("\n> ", 1));
+            return shown.Split(name).Skip(1).ToList();
+        }
+
+        private static string Between(string text, string start, string end)
+        {
+            int at = text.IndexOf(start) + start.Length;
+            return text.Substring(at, text.IndexOf(end, at) - at);
+        }
+    }
+}
