@@ -60,8 +60,8 @@ namespace Tests
             File.WriteAllText(Path.Combine(DataDir, "playerprefs.json"), prefs.ToString());
         }
 
-        /// <summary>The first column of the first row of a query on a database file in the data folder.</summary>
-        public object Scalar(string dbFile, string sql)
+        /// <summary>The first column of the first row of a query on a database file in the data folder; $0, $1... bind the values.</summary>
+        public object Scalar(string dbFile, string sql, params object[] values)
         {
             using (var c = new SqliteConnection("Data Source=" + Path.Combine(DataDir, dbFile) + ";Pooling=False"))
             {
@@ -69,6 +69,7 @@ namespace Tests
                 using (var cmd = c.CreateCommand())
                 {
                     cmd.CommandText = sql;
+                    for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("$" + i, values[i]);
                     return cmd.ExecuteScalar();
                 }
             }

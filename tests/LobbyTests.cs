@@ -17,7 +17,7 @@ namespace Tests
         {
             run.Play("wait 8");
             run.SetPref("IsPlayedTutorial", 1);
-            if (gold >= 0) run.Scalar("player.db", "UPDATE PlayerInfo SET Gold = " + gold);
+            if (gold >= 0) run.Scalar("player.db", "UPDATE PlayerInfo SET Gold = $0", gold);
         }
 
         [Fact]
@@ -38,7 +38,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AToolBoughtOnTheBoardCostsItsGoldIsSavedAndPlayLoadsTheLevel()
+        public void AToolBoughtOnTheBoardCostsItsGoldIsSavedAndPlaySpendsALifeAndLoadsTheLevel()
         {
             using (var run = new GameRun())
             {
@@ -56,6 +56,7 @@ namespace Tests
                 Assert.Equal(1L, run.Scalar("player.db", "SELECT Count FROM ItemData WHERE ItemId = 20200001"));
                 Assert.Equal(1L, run.Scalar("player.db", "SELECT State FROM PropInfo WHERE ID = 20200001"));
                 Assert.Equal(25000L - 100 - 100, run.Scalar("player.db", "SELECT Gold FROM PlayerInfo"));
+                Assert.Equal(4L, run.Scalar("player.db", "SELECT Life FROM PlayerInfo")); // Play spends one of five lives
                 Assert.Equal(10010001, (int)run.Prefs["LDD_CurrentLevel"]);
             }
         }
@@ -76,6 +77,7 @@ namespace Tests
                 Assert.Equal(2, output.Split("Button_yes").Length - 1);
                 Assert.Null(run.Scalar("player.db", "SELECT Count FROM ItemData WHERE ItemId = 20200001"));
                 Assert.Equal(50L, run.Scalar("player.db", "SELECT Gold FROM PlayerInfo"));
+                Assert.Equal(5L, run.Scalar("player.db", "SELECT Life FROM PlayerInfo"));
             }
         }
 

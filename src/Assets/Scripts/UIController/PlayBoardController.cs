@@ -161,8 +161,11 @@ namespace Assets.Scripts.UIController
             if (Player.Instance.Gold >= level.StageCostGold)
             {
                 statustr = "EnterGame";
-                Player.Instance.Gold -= level.StageCostGold;
-                EnterGame();
+                if (PlayerInfoUtil.ConsumeLife())
+                {
+                    Player.Instance.Gold -= level.StageCostGold;
+                    EnterGame();
+                }
             }
             else
             {
