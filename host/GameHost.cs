@@ -26,6 +26,7 @@ namespace Host
         public void Start(string firstScene = "Splash")
         {
             Engine.SceneBuilder = Scenes.Build;
+            Resources.PrefabBuilder = Prefabs.Build;
             Engine.DoLoadScene(firstScene);
             Engine.Tick();
         }
@@ -99,9 +100,14 @@ namespace Host
                 Transform t = start.transform;
                 for (int i = 1; i < names.Length && t != null; i++)
                 {
+                    // "Name[N]" is the Nth active child of that name (from 1), where several share it.
+                    string name = names[i];
+                    int nth = 1, open = name.LastIndexOf('[');
+                    if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out nth)) name = name.Substring(0, open);
+                    else nth = 1;
                     Transform next = null;
                     foreach (Transform c in t)
-                        if (c.name == names[i] && c.gameObject.activeInHierarchy) { next = c; break; }
+                        if (c.name == name && c.gameObject.activeInHierarchy && --nth == 0) { next = c; break; }
                     t = next;
                 }
                 if (t != null) return t.gameObject;

@@ -83,6 +83,7 @@ namespace Host
                         t.GetField(f.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.SetValue(comp, Find(f.Value, made));
                 }
             }
+            foreach (GameObject go in made) Prefabs.Build(go.name, go);
             foreach (GameObject go in made) go.SetActive(true);
         }
 

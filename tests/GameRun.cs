@@ -74,6 +74,24 @@ namespace Tests
             }
         }
 
+        /// <summary>Runs one statement, with its values as parameters ($0, $1, ...), on a database file in the data folder.</summary>
+        public void Exec(string dbFile, string sql, params object[] values)
+        {
+            using (var c = new SqliteConnection("Data Source=" + Path.Combine(DataDir, dbFile) + ";Pooling=False"))
+            {
+                c.Open();
+                using (var cmd = c.CreateCommand())
+                {
+                    cmd.CommandText = sql;
+                    for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("$" + i, values[i]);
+                    cmd.ExecuteNonQuery();
+                }
+            }
+        }
+
+        /// <summary>Seconds since 1970, as the game stamps its times.</summary>
+        public static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); } }
+
         public void Dispose()
         {
             try { Directory.Delete(DataDir, true); } catch (IOException) { }

@@ -499,7 +499,13 @@ namespace UnityEngine
                     bool serialized = stub || t.Assembly == typeof(Engine).Assembly || f.IsPublic || f.IsDefined(typeof(SerializeField), true);
                     if (!serialized || f.IsInitOnly || f.IsNotSerialized) continue;
                     object v = f.GetValue(from);
-                    if (v is UnityEngine.Events.UnityEventBase) continue;
+                    if (v is UnityEngine.Events.UnityEventBase ev)
+                    {
+                        var copy = (UnityEngine.Events.UnityEventBase)f.GetValue(to);
+                        foreach (var pc in ev.persistent)
+                            copy?.AddPersistentCall(map.TryGetValue(pc.Target, out Object mappedTarget) ? (GameObject)mappedTarget : pc.Target, pc.Component, pc.Method, pc.Argument);
+                        continue;
+                    }
                     if (v is Object o && map.TryGetValue(o, out Object mapped)) v = mapped;
                     f.SetValue(to, v);
                 }

@@ -315,6 +315,9 @@ namespace UnityEngine
 
         public static string Root { get { return Path.Combine(Application.ProjectRoot, "Resources"); } }
 
+        /// <summary>Set by the host: gives a blank prefab what the unwritten prefab would hold (children that code counts, wired calls).</summary>
+        public static Action<string, GameObject> PrefabBuilder;
+
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
         public static Object Load(string path) { return Load(path, typeof(GameObject)); }
@@ -346,7 +349,12 @@ namespace UnityEngine
                     if (File.Exists(file + ext)) return new TextAsset { name = last, text = File.ReadAllText(file + ext) };
                 return null;
             }
-            if (type == typeof(GameObject) || type == typeof(Object)) return new GameObject(last, true);
+            if (type == typeof(GameObject) || type == typeof(Object))
+            {
+                var prefab = new GameObject(last, true);
+                PrefabBuilder?.Invoke(path, prefab);
+                return prefab;
+            }
             if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) return null;
             Object asset = (Object)Activator.CreateInstance(type);
             asset.name = last;

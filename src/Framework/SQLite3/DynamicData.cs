@@ -64,6 +64,7 @@ namespace Framework.SQLite3
             Directory.CreateDirectory(Path.GetDirectoryName(DatabasePath));
             handle = new SQLite3Handle(DatabasePath);
             handle.CreateTable<PlayerInfo>();
+            bool newItems = !handle.TableExists<ItemData>();
             handle.CreateTable<ItemData>();
             handle.CreateTable<AchievementData>();
             handle.CreateTable<Email>();
@@ -78,6 +79,18 @@ namespace Framework.SQLite3
                     head_LocPath = string.Empty, head_WebPath = string.Empty });
             }
             new UpgradeDatabase().OnDatabaseOpen(handle);
+            if (newItems)
+            {
+                // A new player owns the avatar, border and card designs that need no unlock (the
+                // ones worn from the start).
+                foreach (Item item in StaticData.Handle.SelectListT<Item>(string.Empty) ?? new List<Item>())
+                {
+                    if (item.ID >= 20400001 && item.ID <= 20509999 && item.UnlockInfo == 0)
+                    {
+                        UpdateItemData(item.ID, 1);
+                    }
+                }
+            }
         }
 
         // ------------------------------------------------------------------ rows

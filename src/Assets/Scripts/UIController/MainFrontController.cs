@@ -1369,6 +1369,7 @@ namespace Assets.Scripts.UIController
         public void OnHeartPurchaseClick()
         {
             EventTracker.Instance().Add("ButtonClick", "OnHeartPurchaseClick").LogEvent("HeartBaoard");
+            PlayerInfoUtil.CalcLifeByTime();
             OpenWind(ref heart, "prefab/UI/Heart");
 
             HeartController comp = heart.GetComponent<HeartController>();
