@@ -26,7 +26,7 @@ namespace Host
         public void Start(string firstScene = "Splash")
         {
             Engine.SceneBuilder = Scenes.Build;
-            Resources.PrefabBuilder = Prefabs.Build;
+            Engine.PrefabBuilder = (path, prefab) => { Scenes.BuildPrefab(path, prefab); PrefabWiring.Build(path, prefab); };
             Engine.DoLoadScene(firstScene);
             Engine.Tick();
         }

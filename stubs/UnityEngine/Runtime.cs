@@ -315,9 +315,6 @@ namespace UnityEngine
 
         public static string Root { get { return Path.Combine(Application.ProjectRoot, "Resources"); } }
 
-        /// <summary>Set by the host: gives a blank prefab what the unwritten prefab would hold (children that code counts, wired calls).</summary>
-        public static Action<string, GameObject> PrefabBuilder;
-
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
         public static Object Load(string path) { return Load(path, typeof(GameObject)); }
@@ -352,7 +349,7 @@ namespace UnityEngine
             if (type == typeof(GameObject) || type == typeof(Object))
             {
                 var prefab = new GameObject(last, true);
-                PrefabBuilder?.Invoke(path, prefab);
+                Engine.PrefabBuilder?.Invoke(path, prefab);
                 return prefab;
             }
             if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) return null;

@@ -9,7 +9,7 @@ namespace Host
     /// children that code counts (childCount, GetChild) and the button calls wired in the editor
     /// (a path under the object, then "Component.Method" with an optional ":argument").
     /// </summary>
-    public static class Prefabs
+    public static class PrefabWiring
     {
         /// <summary>Prefab path (as Resources.Load names it) to the children it holds.</summary>
         public static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
