@@ -110,6 +110,7 @@ namespace Host
                 }
                 AddComponents(go, r, path => Find(path, made));
             }
+            foreach (GameObject go in made) PrefabWiring.Build(go.name, go);
             foreach (GameObject go in made) go.SetActive(true);
         }
 
