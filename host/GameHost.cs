@@ -88,7 +88,8 @@ namespace Host
 
         /// <summary>
         /// Finds an active object by path: from a root ("Canvas/Panel/Button"), or else from the first
-        /// active object anywhere whose name is the path's first part.
+        /// active object anywhere whose name is the path's first part. A part "Name#N" after the first
+        /// names the N-th (from 0) active child of that name.
         /// </summary>
         public static GameObject FindPath(string path)
         {
@@ -99,9 +100,13 @@ namespace Host
                 Transform t = start.transform;
                 for (int i = 1; i < names.Length && t != null; i++)
                 {
+                    // "Name#N" picks the N-th (from 0) active child of that name.
+                    string name = names[i];
+                    int skip = 0, hash = name.LastIndexOf('#');
+                    if (hash > 0 && int.TryParse(name.Substring(hash + 1), out skip)) name = name.Substring(0, hash);
                     Transform next = null;
                     foreach (Transform c in t)
-                        if (c.name == names[i] && c.gameObject.activeInHierarchy) { next = c; break; }
+                        if (c.name == name && c.gameObject.activeInHierarchy && skip-- == 0) { next = c; break; }
                     t = next;
                 }
                 if (t != null) return t.gameObject;

@@ -20,6 +20,8 @@ namespace Host
             public Dictionary<string, string> Fields = new Dictionary<string, string>();
             /// <summary>Kept across scene loads, as the scene's own marker would keep it.</summary>
             public bool Kept;
+            /// <summary>Paths of children that scripts look up with GameObject.Find("Root/Child/...").</summary>
+            public string[] Children = new string[0];
         }
 
         private static Root R(string name, params string[] components) { return new Root { Name = name, Components = components }; }
@@ -46,7 +48,8 @@ namespace Host
                 R("CommonFront", "Assets.Scripts.UIController.MainFrontController"),
                 R("Planet", "Assets.Scripts.UIController.GlobalController"),
             },
-            ["Main"] = new[] { R("PeltaLor"), R("TopCanvas"), R("ScreenCanvas"), R("Canvas", "CardHandle", "Card.UI.MainUI") },
+            ["Main"] = new[] { R("PeltaLor"), R("TopCanvas"), R("ScreenCanvas"), R("ShadowCanvas"),
+                new Root { Name = "Canvas", Components = new[] { "CardHandle", "Card.UI.MainUI" }, Children = new[] { "UIAboveTheCard/Anchor/RewardAnchor" } } },
         };
 
         private static Assembly game;
@@ -74,6 +77,7 @@ namespace Host
                 go.SetActive(false);
                 if (r.Kept) UnityEngine.Object.DontDestroyOnLoad(go);
                 made.Add(go);
+                foreach (string child in r.Children) go.transform.Find(child);
                 foreach (string c in r.Components)
                 {
                     Type t = FindType(c);

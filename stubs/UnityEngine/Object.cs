@@ -161,8 +161,9 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
+            // An unwritten prefab would have held it: with none in the children, this object gets one as GetComponent does.
             T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default(T);
+            return all.Length > 0 ? all[0] : GetComponent<T>();
         }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
