@@ -79,6 +79,13 @@ namespace Host
             },
         };
 
+        /// <summary>
+        /// Names that no scene or prefab holds as a child: the game makes these objects and names them
+        /// itself (a card's highlight, taken from the pool and named "ToolTip"), and looks for them to
+        /// learn whether it put one there.
+        /// </summary>
+        public static readonly string[] MadeByCode = { "ToolTip" };
+
         /// <summary>Builds the scene: every root first (inactive), then the components and fields, then all are woken in order.</summary>
         public static void Build(string scene)
         {
@@ -88,6 +95,7 @@ namespace Host
                 return;
             }
             Console.WriteLine("Host: scene " + scene);
+            GameObject.RuntimeNames.UnionWith(MadeByCode);
             var made = new List<GameObject>();
             foreach (Root r in roots)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using Microsoft.Data.Sqlite;
@@ -44,6 +45,53 @@ namespace Tests
             return Output;
         }
 
+        private Process session;
+        private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+
+        /// <summary>
+        /// Types commands into a game that stays open between calls (started on the first call) and
+        /// returns what they printed, so a test can read the screen before its next click.
+        /// </summary>
+        public string Send(string commands)
+        {
+            if (session == null)
+            {
+                var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"")
+                {
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                    UseShellExecute = false,
+                };
+                info.Environment["GAME_DATA_DIR"] = DataDir;
+                session = Process.Start(info);
+                session.OutputDataReceived += (o, e) => { if (e.Data != null) lines.Add(e.Data); };
+                session.ErrorDataReceived += (o, e) => { if (e.Data != null) lines.Add(e.Data); };
+                session.BeginOutputReadLine();
+                session.BeginErrorReadLine();
+            }
+            const string sync = "show #sync#";
+            session.StandardInput.Write(commands.Replace("; ", "\n") + "\n" + sync + "\n");
+            session.StandardInput.Flush();
+            var said = new System.Text.StringBuilder();
+            string line;
+            while (lines.TryTake(out line, 60000) && line != "Host: no active object at #sync#")
+                if (line != "> " + sync) said.AppendLine(line);
+            Output += said.ToString();
+            return said.ToString();
+        }
+
+        /// <summary>Ends the open game (see Send) as a player quits, so that what it saved can be read.</summary>
+        public void Quit()
+        {
+            if (session == null) return;
+            session.StandardInput.WriteLine("quit");
+            session.StandardInput.Close();
+            if (!session.WaitForExit(60000)) session.Kill();
+            session.Dispose();
+            session = null;
+        }
+
         public JObject Prefs
         {
             get
@@ -76,6 +124,7 @@ namespace Tests
 
         public void Dispose()
         {
+            Quit();
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
         }
     }

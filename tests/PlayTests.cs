@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -34,6 +35,89 @@ namespace Tests
                 Assert.Contains("finishType=Win cardNum=3 UpperCardNum=0", output);
                 Assert.Equal(1, (int)run.Prefs["IsPlayedTutorial"]);
                 Assert.Contains("Host: scene Lobby", output);
+            }
+        }
+
+        /// <summary>From the start through the lobby: the map of the first planet, the level's stone, Play.</summary>
+        private static LevelBoard EnterLevel(GameRun run, int number = 1)
+        {
+            run.SetPref("IsPlayedTutorial", 1);
+            run.Send("wait 8; tap; wait 3; click EmailBox/animator/root/Button_close; wait 1; click Planet/PlanetScroll/Panel/Item_chapter(Clone); wait 2; "
+                + "click Planet/MapCanvas/MapScroll/Panel/Item/LevelMap/Maps/game_level(Clone)#" + (number - 1) + "; wait 2; click PlayBoard/animator/Level_Info/Button_Play; wait 5");
+            return LevelBoard.Read(run);
+        }
+
+        private static string Text(string shown, string name)
+        {
+            Match m = Regex.Match(shown, Regex.Escape(name) + @" \[text: ([^\]]*)\]");
+            return m.Success ? m.Groups[1].Value : null;
+        }
+
+        [Fact]
+        public void ARightCardGoesOntoTheWasteAWrongOneIsRefusedAndTheStockDealsANewCard()
+        {
+            using (var run = new GameRun())
+            {
+                LevelBoard board = EnterLevel(run);
+                Assert.Equal(18 + 10, board.Upper.Count);
+                Assert.Equal(20, board.Sub.Count);
+                LevelBoard.Card wrong = board.Unplayable, right = board.Playable;
+
+                run.Send("click " + wrong.Path + "; wait 1");
+                LevelBoard after = LevelBoard.Read(run);
+                Assert.Equal(board.Upper.Count, after.Upper.Count);
+                Assert.Equal(board.Waste.Rank, after.Waste.Rank);
+
+                string shown = run.Send("click " + right.Path + "; wait 1; show Canvas/UIAboveTheCard");
+                after = LevelBoard.Read(run);
+                Assert.Equal(right.Rank, after.Waste.Rank);
+                Assert.Equal(board.Upper.Count - 1, after.Upper.Count);
+                Assert.Equal("100", Text(shown, "ScoreText"));
+
+                shown = run.Send("click " + after.Sub.Last().Path + "; wait 1; show Canvas/UIAboveTheCard/BottomCenter/Cards");
+                LevelBoard drawn = LevelBoard.Read(run);
+                Assert.Equal(19, drawn.Sub.Count);
+                Assert.Equal(after.Main.Count + 1, drawn.Main.Count);
+                Assert.True(drawn.Waste.Rank > 0);
+                Assert.Equal("19", Text(shown, "Text"));
+            }
+        }
+    
+        /// <summary>Plays greedily: an open card that fits, else the stock, else more cards for gold; true once the peaks are clear.</summary>
+        private static bool ClearTheBoard(GameRun run, LevelBoard board)
+        {
+            for (int moves = 0; moves < 80 && board.Upper.Count > 0; moves++)
+            {
+                LevelBoard.Card card = board.Playable ?? board.Sub.LastOrDefault(c => c.Name.StartsWith("Card"));
+                run.Send(card != null ? "click " + card.Path + "; wait 1" : "click Canvas/UIAboveTheCard/BottomLeft/MoreCards; wait 2");
+                board = LevelBoard.Read(run);
+            }
+            return board.Upper.Count == 0;
+        }
+
+        [Fact]
+        public void AWonLevelSavesItsScoreAndStarsPaysGoldAndUnlocksTheNext()
+        {
+            using (var run = new GameRun())
+            {
+                Assert.True(ClearTheBoard(run, EnterLevel(run)));
+                string shown = run.Send("wait 10; show Success");
+                Match paid = Regex.Match(shown, @"\[text: LEVEL 1\]\s+Text_Score \[text: (\d+)\]\s+Text_All \[text: (\d+)\]");
+                Assert.True(paid.Success, shown);
+                int score = int.Parse(paid.Groups[1].Value), gold = int.Parse(paid.Groups[2].Value);
+                // Level 1's stars are at 3500, 6500 and 10000 points.
+                int stars = score >= 10000 ? 3 : score >= 6500 ? 2 : score >= 3500 ? 1 : 0;
+                Assert.Equal(stars, Regex.Matches(shown, @"Stars\s+(\s+Star_\d)+").Cast<Match>().Sum(m => Regex.Matches(m.Value, "Star_").Count));
+                string lobby = run.Send("click Success/animator/root/Level_Info/Button_Close; wait 3");
+                Assert.Contains("Host: scene Lobby", lobby);
+                run.Quit();
+                Assert.Equal((long)score, run.Scalar("player.db", "SELECT highscore FROM Highscore WHERE stage_id = 10010001"));
+                Assert.Equal(1L, run.Scalar("player.db", "SELECT SuccessTime FROM LevelInfo WHERE ID = 10010001"));
+                Assert.Equal(10010002L, run.Scalar("player.db", "SELECT stage FROM PlayerInfo"));
+                Assert.Equal(10010002, (int)run.Prefs["LDD_CurrentLevel"]);
+                // The level cost 100, the one purchase of more cards (if any) 100 each; the win paid Text_All.
+                long left = (long)run.Scalar("player.db", "SELECT Gold FROM PlayerInfo");
+                Assert.Equal(0, (25000 - 100 + gold - left) % 100);
             }
         }
     }

@@ -89,6 +89,12 @@ namespace UnityEngine
             foreach (Type t in components) AddComponent(t);
         }
 
+        /// <summary>
+        /// Names of objects that only game code makes and names (set by the host from its scene
+        /// table): no scene or prefab holds a child of such a name, so Transform.Find makes none.
+        /// </summary>
+        public static readonly HashSet<string> RuntimeNames = new HashSet<string>();
+
         internal GameObject(string name, bool asset)
         {
             this.name = name;
@@ -339,7 +345,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Returns the named child (a path walks down); where the unwritten scene or prefab would
-        /// have held it, an empty child of that name is created.
+        /// have held it, an empty child of that name is created (not for a name that only game
+        /// code gives, see GameObject.RuntimeNames: then null, as Unity answers).
         /// </summary>
         public Transform Find(string path)
         {
@@ -349,6 +356,7 @@ namespace UnityEngine
                 if (part.Length == 0) continue;
                 if (part == "..") { t = t._parent ?? t; continue; }
                 Transform next = t.children.FirstOrDefault(c => c.name == part);
+                if (next == null && GameObject.RuntimeNames.Contains(part)) return null;
                 if (next == null)
                 {
                     GameObject go = new GameObject(part, gameObject.isAsset);
