@@ -120,5 +120,53 @@ namespace Tests
                 Assert.Equal(0, (25000 - 100 + gold - left) % 100);
             }
         }
+
+        [Fact]
+        public void GivingUpShowsTheQuitAndFailWindowsAndPlayingAgainCostsTheLevelsGold()
+        {
+            using (var run = new GameRun())
+            {
+                LevelBoard board = EnterLevel(run);
+                run.Send(string.Join("; ", board.Sub.Select(c => "click " + LevelBoard.Root + "/Sub/CardBack(Clone); wait 1")));
+                // Outside a festival level every quit window is of the normal kind; "no" goes back to the level.
+                string shown = run.Send("click Canvas/UIAboveTheCard/BottomLeft/EndGame; wait 2; show QuitTool; click QuitTool/animator/root/Quit/Button_no; wait 1");
+                Assert.Contains("Button_yes", shown);
+                shown = run.Send("show Fail; click Canvas/UIAboveTheCard/BottomLeft/EndGame; wait 2; click QuitTool/animator/root/Quit/Button_yes; wait 5; show Fail");
+                Assert.Equal("LEVEL 1", Text(shown, "Text_Level"));
+                Assert.Equal("100", Text(shown, "Text"));
+                long gold = (long)run.Scalar("player.db", "SELECT Gold FROM PlayerInfo");
+                Assert.Equal(1L, run.Scalar("player.db", "SELECT FailTime FROM LevelInfo WHERE ID = 10010001"));
+
+                run.Send("click Fail/animator/root/Level_Info/Button_Play; wait 5");
+                Assert.Equal(20, LevelBoard.Read(run).Sub.Count);
+                run.Quit();
+                Assert.Equal(gold - 100, run.Scalar("player.db", "SELECT Gold FROM PlayerInfo"));
+                // No caller spends a life here: a level is paid for in gold (the code's rule).
+                Assert.Equal(5L, run.Scalar("player.db", "SELECT Life FROM PlayerInfo"));
+            }
+        }
+
+        [Fact]
+        public void UndoTakesBackAMoveForGoldAndALevelToolIsUsedOnceItsCountDrops()
+        {
+            using (var run = new GameRun())
+            {
+                LevelBoard board = EnterLevel(run);
+                run.Send("click " + board.Playable.Path + "; wait 1");
+                long gold = (long)run.Scalar("player.db", "SELECT Gold FROM PlayerInfo");
+                run.Send("click Canvas/UIAboveTheCard/BottomCenter/Back; wait 2");
+                LevelBoard back = LevelBoard.Read(run);
+                Assert.Equal(board.Upper.Count, back.Upper.Count);
+                Assert.Equal(board.Waste.Rank, back.Waste.Rank);
+
+                string shown = run.Send("show Canvas/UIAboveTheCard/RightCenter/20200001; click Canvas/UIAboveTheCard/RightCenter/20200001; wait 1; "
+                    + "click Canvas/UIAboveTheCard/RightCenter/20200001; wait 1; show Canvas/UIAboveTheCard/RightCenter/20200001");
+                Assert.Equal(new[] { "2", "1" }, Regex.Matches(shown, @"Num \[text: (\d+)\]").Cast<Match>().Select(m => m.Groups[1].Value).ToArray());
+                run.Quit();
+                // Undo costs BackoutCost (50); the tool's second click is refused (once a level).
+                Assert.Equal(gold - 50, run.Scalar("player.db", "SELECT Gold FROM PlayerInfo"));
+                Assert.Equal(1L, run.Scalar("player.db", "SELECT Count FROM ItemData WHERE itemID = 20200001"));
+            }
+        }
     }
 }
