@@ -89,7 +89,8 @@ namespace Host
 
         /// <summary>
         /// Finds an active object by path: from a root ("Canvas/Panel/Button"), or else from the first
-        /// active object anywhere whose name is the path's first part.
+        /// active object anywhere whose name is the path's first part. A part "Name#N" after the first
+        /// names the N-th (from 0) active child of that name.
         /// </summary>
         public static GameObject FindPath(string path)
         {
@@ -100,14 +101,13 @@ namespace Host
                 Transform t = start.transform;
                 for (int i = 1; i < names.Length && t != null; i++)
                 {
-                    // "Name[N]" is the Nth active child of that name (from 1), where several share it.
+                    // "Name#N" picks the N-th (from 0) active child of that name.
                     string name = names[i];
-                    int nth = 1, open = name.LastIndexOf('[');
-                    if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out nth)) name = name.Substring(0, open);
-                    else nth = 1;
+                    int skip = 0, hash = name.LastIndexOf('#');
+                    if (hash > 0 && int.TryParse(name.Substring(hash + 1), out skip)) name = name.Substring(0, hash);
                     Transform next = null;
                     foreach (Transform c in t)
-                        if (c.name == name && c.gameObject.activeInHierarchy && --nth == 0) { next = c; break; }
+                        if (c.name == name && c.gameObject.activeInHierarchy && skip-- == 0) { next = c; break; }
                     t = next;
                 }
                 if (t != null) return t.gameObject;

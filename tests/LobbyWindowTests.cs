@@ -118,8 +118,8 @@ namespace Tests
             using (GameRun run = Installed())
             {
                 const string profile = "Profile/animator/";
-                string output = run.Play(ToLobby + "click CommonFront/Menu/Button_Profile; click " + profile + "CardFrontScroll/Panel/Item_card(Clone)[2]; show MakeSureCost; "
-                    + "click MakeSureCost/animator/root/Button_yes; click " + profile + "Image_Face; click Photo/animator/root/PageScroll/Panel/List_photo(Clone)/Item_photo(Clone)[2]; "
+                string output = run.Play(ToLobby + "click CommonFront/Menu/Button_Profile; click " + profile + "CardFrontScroll/Panel/Item_card(Clone)#1; show MakeSureCost; "
+                    + "click MakeSureCost/animator/root/Button_yes; click " + profile + "Image_Face; click Photo/animator/root/PageScroll/Panel/List_photo(Clone)/Item_photo(Clone)#1; "
                     + "click MakeSureCost/animator/root/Button_yes; click Photo/animator/root/Button_save; "
                     + "click " + profile + "Button_edit; show EditName; type EditName/animator/root/InputField Captain Nova The Explorer; click EditName/animator/root/Button_save; "
                     + "click " + profile + "Button_edit; show EditName; click EditName/animator/root/Button_cancel; "
