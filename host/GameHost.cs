@@ -12,7 +12,7 @@ namespace Host
     /// <summary>
     /// Does the engine's part: loads the first scene, runs frames and turns typed commands into input.
     /// Commands, one a line: wait SECONDS, tap, click PATH, drag PATH DX DY, type PATH TEXT, key NAME,
-    /// gui LABEL, show [PATH], quit.
+    /// gui LABEL [| FIELD=TEXT ...], show [PATH], quit.
     /// </summary>
     public class GameHost
     {
@@ -73,8 +73,7 @@ namespace Host
                     Engine.Tick();
                     break;
                 case "gui":
-                    Engine.PressedGuiLabel = rest;
-                    Engine.Tick();
+                    Gui(rest);
                     break;
                 case "show":
                     Show(rest);
@@ -152,6 +151,25 @@ namespace Host
                 Engine.Tick();
                 data.delta = Vector2.zero;
                 foreach (IEndDragHandler h in go.GetComponents<IEndDragHandler>()) Guard(() => h.OnEndDrag(data));
+            }
+            Engine.Tick();
+        }
+
+        /// <summary>
+        /// "LABEL | FIELD=TEXT | TEXT": presses the label (none when empty) and, in the same frame,
+        /// types TEXT into the GUI text field drawn after the label FIELD, or into every field.
+        /// </summary>
+        private static void Gui(string args)
+        {
+            string[] p = args.Split('|');
+            string label = p[0].Trim();
+            Engine.PressedGuiLabel = label.Length > 0 ? label : null;
+            for (int i = 1; i < p.Length; i++)
+            {
+                string part = p[i].Trim();
+                int eq = part.IndexOf('=');
+                if (eq < 0) Engine.TypedGuiText = part;
+                else Engine.TypedGuiTexts[part.Substring(0, eq).Trim()] = part.Substring(eq + 1).Trim();
             }
             Engine.Tick();
         }

@@ -37,8 +37,10 @@ namespace Host
                 R("Canvas", "Assets.Scripts.Gamelogic.Init"),
             },
             ["Tutorial"] = new[] { R("PeltaLor"), R("TopCanvas"), R("Canvas", "CardHandleTutorial") },
-            ["Lobby"] = new[] { R("PeltaLor"), R("TopCanvas"), R("MapCanvas"), R("ScreenCanvas"), R("Planet"), R("MainFront", "Assets.Scripts.UIController.MainFrontController") },
-            ["Main"] = new[] { R("PeltaLor"), R("TopCanvas"), R("ScreenCanvas"), R("Canvas", "CardHandle", "Card.UI.MainUI") },
+            ["Lobby"] = new[] { R("PeltaLor"), R("TopCanvas"), R("MapCanvas"), R("ScreenCanvas"), R("Planet"), R("MainFront", "Assets.Scripts.UIController.MainFrontController"),
+                R("TestGuiCommand", "TestGuiCommand") },
+            ["Main"] = new[] { R("PeltaLor"), R("TopCanvas"), R("ScreenCanvas"), R("Canvas", "CardHandle", "Card.UI.MainUI"),
+                R("AlgorithmTest", "AlgorithmTest") },
         };
 
         private static Assembly game;

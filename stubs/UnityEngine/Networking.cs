@@ -93,7 +93,7 @@ namespace UnityEngine.Networking
             return s.Length > 1 && s[0] == ':' && ushort.TryParse(s.Substring(1), out ushort port) && port > 0;
         }
 
-        internal static WebAnswer Fetch(string url, string method, int timeoutSeconds)
+        internal static WebAnswer Fetch(string url, string method, int timeoutSeconds, byte[] body = null)
         {
             var response = new WebAnswer();
             if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || string.IsNullOrEmpty(uri.Scheme) || (url ?? "").IndexOf("://", StringComparison.Ordinal) < 0)
@@ -116,6 +116,11 @@ namespace UnityEngine.Networking
             try
             {
                 var message = new HttpRequestMessage(new HttpMethod(method ?? "GET"), local);
+                if (body != null)
+                {
+                    message.Content = new ByteArrayContent(body);
+                    message.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/x-www-form-urlencoded");
+                }
                 using (var cts = new CancellationTokenSource(timeoutSeconds > 0 ? TimeSpan.FromSeconds(timeoutSeconds) : TimeSpan.FromSeconds(100)))
                 using (HttpResponseMessage answer = client.Send(message, cts.Token))
                 {
@@ -174,6 +179,13 @@ namespace UnityEngine.Networking
             this.method = method;
         }
 
+        /// <summary>A POST of the form's fields, url-encoded, with a buffer for the answer.</summary>
+        public static UnityWebRequest Post(string url, WWWForm form)
+        {
+            return new UnityWebRequest(url, "POST") { body = form.Encode(), downloadHandler = new DownloadHandlerBuffer() };
+        }
+
+        private byte[] body;
         public string url { get; set; }
         public string method { get; set; }
         /// <summary>Seconds; 0 means no limit of the request's own.</summary>
@@ -184,7 +196,7 @@ namespace UnityEngine.Networking
 
         public AsyncOperation Send()
         {
-            WebAnswer answer = WebHostMap.Fetch(url, method, timeout);
+            WebAnswer answer = WebHostMap.Fetch(url, method, timeout, body);
             responseCode = answer.code;
             error = answer.error;
             if (downloadHandler != null) downloadHandler.received = answer.data;
@@ -202,6 +214,11 @@ namespace UnityEngine
         private readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
+
+        internal byte[] Encode()
+        {
+            return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value))));
+        }
     }
 
     /// <summary>Fetched at construction (see WebHostMap), so it is done at once.</summary>

@@ -68,7 +68,7 @@ namespace Assets.PeltaLor.utils
         public static IEnumerator HttpPost(string url, WWWForm form, string flag, Action<bool, string, string> httpResult = null, int timeout = 10)
         {
            
-            UnityWebRequest request = new UnityWebRequest(url, "POST");
+            UnityWebRequest request = UnityWebRequest.Post(url, form);
             request.timeout = timeout;
             request.downloadHandler = new DownloadHandlerBuffer();
             yield return request.Send();
