@@ -79,6 +79,8 @@ namespace Host
                     ["Props"] = "animator/Level_Info/Props/Prop_1,animator/Level_Info/Props/Prop_2,animator/Level_Info/Props/Prop_3",
                 },
             },
+            ["prefab/UI/Guide"] = new Root { Components = new[] { "Assets.Scripts.UIController.GuideController" } },
+            ["prefab/UI/ServicePanel"] = new Root { Components = new[] { "OptionBTNController" } },
         };
 
         /// <summary>Builds the scene: every root first (inactive), then the components and fields, then all are woken in order.</summary>

@@ -95,6 +95,7 @@ public class AudioManager : MonoSingleton<AudioManager>
             CurrentMusic = InName;
             isMusicStopped = false;
             Refresh();
+            Debug.Log("AudioManager: music " + InName + (PlayingMusic != null ? " playing" : " silent"));
         }
         else if (soundSwitch)
         {
@@ -104,7 +105,12 @@ public class AudioManager : MonoSingleton<AudioManager>
 
     private void Refresh()
     {
+        AudioClip was = PlayingMusic;
         PlayingMusic = (musicSwitch && !isMusicStopped && CurrentMusic.HasValue) ? GetClip(CurrentMusic.Value) : null;
+        if (was != PlayingMusic)
+        {
+            Debug.Log("AudioManager: music " + (PlayingMusic != null ? PlayingMusic.name : "silent"));
+        }
     }
 
     private AudioClip GetClip(AudioName InName)

@@ -1,0 +1,279 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// J17, J18, J19 (unpaid), J21, J22, J23 and J24: the holiday event, the milestone wheel, the
+    /// subscription offer, the ads, the settings, the event log and the debug window, each reached
+    /// from the lobby (or the start) by the player's clicks.
+    /// </summary>
+    public class ExtrasTests
+    {
+        private const string ToLobby = "wait 8; tap; wait 3; ";
+        private const string SetMenu = "CommonFront/Menu/Set/Button/skeletonRoot/root/All/button";
+
+        /// <summary>A data folder past the first start and the tutorial, so the next start loads the lobby.</summary>
+        private static GameRun PastTutorial(bool seenLobby = false)
+        {
+            var run = new GameRun();
+            run.Play("wait 1");
+            run.SetPref("IsPlayedTutorial", 1);
+            if (seenLobby) run.Play(ToLobby);
+            return run;
+        }
+
+        private static long Gold(GameRun run)
+        {
+            return (long)run.Scalar("player.db", "SELECT Gold FROM PlayerInfo WHERE ID = 1");
+        }
+
+        private static string After(string output, string command)
+        {
+            return output.Substring(output.LastIndexOf("> " + command, StringComparison.Ordinal));
+        }
+
+        // J24: F1 opens the window; its buttons write props, a three-star score and the open stage.
+        [Fact]
+        public void DebugWindowOnF1AddsPropsGivesThreeStarsAndOpensALevel()
+        {
+            using (GameRun run = PastTutorial())
+            {
+                string output = run.Play(ToLobby + "gui 更新 | 道具ID:=20200001 | 道具数量:=9; " +
+                    "key F1; gui 更新 | 道具ID:=x20200001 | 道具数量:=9; gui 更新 | 道具ID:=20200001 | 道具数量:=7; " +
+                    "gui 三星 | 关卡ID:=10010002; gui 更新; gui 星球 | 关卡ID:=10010003; gui 开启");
+                Assert.DoesNotContain("Error: ", output.Replace("Error: connect server error 0", "").Replace("Error: server error 0", ""));
+                Assert.Equal(7L, run.Scalar("player.db", "SELECT Count FROM ItemData WHERE ItemID = 20200001"));
+                // The star score is the level's third star score plus one.
+                Assert.Equal(11001L, run.Scalar("player.db", "SELECT highscore FROM Highscore WHERE stage_id = 10010002"));
+                Assert.Equal(10010003L, run.Scalar("player.db", "SELECT stage FROM PlayerInfo WHERE ID = 1"));
+            }
+        }
+
+        // J24: Reset clears the prefs and quits.
+        [Fact]
+        public void DebugResetClearsThePrefsAndQuits()
+        {
+            using (GameRun run = PastTutorial())
+            {
+                string output = run.Play(ToLobby + "key F1; gui 重置; gui Reset; show");
+                Assert.Contains("Application.Quit", output);
+                Assert.DoesNotContain("> show", output);
+                Assert.Null(run.Prefs["IsPlayedTutorial"]);
+            }
+        }
+        // J23: offline the events stay cached in the LogCache table.
+        [Fact]
+        public void OfflineTheEventLogIsKeptInTheCache()
+        {
+            using (var run = new GameRun())
+            {
+                string output = run.Play("wait 8");
+                Assert.Contains("connect server error 0", output);
+                Assert.DoesNotContain("EventTracker: upload", output);
+                Assert.Equal(1L, run.Scalar("player.db", "SELECT count(*) FROM LogCache WHERE Action = 'Funel_EndSplash'"));
+                Assert.Equal(1L, run.Scalar("player.db", "SELECT count(*) FROM LogCache WHERE Action = 'Funel_StartLoading'"));
+                string json = (string)run.Scalar("player.db", "SELECT JsonData FROM LogCache WHERE Action = 'Funel_StartLoading'");
+                Assert.Equal("1002", (string)JObject.Parse(json)["game_id"]);
+            }
+        }
+
+        // J23: online (the ping passes) the cached events are posted to the log server and removed.
+        [Fact]
+        public void OnlineTheCachedEventsArePostedAndCleared()
+        {
+            var received = new List<string>();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            var server = new Thread(() => Answer200(listener, received)) { IsBackground = true };
+            server.Start();
+            using (var run = new GameRun())
+            {
+                string map = "console.firebase.google.com=127.0.0.1:" + port + ",log.server.example=127.0.0.1:" + port;
+                string output = run.Play("wait 8", map);
+                Assert.Contains("connect server ok 200", output);
+                Assert.Contains("EventTracker: upload done", output);
+                lock (received)
+                {
+                    Assert.Contains(received, r => r.StartsWith("POST /log/upload") && r.Contains("event=Funel_StartLoading") && r.Contains("game_id=1002"));
+                }
+                Assert.Equal(0L, run.Scalar("player.db", "SELECT count(*) FROM LogCache WHERE Action IN ('Funel_EndSplash', 'Funel_StartLoading')"));
+            }
+            listener.Stop();
+        }
+
+        internal static void Answer200(TcpListener listener, List<string> received)
+        {
+            try
+            {
+                while (true)
+                {
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    {
+                        var stream = client.GetStream();
+                        var buffer = new byte[8192];
+                        var text = new StringBuilder();
+                        stream.ReadTimeout = 2000;
+                        try
+                        {
+                            do
+                            {
+                                int n = stream.Read(buffer, 0, buffer.Length);
+                                if (n <= 0) break;
+                                text.Append(Encoding.UTF8.GetString(buffer, 0, n));
+                            } while (!Complete(text.ToString()));
+                        }
+                        catch (IOException) { }
+                        lock (received) received.Add(text.ToString());
+                        byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nok");
+                        stream.Write(reply, 0, reply.Length);
+                    }
+                }
+            }
+            catch (SocketException) { }
+            catch (ObjectDisposedException) { }
+        }
+
+        private static bool Complete(string request)
+        {
+            int end = request.IndexOf("\r\n\r\n", StringComparison.Ordinal);
+            if (end < 0) return false;
+            int length = 0;
+            foreach (string line in request.Substring(0, end).Split("\r\n"))
+                if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) length = int.Parse(line.Substring(15).Trim());
+            return Encoding.UTF8.GetByteCount(request) - end - 4 >= length;
+        }
+
+        // J18: a reached milestone opens the wheel; the spin pays the coins it shows, once.
+        [Fact]
+        public void MilestoneWheelPaysItsPrizeOnce()
+        {
+            using (GameRun run = PastTutorial())
+            {
+                const string stone = "Planet/MapCanvas/MapScroll/Panel/Item/LevelMap/MileStone/Item_stone(Clone)";
+                const string planet = "Planet/PlanetScroll/Panel/Item_chapter(Clone)";
+                // Below the milestone's level (10010003) the stone opens nothing.
+                string before = run.Play(ToLobby + "click " + planet + "; wait 6; click " + stone + "; wait 1; show Wheel");
+                Assert.Contains("Host: no active object at Wheel", before);
+                run.Play(ToLobby + "key F1; gui 星球 | 关卡ID:=10010003; gui 开启");
+                long gold = Gold(run);
+                string output = run.Play(ToLobby + "click " + planet + "; wait 6; click " + stone + "; wait 1; " +
+                    "click Wheel/animator/root/Button_spin; wait 5; show WheelReward; click WheelReward/Button_ok; wait 3; " +
+                    "click " + stone + "; wait 1; show Wheel/animator");
+                string shown = After(output, "show WheelReward");
+                int at = shown.IndexOf("Text_coin [text: ", StringComparison.Ordinal);
+                Assert.True(at > 0, output);
+                int coins = int.Parse(shown.Substring(at + 17, shown.IndexOf(']', at) - at - 17));
+                Assert.Contains(coins, new[] { 200, 500, 300, 1000, 400, 2000, 600, 800 });
+                Assert.Equal(gold + coins, Gold(run));
+                Assert.Equal(10010003L, run.Scalar("player.db", "SELECT UnlockLevel FROM MileStoneData"));
+                Assert.True((long)run.Scalar("player.db", "SELECT LotteryTime FROM MileStoneData") > 0);
+                // Played: the stone no longer opens the wheel (the window stays hidden).
+                Assert.Contains("Host: no active object at Wheel/animator", After(output, "show Wheel/animator"));
+            }
+        }
+
+        // J21: the rewarded video pays 1000 gold; past the daily cap the no-ad window shows instead.
+        [Fact]
+        public void RewardedVideoPaysAndTheDailyCapStopsIt()
+        {
+            using (GameRun run = PastTutorial(true))
+            {
+                long gold = Gold(run);
+                string output = run.Play(ToLobby + "click Planet/Button_ad; wait 1; click Planet/Button_ad; wait 1; click Planet/Button_ad; wait 1; " +
+                    "click Planet/Button_ad; wait 1; click Planet/Button_ad; wait 3; click Planet/Button_ad; wait 1; show ADLimitPanel");
+                Assert.Equal(5, (int)run.Prefs["AD_PLAY_COUNT"]);
+                Assert.Equal(gold + 5000, Gold(run));
+                Assert.Equal(5L, run.Scalar("player.db", "SELECT Count FROM AchievementData WHERE ID = 18"));
+                string last = After(output, "click Planet/Button_ad");
+                Assert.DoesNotContain("Ad Finished", last);
+                Assert.Contains("Text_overcount", last);
+                Assert.DoesNotContain("Text_noad", last);
+            }
+        }
+
+        // J22: the sound and music switches are saved and the music obeys; options and guide open.
+        [Fact]
+        public void SettingsSwitchesAreSavedAndTheMusicObeys()
+        {
+            using (GameRun run = PastTutorial())
+            {
+                string output = run.Play(ToLobby + "click CommonFront/Menu/Set; wait 1; click " + SetMenu + "/1/Button_1music; click " + SetMenu + "/2/Button_2sound; " +
+                    "click " + SetMenu + "/3/Button_3set; wait 1; click ServicePanel/animator/root/PolicyBTN; click ServicePanel/animator/root/Button_close; " +
+                    "click " + SetMenu + "/4/Button_4guide; wait 1; click Guide/RightBtn; show Guide");
+                Assert.Equal(0, (int)run.Prefs["MusicSwitch"]);
+                Assert.Equal(0, (int)run.Prefs["SoundSwitch"]);
+                Assert.Contains("Application.OpenURL", output);
+                string guide = After(output, "show Guide");
+                Assert.Contains("Page_2", guide);
+                Assert.DoesNotContain("Page_1", guide);
+                // Switching music back on is saved too.
+                run.Play(ToLobby + "click CommonFront/Menu/Set; wait 1; click " + SetMenu + "/1/Button_1music");
+                Assert.Equal(1, (int)run.Prefs["MusicSwitch"]);
+                Assert.Equal(0, (int)run.Prefs["SoundSwitch"]);
+            }
+        }
+
+        // J19 unpaid: the offer goes to billing, which cancels; no reward, no subscriber.
+        [Fact]
+        public void SubscriptionUnpaidPaysNoReward()
+        {
+            using (GameRun run = PastTutorial(true))
+            {
+                long gold = Gold(run);
+                string output = run.Play(ToLobby + "click Shop/animator/root/Subscribe/Button; wait 2");
+                Assert.Contains("Billing: purchase tripeaks.subscription Cancelled", output);
+                Assert.Equal(gold, Gold(run));
+                Assert.Equal(0, (int)run.Prefs["LDD_IsSubscriber"]);
+                Assert.Equal(0L, run.Scalar("player.db", "SELECT SubscribeCounts FROM PlayerInfo WHERE ID = 1"));
+            }
+        }
+
+        private static void SetFestival(GameRun run, long start, long end, long last)
+        {
+            JObject prefs = run.Prefs;
+            prefs["FestivalTime"] = new JObject { ["StartTime"] = start + "", ["EndTime"] = end + "", ["LastTime"] = last + "" }.ToString(Newtonsoft.Json.Formatting.None);
+            File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), prefs.ToString());
+        }
+
+        // J17: inside its time window the event pops its guide and lists its tools; the reset costs gold.
+        [Fact]
+        public void HolidayEventOpensInItsWindowAndTheResetCostsGold()
+        {
+            using (GameRun run = PastTutorial(true))
+            {
+                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                SetFestival(run, now - 3600, now + 86400, now + 172800);
+                long gold = Gold(run);
+                const string item = "HolidayPanel/animator/TaskPanel/TaskScroll/Panel/GoldItem0";
+                string output = run.Play(ToLobby + "show Holiday; click Holiday/animator/root/Button_go; wait 2; show " + item + "; click " + item + "/Button_reset; wait 1");
+                Assert.Contains("Button_go", After(output, "show Holiday"));
+                Assert.Contains("Text_cost [text: 200]", After(output, "show " + item));
+                Assert.Contains("Text_process [text: 0/2]", After(output, "show " + item));
+                Assert.Equal(gold - 200, Gold(run));
+            }
+        }
+
+        // J17: outside the window (the stored default, long past) the guide does not pop.
+        [Fact]
+        public void HolidayEventStaysShutOutsideItsWindow()
+        {
+            using (GameRun run = PastTutorial())
+            {
+                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                SetFestival(run, now + 86400, now + 2 * 86400, now + 3 * 86400);
+                string output = run.Play(ToLobby + "show Holiday");
+                Assert.Contains("Host: no active object at Holiday", output);
+                Assert.Null(run.Prefs["LDD_FestActiveTime"]);
+            }
+        }
+    }
+}
