@@ -191,4 +191,4 @@ CREATE TABLE PlayerNameCost (ID INTEGER PRIMARY KEY NOT NULL, Cost, Interval, Li
 INSERT INTO PlayerNameCost VALUES (1, 0, 100, 500);
 
 CREATE TABLE Subscription (ID INTEGER PRIMARY KEY NOT NULL, AndroidCode, Price, SalePrice, SubscribeReward, UnlockRewardID, UnlockRewardNum, LiveCd);
-INSERT INTO Subscription VALUES (1, 'tripeaks.subscription', '4.99', '2.99', 500, '20000001|20500008', '0|1', '0.5');
+INSERT INTO Subscription VALUES (1, 'tripeaks.subscription', '4.99', '2.99', 500, '20000001|20500008', '100|1', '0.5');
