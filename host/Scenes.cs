@@ -50,8 +50,10 @@ namespace Host
                 R("CommonFront/Menu/Set", "Assets.Scripts.UIController.SetBool"),
                 R("Planet", "Assets.Scripts.UIController.GlobalController"),
                 R("Planet/MapCanvas/MapScroll", "Assets.Scripts.Utils.ScrollDragUtil"),
+                R("TestGuiCommand", "TestGuiCommand"),
             },
-            ["Main"] = new[] { R("PeltaLor"), R("TopCanvas"), R("ScreenCanvas"), R("ShadowCanvas"), R("Canvas", "CardHandle", "Card.UI.MainUI"), R("Canvas/UIAboveTheCard/Anchor/RewardAnchor") },
+            ["Main"] = new[] { R("PeltaLor"), R("TopCanvas"), R("ScreenCanvas"), R("ShadowCanvas"), R("Canvas", "CardHandle", "Card.UI.MainUI"), R("Canvas/UIAboveTheCard/Anchor/RewardAnchor"),
+                R("AlgorithmTest", "AlgorithmTest") },
         };
 
         private static Assembly game;
@@ -77,6 +79,8 @@ namespace Host
                     ["Props"] = "animator/Level_Info/Props/Prop_1,animator/Level_Info/Props/Prop_2,animator/Level_Info/Props/Prop_3",
                 },
             },
+            ["prefab/UI/Guide"] = new Root { Components = new[] { "Assets.Scripts.UIController.GuideController" } },
+            ["prefab/UI/ServicePanel"] = new Root { Components = new[] { "OptionBTNController" } },
         };
 
         /// <summary>
