@@ -141,8 +141,8 @@ namespace Tests
                 Assert.Equal(20, LevelBoard.Read(run).Sub.Count);
                 run.Quit();
                 Assert.Equal(gold - 100, run.Scalar("player.db", "SELECT Gold FROM PlayerInfo"));
-                // No caller spends a life here: a level is paid for in gold (the code's rule).
-                Assert.Equal(5L, run.Scalar("player.db", "SELECT Life FROM PlayerInfo"));
+                // The board's Play spent one life; the fail window's retry pays gold only.
+                Assert.Equal(4L, run.Scalar("player.db", "SELECT Life FROM PlayerInfo"));
             }
         }
 
