@@ -125,7 +125,9 @@ namespace UnityEngine
 
         public static void LogException(Exception ex)
         {
-            Debug.LogError(ex.GetType().Name + ": " + ex.Message + "\n" + ex.StackTrace);
+            // The reflection frames of the message call say nothing about the game.
+            string trace = string.Join("\n", (ex.StackTrace ?? "").Split('\n').Where(l => !l.TrimStart().StartsWith("at System.Reflection.")));
+            Debug.LogError(ex.GetType().Name + ": " + ex.Message + "\n" + trace.TrimEnd());
         }
 
         private static void Awake(MonoBehaviour mb)
