@@ -58,6 +58,9 @@ namespace Host
 
         private static Assembly game;
 
+        /// <summary>The names of the roots marked Again built so far (their first copies are kept).</summary>
+        private static readonly HashSet<string> builtAgain = new HashSet<string>();
+
         public static Type FindType(string name)
         {
             if (game == null) game = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == "Game") ?? Assembly.Load("Game");
@@ -123,7 +126,12 @@ namespace Host
                 AddComponents(go, r, path => Find(path, made));
             }
             foreach (GameObject go in made) PrefabWiring.Build(go.name, go);
-            foreach (GameObject go in made) go.SetActive(true);
+            // Unity wakes a scene's roots in no fixed order. A root made again while its first copy is
+            // kept drops itself in its Awake; these wake last, the later ones first, so that a kept bar
+            // reloads before a dropped copy of another listens to it.
+            var again = made.Where(g => roots.Any(r => r.Again && r.Name == g.name) && !builtAgain.Add(g.name)).ToList();
+            foreach (GameObject go in made.Except(again)) go.SetActive(true);
+            for (int i = again.Count - 1; i >= 0; i--) again[i].SetActive(true);
         }
 
         /// <summary>Fills a prefab that the prefab table names.</summary>

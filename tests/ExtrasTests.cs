@@ -21,7 +21,7 @@ namespace Tests
         private const string SetMenu = "CommonFront/Menu/Set/Button/skeletonRoot/root/All/button";
 
         /// <summary>A data folder past the first start and the tutorial, so the next start loads the lobby.</summary>
-        private static GameRun PastTutorial(bool seenLobby = false)
+        internal static GameRun PastTutorial(bool seenLobby = false)
         {
             var run = new GameRun();
             run.Play("wait 1");
@@ -30,7 +30,7 @@ namespace Tests
             return run;
         }
 
-        private static long Gold(GameRun run)
+        internal static long Gold(GameRun run)
         {
             return (long)run.Scalar("player.db", "SELECT Gold FROM PlayerInfo WHERE ID = 1");
         }
@@ -237,7 +237,7 @@ namespace Tests
             }
         }
 
-        private static void SetFestival(GameRun run, long start, long end, long last)
+        internal static void SetFestival(GameRun run, long start, long end, long last)
         {
             JObject prefs = run.Prefs;
             prefs["FestivalTime"] = new JObject { ["StartTime"] = start + "", ["EndTime"] = end + "", ["LastTime"] = last + "" }.ToString(Newtonsoft.Json.Formatting.None);

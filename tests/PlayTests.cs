@@ -39,15 +39,15 @@ namespace Tests
         }
 
         /// <summary>From the start through the lobby: the map of the first planet, the level's stone, Play.</summary>
-        private static LevelBoard EnterLevel(GameRun run, int number = 1)
+        internal static LevelBoard EnterLevel(GameRun run, int number = 1, string popups = "")
         {
             run.SetPref("IsPlayedTutorial", 1);
-            run.Send("wait 8; tap; wait 3; click EmailBox/animator/root/Button_close; wait 1; click Planet/PlanetScroll/Panel/Item_chapter(Clone); wait 2; "
+            run.Send("wait 8; tap; wait 3; " + popups + "click EmailBox/animator/root/Button_close; wait 1; click Planet/PlanetScroll/Panel/Item_chapter(Clone); wait 2; "
                 + "click Planet/MapCanvas/MapScroll/Panel/Item/LevelMap/Maps/game_level(Clone)#" + (number - 1) + "; wait 2; click PlayBoard/animator/Level_Info/Button_Play; wait 5");
             return LevelBoard.Read(run);
         }
 
-        private static string Text(string shown, string name)
+        internal static string Text(string shown, string name)
         {
             Match m = Regex.Match(shown, Regex.Escape(name) + @" \[text: ([^\]]*)\]");
             return m.Success ? m.Groups[1].Value : null;
@@ -84,7 +84,7 @@ namespace Tests
         }
     
         /// <summary>Plays greedily: an open card that fits, else the stock, else more cards for gold; true once the peaks are clear.</summary>
-        private static bool ClearTheBoard(GameRun run, LevelBoard board)
+        internal static bool ClearTheBoard(GameRun run, LevelBoard board)
         {
             for (int moves = 0; moves < 80 && board.Upper.Count > 0; moves++)
             {

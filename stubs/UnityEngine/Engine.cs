@@ -361,12 +361,18 @@ namespace UnityEngine
                 any = false;
                 foreach (MonoBehaviour mb in behaviours.ToArray())
                 {
-                    if (mb.started || mb.destroyed || !mb.isActiveAndEnabled || mb.gameObject.isAsset) continue;
+                    if (mb.started || mb.destroyed || !mb.isActiveAndEnabled || mb.gameObject.isAsset || DestroyedBeforeStart(mb)) continue;
                     mb.started = true;
                     any = true;
                     CallMessage(mb, "Start", null);
                 }
             }
+        }
+
+        /// <summary>As in Unity, a behaviour whose object was destroyed (Destroy without delay) before its first frame never gets Start.</summary>
+        private static bool DestroyedBeforeStart(MonoBehaviour mb)
+        {
+            return destroyQueue.Any(d => d.Value <= Time.time + 1e-4f && (ReferenceEquals(d.Key, mb) || ReferenceEquals(d.Key, mb.gameObject)));
         }
 
         /// <summary>Runs one frame: Start, Invoke, Update, coroutines, plug-ins, LateUpdate, OnGUI, end of frame, Destroy, scene load.</summary>
