@@ -23,16 +23,16 @@ INSERT INTO Item VALUES (20200006, 'Peek', 'Shows the covered cards', 'tool_6', 
 INSERT INTO Item VALUES (20200007, 'Clear Row', 'Clears the lowest row', 'tool_7', 0, 16, 0);
 INSERT INTO Item VALUES (20300001, 'Laser Gun', 'Removes one card', 'laser_gun', 0, 20, 10);
 INSERT INTO Item VALUES (20300002, 'Rabbit Joker', 'A wild card', 'rabbit_joker', 0, 21, 11);
-INSERT INTO Item VALUES (20300003, 'Bomb', 'Removes cards around it', 'bomb', 0, 22, 12);
-INSERT INTO Item VALUES (20300004, 'Undo', 'Takes back a move', 'undo', 0, 23, 13);
+INSERT INTO Item VALUES (20300003, 'Hint', 'Lights up the cards that can be played', 'bomb', 0, 22, 12);
+INSERT INTO Item VALUES (20300004, 'Freeze', 'Stops the clock for the level', 'undo', 0, 23, 13);
 INSERT INTO Item VALUES (20300005, 'Add Time', 'Adds time', 'add_time', 0, 0, 0);
-INSERT INTO Item VALUES (20300006, 'Shuffle', 'Shuffles the stock', 'shuffle', 0, 0, 0);
-INSERT INTO Item VALUES (20300007, 'Hint', 'Shows a move', 'hint', 0, 0, 0);
+INSERT INTO Item VALUES (20300006, 'Clear Doubles', 'Clears every card that takes two hits', 'shuffle', 0, 0, 0);
+INSERT INTO Item VALUES (20300007, 'Defuse', 'Removes the bombs', 'hint', 0, 0, 0);
 INSERT INTO Item VALUES (20300008, 'Extra Card', 'One more card', 'extra_card', 0, 0, 0);
-INSERT INTO Item VALUES (20300009, 'Freeze', 'Stops the clock', 'freeze', 0, 0, 0);
-INSERT INTO Item VALUES (20300010, 'Magnet', 'Pulls a card', 'magnet', 0, 0, 0);
-INSERT INTO Item VALUES (20300011, 'Rocket', 'Clears a peak top', 'rocket', 0, 0, 0);
-INSERT INTO Item VALUES (20300012, 'Star', 'Counts as any rank', 'star', 0, 0, 0);
+INSERT INTO Item VALUES (20300009, 'Shuffle', 'Shuffles the open cards', 'freeze', 0, 0, 0);
+INSERT INTO Item VALUES (20300010, 'Magnet', 'Clears the paired double cards', 'magnet', 0, 0, 0);
+INSERT INTO Item VALUES (20300011, 'Rocket', 'Clears the paired cards', 'rocket', 0, 0, 0);
+INSERT INTO Item VALUES (20300012, 'Star', 'Turns every card face up', 'star', 0, 0, 0);
 INSERT INTO Item VALUES (20400001, 'Astronaut', 'Avatar', 'figure_1', 0, 30, 0);
 INSERT INTO Item VALUES (20400002, 'Rabbit', 'Avatar', 'figure_2', 0, 0, 0);
 INSERT INTO Item VALUES (20400003, 'Alien', 'Avatar', 'figure_3', 0, 31, 0);
@@ -108,7 +108,7 @@ INSERT INTO Level VALUES (10010002, '10010002', 100, 20, 0, 5, 0, 0, 10, 3, '400
 INSERT INTO Level VALUES (10010003, '10010003', 100, 20, 1, 5, 1, 0, 10, 3, '4500|7500|12000', 0, '20200001|20200002|20200003', 10, 1.2, 100, 50, 500, 50, 25, 300, 100, 50, 200, 5, 1, 1, 500, 10, '1|2|3', 1);
 INSERT INTO Level VALUES (10020001, '10020001', 200, 20, 1, 5, 0, 1, 10, 3, '5000|8000|13000', 180, '20200001|20200002|20200003', 10, 1.2, 100, 50, 500, 50, 25, 300, 100, 50, 200, 5, 1, 1, 500, 10, '1|2|3', 0);
 INSERT INTO Level VALUES (10020002, '10020002', 200, 20, 1, 5, 0, 1, 10, 3, '5500|8500|14000', 180, '20200001|20200002|20200003', 10, 1.2, 100, 50, 500, 50, 25, 300, 100, 50, 200, 5, 1, 1, 500, 10, '1|2|3', 0);
-INSERT INTO Level VALUES (10020003, '10020003', 200, 20, 1, 5, 1, 1, 10, 3, '6000|9000|15000', 180, '20200001|20200002|20200003', 10, 1.2, 100, 50, 500, 50, 25, 300, 100, 50, 200, 5, 1, 1, 500, 10, '1|2|3', 1);
+INSERT INTO Level VALUES (10020003, '10020003', 200, 20, 1, 5, 1, 1, 10, 3, '6000|9000|15000', 180, '20300012|20300004|20300007', 10, 1.2, 100, 50, 500, 50, 25, 300, 100, 50, 200, 5, 1, 1, 500, 10, '1|2|3', 1);
 
 CREATE TABLE MileStone (ID INTEGER PRIMARY KEY NOT NULL, Planet, UnlockLevel);
 INSERT INTO MileStone VALUES (1, 10010000, 10010003);
