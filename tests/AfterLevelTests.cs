@@ -31,6 +31,26 @@ namespace Tests
             return output.Substring(output.LastIndexOf("> " + command, StringComparison.Ordinal));
         }
 
+        [Fact]
+        public void WithTheInterstitialSwitchOffNoInterstitialShows()
+        {
+            using (GameRun run = ExtrasTests.PastTutorial())
+            {
+                run.SetPref("video_ad_show", 0);
+                run.Play("wait 8; tap; wait 3; key F1; gui 星球; gui 开启全部关卡; key F1");
+                run.Send("wait 8; tap; wait 3; click EmailBox/animator/root/Button_close; wait 1; click Shop/animator/root/Button_close; wait 2; "
+                    + "click FBReward/animator/root/Button_close; wait 1; click Planet/PlanetScroll/Panel/Item_chapter(Clone); wait 2; click " + Map + "0; wait 2; "
+                    + "click PlayBoard/animator/Level_Info/Button_Play; wait 5");
+                LevelBoard board = LevelBoard.Read(run);
+                run.Send(string.Join("; ", board.Sub.Select(c => "click " + LevelBoard.Root + "/Sub/CardBack(Clone); wait 1")));
+                string quit = run.Send("click Canvas/UIAboveTheCard/BottomLeft/EndGame; wait 2; click QuitTool/animator/root/Quit/Button_yes; wait 5");
+                run.Quit();
+                Assert.Contains("Host: scene Main", run.Output);
+                Assert.Contains("Status=False", quit); // the first end shows one under rule 1 when the switch is on
+                Assert.DoesNotContain("IronSource: interstitial", quit);
+            }
+        }
+
         /// <summary>Wins the dealt level greedily and goes back to the map; returns the success window as shown.</summary>
         private static string Win(GameRun run, LevelBoard board)
         {

@@ -1,5 +1,6 @@
 using System;
 using Assets.PeltaLor.Analysis;
+using Assets.Script.utils;
 using UnityEngine;
 
 namespace Assets.PeltaLor.ironsrc
@@ -28,12 +29,13 @@ namespace Assets.PeltaLor.ironsrc
         }
 
         /// <summary>
-        /// Shows an interstitial with the placement (the level) when one is ready.
+        /// Shows an interstitial with the placement (the level) when one is ready and AdsUtils'
+        /// switch allows it.
         /// </summary>
         public static void ShowInterstitialButtonClicked(string placement)
         {
             Start();
-            bool shown = IronSource.IsInterstitialReady();
+            bool shown = AdsUtils.getIntersStutas() && IronSource.IsInterstitialReady();
             if (shown)
             {
                 IronSource.ShowInterstitial(placement);
