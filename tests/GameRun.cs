@@ -108,7 +108,7 @@ namespace Tests
             File.WriteAllText(Path.Combine(DataDir, "playerprefs.json"), prefs.ToString());
         }
 
-        /// <summary>The first column of the first row of a query on a database file in the data folder; $0, $1... bind the values.</summary>
+        /// <summary>Runs a statement on a database file in the data folder ($0, $1... bind the values) and gives the first column of its first row.</summary>
         public object Scalar(string dbFile, string sql, params object[] values)
         {
             using (var c = new SqliteConnection("Data Source=" + Path.Combine(DataDir, dbFile) + ";Pooling=False"))
@@ -119,21 +119,6 @@ namespace Tests
                     cmd.CommandText = sql;
                     for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("$" + i, values[i]);
                     return cmd.ExecuteScalar();
-                }
-            }
-        }
-
-        /// <summary>Runs one statement, with its values as parameters ($0, $1, ...), on a database file in the data folder.</summary>
-        public void Exec(string dbFile, string sql, params object[] values)
-        {
-            using (var c = new SqliteConnection("Data Source=" + Path.Combine(DataDir, dbFile) + ";Pooling=False"))
-            {
-                c.Open();
-                using (var cmd = c.CreateCommand())
-                {
-                    cmd.CommandText = sql;
-                    for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("$" + i, values[i]);
-                    cmd.ExecuteNonQuery();
                 }
             }
         }

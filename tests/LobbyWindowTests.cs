@@ -30,8 +30,8 @@ namespace Tests
         {
             using (GameRun run = Installed())
             {
-                run.Exec("player.db", "INSERT INTO Email VALUES (1, 'Welcome gift', 'Coins and a laser', '20000001|20300001', '100|2', '', $0, '')", GameRun.Now.ToString());
-                run.Exec("player.db", "INSERT INTO GlobalEmail VALUES (1, 'Launch party', 'For everyone', '20000001', '300', $0, '', $0, 'launch1')", GameRun.Now.ToString());
+                run.Scalar("player.db", "INSERT INTO Email VALUES (1, 'Welcome gift', 'Coins and a laser', '20000001|20300001', '100|2', '', $0, '')", GameRun.Now.ToString());
+                run.Scalar("player.db", "INSERT INTO GlobalEmail VALUES (1, 'Launch party', 'For everyone', '20000001', '300', $0, '', $0, 'launch1')", GameRun.Now.ToString());
                 string output = run.Play(ToLobby + "click " + Mail + "Tab_email; click " + Mail + "Email/EmailScroll/Panel/Email_0; show " + Mail + "Email/Email_content; "
                     + "click " + Mail + "Email/Email_content/Button; click " + Mail + "Email/EmailScroll/Panel/Global_0; click " + Mail + "Email/Email_content/Button; "
                     + "show " + Mail + "Email/EmailScroll; click " + Mail + "Tab_daily; click " + Mail + "DailyGift/Panel/Day2; click " + Mail + "DailyGift/Panel/Day1; wait 1");
@@ -53,7 +53,7 @@ namespace Tests
         {
             using (GameRun run = Installed())
             {
-                run.Exec("player.db", "UPDATE PlayerInfo SET DailyId = 3, DailyTime = $0", (GameRun.Now - 86400).ToString());
+                run.Scalar("player.db", "UPDATE PlayerInfo SET DailyId = 3, DailyTime = $0", (GameRun.Now - 86400).ToString());
                 string output = run.Play(ToLobby + "show " + Mail + "DailyGift/Panel/Day3; click " + Mail + "DailyGift/Panel/Day3; wait 1");
                 Assert.Contains("Text_count [text: 20]", output);
                 Assert.Equal(25020, Long(run, "SELECT Gold FROM PlayerInfo"));
@@ -70,7 +70,7 @@ namespace Tests
             using (GameRun run = Installed())
             {
                 long start = GameRun.Now - 1900;
-                run.Exec("player.db", "UPDATE PlayerInfo SET Life = 2, MaxLifeTime = $0", start.ToString());
+                run.Scalar("player.db", "UPDATE PlayerInfo SET Life = 2, MaxLifeTime = $0", start.ToString());
                 string output = run.Play(ToLobby + "click CommonFront/Menu/Button_Heart; show Heart; quit");
                 // Two whole 900-second times have passed: two lives, and the timer keeps the 100 seconds over.
                 Assert.Contains("Text [text: 60]", output);
@@ -80,7 +80,7 @@ namespace Tests
                 Assert.Equal(5, Long(run, "SELECT Life FROM PlayerInfo"));
                 Assert.Equal(25000 - 60, Long(run, "SELECT Gold FROM PlayerInfo"));
 
-                run.Exec("player.db", "UPDATE PlayerInfo SET Life = 1, Gold = 10, MaxLifeTime = $0", (GameRun.Now - 100 * 900).ToString());
+                run.Scalar("player.db", "UPDATE PlayerInfo SET Life = 1, Gold = 10, MaxLifeTime = $0", (GameRun.Now - 100 * 900).ToString());
                 output = run.Play(ToLobby + "click CommonFront/Menu/Button_Heart; click " + Heart + "Shop_fullheart/Button; wait 2; show NeedGold");
                 Assert.Equal(5, Long(run, "SELECT Life FROM PlayerInfo"));
                 Assert.Equal("0", Text(run, "SELECT MaxLifeTime FROM PlayerInfo"));
@@ -95,7 +95,7 @@ namespace Tests
         {
             using (GameRun run = Installed())
             {
-                run.Exec("player.db", "UPDATE PlayerInfo SET SaleActiveTime = $0", (GameRun.Now - 60).ToString());
+                run.Scalar("player.db", "UPDATE PlayerInfo SET SaleActiveTime = $0", (GameRun.Now - 60).ToString());
                 string output = run.Play(ToLobby + "show CommonFront/Menu/Button_Sale; click CommonFront/Menu/Button_Sale; wait 1; show Sale; click Sale/animator/root/Bundle/Button; "
                     + "click CommonFront/Button_Gold; show Shop/animator/root/Gold/Shop_gold1; click Shop/animator/root/Gold/Shop_gold1/Button; wait 1");
                 Assert.Contains("Text_off [text: 90%]", output);
@@ -145,8 +145,8 @@ namespace Tests
         {
             using (GameRun run = Installed())
             {
-                run.Exec("player.db", "INSERT OR REPLACE INTO AchievementData VALUES (22, 26, 3, 0)");
-                run.Exec("player.db", "UPDATE PlayerInfo SET Gold = 250");
+                run.Scalar("player.db", "INSERT OR REPLACE INTO AchievementData VALUES (22, 26, 3, 0)");
+                run.Scalar("player.db", "UPDATE PlayerInfo SET Gold = 250");
                 string output = run.Play(ToLobby + "click CommonFront/Menu/Button_Profile; click Profile/animator/Button_edit; show EditName; "
                     + "type EditName/animator/root/InputField Nova; click EditName/animator/root/Button_save; show NeedGold");
                 Assert.Contains("Rename cost:300", output);

@@ -22,9 +22,9 @@ namespace Tests
             run.SetPref("IsPlayedTutorial", 1);
             run.SetPref("10010004_Guide", 1);
             run.SetPref("10010006_Guide", 1);
-            run.Exec("player.db", "UPDATE PlayerInfo SET stage = $0", stage);
+            run.Scalar("player.db", "UPDATE PlayerInfo SET stage = $0", stage);
             for (int i = 0; i < items.Length; i += 2)
-                run.Exec("player.db", "INSERT INTO ItemData (itemID, Count, isTemp) VALUES ($0, $1, 0)", items[i], items[i + 1]);
+                run.Scalar("player.db", "INSERT INTO ItemData (itemID, Count, isTemp) VALUES ($0, $1, 0)", items[i], items[i + 1]);
         }
 
         /// <summary>From the lobby to a level: the planet (a second click opens one not shown first), its stone, Play.</summary>
@@ -185,7 +185,7 @@ namespace Tests
                 JObject prefs = run.Prefs;
                 prefs["FestivalTime"] = new JObject { ["StartTime"] = now - 3600 + "", ["EndTime"] = now + 86400 + "", ["LastTime"] = now + 86400 + "" }.ToString(Newtonsoft.Json.Formatting.None);
                 System.IO.File.WriteAllText(System.IO.Path.Combine(run.DataDir, "playerprefs.json"), prefs.ToString());
-                run.Exec("player.db", "INSERT INTO Festival (ID, Levels, State, IsFinish) VALUES (10020000, $0, '0|0|0', 0)", "10020001|10020002|10020003");
+                run.Scalar("player.db", "INSERT INTO Festival (ID, Levels, State, IsFinish) VALUES (10020000, $0, '0|0|0', 0)", "10020001|10020002|10020003");
                 Enter(run, 2, 2);
                 long gold = Gold(run);
                 shown = run.Send("wait 185; show QuitTool/animator/root; click QuitTool/animator/root/AddTime/Button_yes; wait 1; show " + Timer);
