@@ -14,6 +14,7 @@ namespace Tests
             public string Path;
             public string Name;
             public int Rank; // 0 when face down
+            public string Suit;
         }
 
         public readonly List<Card> Upper = new List<Card>(), Sub = new List<Card>(), Main = new List<Card>();
@@ -46,6 +47,8 @@ namespace Tests
                     Match m = Regex.Match(name, @"_Big \((\d+)\)");
                     if (m.Success) pile.Last().Rank = int.Parse(m.Groups[1].Value);
                 }
+                if (depth > 2 && pile != null && pile.Count > 0 && Regex.IsMatch(name, @"^(Heart|Diamond|Spade|Club)\(Clone\)$"))
+                    pile.Last().Suit = name.Replace("(Clone)", "");
             }
             return board;
         }

@@ -16,7 +16,7 @@ namespace Tests
         /// A player past the tutorial who has reached level <paramref name="stage"/> and seen the joker and laser gun
         /// guides (their levels are behind), owning the given items (id, count, id, count, ...).
         /// </summary>
-        private static void Player(GameRun run, int stage, params int[] items)
+        internal static void Player(GameRun run, int stage, params int[] items)
         {
             run.Play("wait 8");
             run.SetPref("IsPlayedTutorial", 1);
@@ -28,7 +28,7 @@ namespace Tests
         }
 
         /// <summary>From the lobby to a level: the planet (a second click opens one not shown first), its stone, Play.</summary>
-        private static LevelBoard Enter(GameRun run, int planet, int number)
+        internal static LevelBoard Enter(GameRun run, int planet, int number)
         {
             string chapter = "click Planet/PlanetScroll/Panel/Item_chapter(Clone)#" + (planet - 1) + "; wait 3; ";
             run.Send("wait 8; tap; wait 3; click EmailBox/animator/root/Button_close; wait 1; " + chapter + (planet > 1 ? chapter : "")
