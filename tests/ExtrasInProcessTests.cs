@@ -1,37 +1,59 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using AppStore;
 using Facebook.Unity;
 using Host;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 
 namespace Tests
 {
     [CollectionDefinition("InProcessGame", DisableParallelization = true)]
     public class InProcessGameCollection { }
 
+    /// <summary>Runs a class's tests in the order of their method names.</summary>
+    public class ByMethodName : ITestCaseOrderer
+    {
+        public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase
+        {
+            return testCases.OrderBy(t => t.TestMethod.Method.Name, StringComparer.Ordinal);
+        }
+    }
+
     /// <summary>
     /// J19 (paid) and J20: runs that need a test's own call on a stand-in (a paid subscription, a
     /// Facebook user), so the game runs in this process, started once from the splash into the lobby.
+    /// The daily chain of that one lobby offers the Facebook reward only when its shop is closed
+    /// unbought, so the tests run by name: the reward first, then the friends, then the purchase
+    /// (which opens the shop itself).
     /// </summary>
     [Collection("InProcessGame")]
+    [TestCaseOrderer("Tests.ByMethodName", "Tests")]
     public class ExtrasInProcessTests
     {
         private static readonly object gate = new object();
         private static StringWriter output;
         private static GameHost host;
+        /// <summary>The data folder, whose player's database the game saves to.</summary>
+        private static GameRun data;
 
-        /// <summary>Starts the game once, past the tutorial, and brings it to the lobby.</summary>
+        /// <summary>Starts the game once, past the tutorial and past FBLevel, and brings it to the lobby, whose daily chain shows the shop.</summary>
         private static GameHost Lobby()
         {
             lock (gate)
             {
                 if (host != null) return host;
-                string dir = Path.Combine(Path.GetTempPath(), "game-inproc-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(dir);
-                File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"IsPlayedTutorial\": 1}");
-                Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+                // A first start in a process of its own writes the player's database; the player
+                // is then past the Facebook reward's level (FBLevel 10010005).
+                data = ExtrasTests.PastTutorial(seenLobby: true);
+                data.Exec("player.db", "UPDATE PlayerInfo SET stage = $0 WHERE ID = 1", 10010006);
+                Environment.SetEnvironmentVariable("GAME_DATA_DIR", data.DataDir);
                 output = new StringWriter();
                 // The engine's log goes to the console; both are read as one.
                 Console.SetOut(output);
@@ -58,7 +80,7 @@ namespace Tests
             Lobby();
             int gold = Player.Instance.Gold;
             Billing.SetPaidForTest("tripeaks.subscription");
-            string bought = Run("show Shop; click Shop/animator/root/Subscribe/Button; wait 2");
+            string bought = Run("click CommonFront/Button_Gold; wait 1; click Shop/animator/root/Tab_sub; click Shop/animator/root/Subscribe/Button; wait 2");
             Assert.Contains("Billing: purchase tripeaks.subscription Purchased", bought);
             Assert.Equal(gold + 500, Player.Instance.Gold);
             Assert.Equal(1, Assets.Scripts.Data.LocalDynamicData.GetInstance().IsSubscriber);
@@ -92,6 +114,47 @@ namespace Tests
             Assert.Contains("FB: app request 'Here is a life for you!' to fb-2,fb-3", sent);
             // One life a friend invited.
             Assert.Equal(lives + 2, Player.Instance.Life);
+        }
+
+        // J20: closing the daily chain's shop offers the Facebook reward (the level is past
+        // FBLevel); with a user set and the ping host answering, Connect signs in and shows
+        // Collect, which pays the reward once and saves EverBindFB.
+        [Fact]
+        public void FacebookRewardConnectSignsInAndPaysOnce()
+        {
+            Lobby();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() => StartTests.Answer200(listener)) { IsBackground = true }.Start();
+            Environment.SetEnvironmentVariable("GAME_HOST_MAP", "console.firebase.google.com=127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+            FB.SetTestUser("fb-9", "Dee");
+            try
+            {
+                int gold = Player.Instance.Gold;
+                string offered = Run("click Shop/animator/root/Button_close; wait 2; show FBReward");
+                Assert.Contains("Button_connect", offered);
+                Assert.DoesNotContain("Button_collect", offered);
+                string connected = Run("click FBReward/animator/root/Button_connect; wait 3; show FBReward");
+                Assert.Contains("connect server ok 200", connected);
+                Assert.Contains("FB: logged in as fb-9", connected);
+                Assert.Contains("Button_collect", connected.Substring(connected.LastIndexOf("> show FBReward", StringComparison.Ordinal)));
+                Assert.Equal(gold, Player.Instance.Gold);
+                Assert.Equal(0L, data.Scalar("player.db", "SELECT EverBindFB FROM PlayerInfo WHERE ID = 1"));
+
+                // Collect pays 500 coins and hides itself; a second tap finds nothing to press.
+                string paid = Run("click FBReward/animator/root/Button_collect; wait 3; click FBReward/animator/root/Button_collect; wait 3; show FBReward");
+                Assert.Contains("Bonus itemId,20000001,count,500,from,FBReward", paid);
+                Assert.DoesNotContain("Button_collect", paid.Substring(paid.LastIndexOf("> show FBReward", StringComparison.Ordinal)));
+                Assert.Equal(gold + 500, Player.Instance.Gold);
+                Assert.Equal(1L, data.Scalar("player.db", "SELECT EverBindFB FROM PlayerInfo WHERE ID = 1"));
+                Run("click FBReward/animator/root/Button_close; wait 1");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);
+                FB.SetTestUser(null, null);
+                listener.Stop();
+            }
         }
     }
 }

@@ -53,7 +53,7 @@ namespace Tests
             listener.Stop();
         }
 
-        private static void Answer200(TcpListener listener)
+        internal static void Answer200(TcpListener listener)
         {
             try
             {
