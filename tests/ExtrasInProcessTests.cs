@@ -52,7 +52,7 @@ namespace Tests
                 // A first start in a process of its own writes the player's database; the player
                 // is then past the Facebook reward's level (FBLevel 10010005).
                 data = ExtrasTests.PastTutorial(seenLobby: true);
-                data.Exec("player.db", "UPDATE PlayerInfo SET stage = $0 WHERE ID = 1", 10010006);
+                data.Scalar("player.db", "UPDATE PlayerInfo SET stage = $0 WHERE ID = 1", 10010006);
                 Environment.SetEnvironmentVariable("GAME_DATA_DIR", data.DataDir);
                 output = new StringWriter();
                 // The engine's log goes to the console; both are read as one.
