@@ -26,4 +26,41 @@ namespace Assets.PeltaLor
             return component;
         }
     }
+
+    /// <summary>
+    /// A service component that lives on the PeltaLor object, one for the run: Instance finds it
+    /// there or adds it.
+    /// </summary>
+    public abstract class PeltaLorComponent<T> : MonoBehaviour where T : PeltaLorComponent<T>
+    {
+        private static T instance;
+
+        public static T Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = PeltaLorRoot.Get<T>();
+                }
+                return instance;
+            }
+        }
+
+        protected virtual void Awake()
+        {
+            if (instance == null)
+            {
+                instance = (T)this;
+            }
+        }
+
+        protected virtual void OnDestroy()
+        {
+            if (instance == this)
+            {
+                instance = null;
+            }
+        }
+    }
 }

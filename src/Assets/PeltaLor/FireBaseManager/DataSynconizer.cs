@@ -19,40 +19,20 @@ namespace Assets.PeltaLor.FireBaseManager
     /// or not, it makes sure the daily-login rows exist, then raises LoadCallback once per load,
     /// which moves the loading bar, and marks the login completed.
     /// </summary>
-    public class DataSynconizer : MonoBehaviour
+    public class DataSynconizer : PeltaLorComponent<DataSynconizer>
     {
         public static event Action LoadCallback;
 
-        private static DataSynconizer instance;
-
-        public static DataSynconizer Instance
+        protected override void Awake()
         {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = PeltaLorRoot.Get<DataSynconizer>();
-                }
-                return instance;
-            }
-        }
-
-        private void Awake()
-        {
-            if (instance == null)
-            {
-                instance = this;
-            }
+            base.Awake();
             Player.Uploaded += OnPlayerUploaded;
         }
 
-        private void OnDestroy()
+        protected override void OnDestroy()
         {
             Player.Uploaded -= OnPlayerUploaded;
-            if (instance == this)
-            {
-                instance = null;
-            }
+            base.OnDestroy();
         }
 
         private static bool Connected

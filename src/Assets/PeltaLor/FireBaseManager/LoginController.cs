@@ -15,38 +15,9 @@ namespace Assets.PeltaLor.FireBaseManager
     /// Facebook token when Facebook is logged in, else anonymously) and to Google Play, then
     /// has DataSynconizer load, whether or not the sign-in worked.
     /// </summary>
-    public class LoginController : MonoBehaviour
+    public class LoginController : PeltaLorComponent<LoginController>
     {
-        private static LoginController instance;
         private bool busy;
-
-        public static LoginController Instance
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = PeltaLorRoot.Get<LoginController>();
-                }
-                return instance;
-            }
-        }
-
-        private void Awake()
-        {
-            if (instance == null)
-            {
-                instance = this;
-            }
-        }
-
-        private void OnDestroy()
-        {
-            if (instance == this)
-            {
-                instance = null;
-            }
-        }
 
         public void StartLogin()
         {

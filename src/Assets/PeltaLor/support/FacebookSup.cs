@@ -14,7 +14,7 @@ namespace Assets.PeltaLor.support
     /// FbLoginHandler after a login, FbUserNameCallback with the name, FbLogoutHandler after a
     /// logout.
     /// </summary>
-    public class FacebookSup : MonoBehaviour
+    public class FacebookSup : PeltaLorComponent<FacebookSup>
     {
         public const string FacebookIdKey = "facebook_id";
 
@@ -23,37 +23,12 @@ namespace Assets.PeltaLor.support
         public static event Action<string> FbUserNameCallback;
         public static event Action FbLogoutHandler;
 
-        private static FacebookSup instance;
-
-        public static FacebookSup Instance
+        protected override void Awake()
         {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = PeltaLorRoot.Get<FacebookSup>();
-                }
-                return instance;
-            }
-        }
-
-        private void Awake()
-        {
-            if (instance == null)
-            {
-                instance = this;
-            }
+            base.Awake();
             if (!FB.IsInitialized)
             {
                 FB.Init(null);
-            }
-        }
-
-        private void OnDestroy()
-        {
-            if (instance == this)
-            {
-                instance = null;
             }
         }
 

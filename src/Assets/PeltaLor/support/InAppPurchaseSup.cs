@@ -13,7 +13,7 @@ namespace Assets.PeltaLor.support
     /// a purchase, the restore of owned products, and the subscription check. Bought products
     /// other than the subscription are consumed, so they can be bought again.
     /// </summary>
-    public class InAppPurchaseSup : MonoBehaviour
+    public class InAppPurchaseSup : PeltaLorComponent<InAppPurchaseSup>
     {
         /// <summary>
         /// True while restored products are being reported, so the listener can tell them from
@@ -21,36 +21,7 @@ namespace Assets.PeltaLor.support
         /// </summary>
         public static bool RestorePurchase;
 
-        private static InAppPurchaseSup instance;
         private PurchaseListner listner;
-
-        public static InAppPurchaseSup Instance
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = PeltaLorRoot.Get<InAppPurchaseSup>();
-                }
-                return instance;
-            }
-        }
-
-        private void Awake()
-        {
-            if (instance == null)
-            {
-                instance = this;
-            }
-        }
-
-        private void OnDestroy()
-        {
-            if (instance == this)
-            {
-                instance = null;
-            }
-        }
 
         public void SetPurchaseListner(PurchaseListner purchaseListner)
         {

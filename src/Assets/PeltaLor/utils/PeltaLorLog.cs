@@ -14,42 +14,13 @@ namespace Assets.PeltaLor.utils
     /// level times, the tutorial), cached with the events by EventTracker. It sits on the
     /// PeltaLor object and runs the uploads.
     /// </summary>
-    public class PeltaLorLog : MonoBehaviour
+    public class PeltaLorLog : PeltaLorComponent<PeltaLorLog>
     {
-        private static PeltaLorLog instance;
 
         /// <summary>
         /// Gold spent inside levels since spendGoldInGame last read it.
         /// </summary>
         private int goldInGame;
-
-        public static PeltaLorLog Instance
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = PeltaLorRoot.Get<PeltaLorLog>();
-                }
-                return instance;
-            }
-        }
-
-        private void Awake()
-        {
-            if (instance == null)
-            {
-                instance = this;
-            }
-        }
-
-        private void OnDestroy()
-        {
-            if (instance == this)
-            {
-                instance = null;
-            }
-        }
 
         public void GpLogLoading(string seconds)
         {
