@@ -53,6 +53,7 @@ namespace Tests
                 // is then past the Facebook reward's level (FBLevel 10010005).
                 data = ExtrasTests.PastTutorial(seenLobby: true);
                 data.Scalar("player.db", "UPDATE PlayerInfo SET stage = $0 WHERE ID = 1", 10010006);
+                AppDomain.CurrentDomain.ProcessExit += (sender, e) => data.Dispose();
                 Environment.SetEnvironmentVariable("GAME_DATA_DIR", data.DataDir);
                 output = new StringWriter();
                 // The engine's log goes to the console; both are read as one.
