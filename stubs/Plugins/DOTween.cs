@@ -323,7 +323,6 @@ namespace DG.Tweening
         public static T Play<T>(this T t) where T : Tween { t.playing = true; return t; }
         public static void Restart(this Tween t) { t.Restart(); }
         public static bool IsActive(this Tween t) { return t.active; }
-        public static bool IsPlaying(this Tween t) { return t.active && t.playing && !t.completed; }
     }
 
     /// <summary>The DO* shortcuts on engine objects.</summary>

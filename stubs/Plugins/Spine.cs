@@ -55,11 +55,6 @@ namespace Spine
             return trackIndex < tracks.Count ? tracks[trackIndex] : null;
         }
 
-        public void ClearTracks()
-        {
-            for (int i = 0; i < tracks.Count; i++) ClearTrack(i);
-        }
-
         public void ClearTrack(int trackIndex)
         {
             TrackEntry current = GetCurrent(trackIndex);
@@ -136,7 +131,6 @@ namespace Spine
         }
 
         public int TrackIndex { get; private set; }
-        public bool Loop { get { return loop; } }
 
         internal void RaiseStart() { Start?.Invoke(this); }
         internal void RaiseEnd() { End?.Invoke(this); }

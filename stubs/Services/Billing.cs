@@ -24,15 +24,6 @@ namespace AppStore
             paidNext.Add(productId);
         }
 
-        /// <summary>
-        /// Test-only: forgets the paid marks and the owned products.
-        /// </summary>
-        public static void ResetForTest()
-        {
-            paidNext.Clear();
-            owned.Clear();
-        }
-
         public static void Purchase(string productId, Action<PurchaseState, string> callback)
         {
             PurchaseState state = PurchaseState.Cancelled;

@@ -26,17 +26,6 @@ namespace Firebase.Database
         {
             get { return new DatabaseReference(string.Empty); }
         }
-
-        /// <summary>
-        /// Test-only: empties the tree.
-        /// </summary>
-        public static void ResetForTest()
-        {
-            lock (Gate)
-            {
-                Root = new JObject();
-            }
-        }
     }
 
     public sealed class DatabaseReference

@@ -3,14 +3,6 @@ using UnityEngine;
 
 namespace Heyzap
 {
-    public static class HeyzapAds
-    {
-        public static void Start(string publisherId)
-        {
-            Debug.Log("Heyzap: start " + publisherId);
-        }
-    }
-
     /// <summary>
     /// The listener gets the states "available", "show", "incentivized_result_complete" and
     /// "hide", with the ad's tag.

@@ -34,7 +34,6 @@ namespace UnityEngine
 
         // Input for the current frame, set by the host.
         public static bool MouseDown, MouseUp;
-        public static Vector3 MousePosition;
         public static readonly HashSet<KeyCode> KeysDown = new HashSet<KeyCode>();
         /// <summary>The IMGUI button label the host pressed in this frame: GUILayout.Button(label) answers true.</summary>
         public static string PressedGuiLabel;
@@ -313,7 +312,6 @@ namespace UnityEngine
                 switch (y)
                 {
                     case WaitForSeconds w: co.ReadyTime = Time.time + w.seconds; return;
-                    case WaitForSecondsRealtime wr: co.ReadyTime = Time.unscaledTime + wr.waitTime; co.Realtime = true; return;
                     case WaitForEndOfFrame _: co.EndOfFrame = true; co.ReadyFrame = Time.frameCount; return;
                     case CustomYieldInstruction c: co.Condition = () => !c.keepWaiting; return;
                     case Coroutine inner: co.WaitFor = inner; return;
@@ -327,7 +325,7 @@ namespace UnityEngine
         private static bool Ready(Coroutine co, bool endOfFrame)
         {
             if (co.done || co.EndOfFrame != endOfFrame || Time.frameCount < co.ReadyFrame) return false;
-            if ((co.Realtime ? Time.unscaledTime : Time.time) + 1e-4f < co.ReadyTime) return false;
+            if (Time.time + 1e-4f < co.ReadyTime) return false;
             if (co.WaitFor != null && !co.WaitFor.done) return false;
             if (co.Condition != null)
             {
@@ -542,13 +540,13 @@ namespace UnityEngine
         internal bool done;
         internal int ReadyFrame;
         internal float ReadyTime;
-        internal bool Realtime, EndOfFrame;
+        internal bool EndOfFrame;
         internal Coroutine WaitFor;
         internal Func<bool> Condition;
 
         internal void Clear()
         {
-            ReadyTime = 0; Realtime = false; EndOfFrame = false; WaitFor = null; Condition = null;
+            ReadyTime = 0; EndOfFrame = false; WaitFor = null; Condition = null;
         }
     }
 
@@ -558,17 +556,7 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        public float waitTime;
-        private readonly float until;
-        public WaitForSecondsRealtime(float time) { waitTime = time; until = Time.unscaledTime + time; }
-        public override bool keepWaiting { get { return Time.unscaledTime < until; } }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -585,18 +573,10 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !predicate(); } }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         internal void Complete() { isDone = true; completed?.Invoke(this); }
     }

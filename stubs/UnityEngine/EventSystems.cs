@@ -25,7 +25,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }

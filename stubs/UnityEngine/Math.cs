@@ -63,13 +63,6 @@ namespace UnityEngine
             return m <= maxDelta || m == 0f ? target : current + d / m * maxDelta;
         }
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-        public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
-        public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
-        public static float Angle(Vector3 from, Vector3 to)
-        {
-            float d = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            return d < 1e-15f ? 0f : (float)Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
-        }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
@@ -178,8 +171,6 @@ namespace UnityEngine
         public static Color red { get { return new Color(1, 0, 0, 1); } }
         public static Color green { get { return new Color(0, 1, 0, 1); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
-        public static Color grey { get { return gray; } }
-        public static Color yellow { get { return new Color(1, 0.92f, 0.016f, 1); } }
         public static Color Lerp(Color x, Color y, float t)
         {
             t = Mathf.Clamp01(t);
@@ -202,8 +193,6 @@ namespace UnityEngine
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public float xMin { get { return x; } }
-        public float yMin { get { return y; } }
         public float xMax { get { return x + width; } }
         public float yMax { get { return y + height; } }
         public Vector2 size { get { return new Vector2(width, height); } }
@@ -218,7 +207,6 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public const float Infinity = float.PositiveInfinity;
         public const float NegativeInfinity = float.NegativeInfinity;
         public const float Epsilon = float.Epsilon;
         public static float Abs(float f) { return Math.Abs(f); }
@@ -236,7 +224,6 @@ namespace UnityEngine
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
@@ -245,7 +232,6 @@ namespace UnityEngine
         public static float Cos(float f) { return (float)Math.Cos(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
-        public static bool Approximately(float a, float b) { return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1e-6f); }
         public static float MoveTowards(float current, float target, float maxDelta)
         {
             return Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;

@@ -12,7 +12,6 @@ namespace UnityEngine
         internal bool destroyed;
         private string _name;
         public virtual string name { get { return _name; } set { _name = value; } }
-        public HideFlags hideFlags { get; set; }
 
         public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
 
@@ -28,7 +27,6 @@ namespace UnityEngine
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
         public override string ToString() { return name; }
-        public int GetInstanceID() { return GetHashCode(); }
         internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
 
         public static void Destroy(Object obj) { Engine.ScheduleDestroy(obj, 0f); }
@@ -69,8 +67,6 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type) { return Engine.FindObjects(type).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindObjects(typeof(T)).Cast<T>().ToArray(); }
     }
-
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
 
     public sealed class GameObject : Object
     {
@@ -210,10 +206,6 @@ namespace UnityEngine
 
         /// <summary>Finds an active object by name or path; creates nothing.</summary>
         public static GameObject Find(string name) { return Engine.FindGameObject(name); }
-
-        public static GameObject FindWithTag(string tag) { return Engine.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.AllObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
     }
 
     public class Component : Object
@@ -256,9 +248,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started, enabledCalled;
-        public bool useGUILayout { get; set; } = true;
-
-        public static void print(object message) { Debug.Log(message); }
 
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
@@ -332,17 +321,6 @@ namespace UnityEngine
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
-        public void DetachChildren()
-        {
-            foreach (Transform c in children.ToArray()) c.SetParent(null);
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t._parent) if (t == p) return true;
-            return false;
-        }
-
         /// <summary>
         /// Returns the named child (a path walks down); where the unwritten scene or prefab would
         /// have held it, an empty child of that name is created (not for a name that only game
@@ -367,8 +345,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public Transform FindChild(string path) { return Find(path); }
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
@@ -410,9 +386,6 @@ namespace UnityEngine
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
         public void Translate(Vector3 t) { localPosition += t; }
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
         public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
@@ -429,8 +402,6 @@ namespace UnityEngine
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-        public Vector2 offsetMin { get; set; }
-        public Vector2 offsetMax { get; set; }
 
         public Vector2 anchoredPosition
         {
@@ -438,27 +409,9 @@ namespace UnityEngine
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
-        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
-
         public Rect rect
         {
             get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); }
-        }
-
-        public enum Axis { Horizontal, Vertical }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-        }
-
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0));
-            corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0));
-            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0));
-            corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0));
         }
     }
 }

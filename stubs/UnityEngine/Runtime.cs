@@ -14,11 +14,8 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float time { get { return _time; } }
         public static float unscaledTime { get { return _unscaled; } }
-        public static float realtimeSinceStartup { get { return _unscaled; } }
-        public static float timeSinceLevelLoad { get { return _time; } }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float step)
@@ -41,20 +38,14 @@ namespace UnityEngine
     {
         public static void Log(object message) { Console.WriteLine(message); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogError(object message) { Engine.Errors.Add(message + ""); Console.WriteLine("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception e) { Engine.LogException(e); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { English = 10 }
 
     public static class Application
     {
@@ -85,18 +76,11 @@ namespace UnityEngine
 
         public static string streamingAssetsPath { get { return Path.Combine(ProjectRoot, "StreamingAssets"); } }
         public static string dataPath { get { return ProjectRoot; } }
-        public static string temporaryCachePath { get { return Path.GetTempPath(); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return true; } }
         public static string version { get { return "1.0.0"; } }
         public static string identifier { get { return "com.game.cards"; } }
-        public static string bundleIdentifier { get { return identifier; } }
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static int targetFrameRate { get; set; } = 30;
-        public static bool runInBackground { get; set; }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
         public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
     }
@@ -134,7 +118,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue) { return Values.TryGetValue(key, out JToken v) && (v.Type == JTokenType.Float || v.Type == JTokenType.Integer) ? v.Value<float>() : defaultValue; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out JToken v) && v.Type == JTokenType.String ? v.Value<string>() : defaultValue; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
     }
@@ -159,48 +142,23 @@ namespace UnityEngine
 
     public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, F1 = 282, F2 = 283, F3 = 284 }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
-    public struct Touch
-    {
-        public Vector2 position { get; set; }
-        public TouchPhase phase { get; set; }
-        public int fingerId { get; set; }
-    }
-
     /// <summary>Reads the input that the host gives for the current frame.</summary>
     public static class Input
     {
-        public static bool GetMouseButtonDown(int button) { return button == 0 && Engine.MouseDown; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && Engine.MouseUp; }
-        public static bool GetMouseButton(int button) { return button == 0 && Engine.MouseDown; }
-        public static Vector3 mousePosition { get { return Engine.MousePosition; } }
         public static bool GetKeyDown(KeyCode key) { return Engine.KeysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return Engine.KeysDown.Contains(key); }
-        public static bool GetKey(KeyCode key) { return Engine.KeysDown.Contains(key); }
         public static int touchCount { get { return Engine.MouseDown || Engine.MouseUp ? 1 : 0; } }
-        public static Touch GetTouch(int index)
-        {
-            return new Touch { position = Engine.MousePosition, phase = Engine.MouseDown ? TouchPhase.Began : TouchPhase.Ended };
-        }
-        public static bool multiTouchEnabled { get; set; }
     }
 
     public static class Screen
     {
         public static int width { get { return 720; } }
         public static int height { get { return 1280; } }
-        public static int sleepTimeout { get; set; }
-        public static bool fullScreen { get; set; }
     }
-
-    public static class SleepTimeout { public const int NeverSleep = -1; }
 
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier { get { return "headless-device"; } }
-        public static string deviceModel { get { return "headless"; } }
-        public static string deviceName { get { return "headless"; } }
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
     }
 
@@ -251,7 +209,6 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
-        public byte[] EncodeToPNG() { return new byte[0]; }
         public bool LoadImage(byte[] data) { return true; }
     }
 
@@ -275,7 +232,6 @@ namespace UnityEngine
     {
         public Vector3 center, size;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-        public Vector3 extents { get { return size * 0.5f; } }
     }
 
     /// <summary>A blank placeholder named after its path.</summary>
@@ -295,13 +251,11 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public Material(Shader shader) { this.shader = shader; }
         public void SetFloat(string name, float value) { }
-        public void SetColor(string name, Color value) { }
     }
 
     public class Shader : Object
     {
         public static Shader Find(string name) { return new Shader { name = name }; }
-        public static int PropertyToID(string name) { return name.GetHashCode(); }
     }
 
     /// <summary>
@@ -360,18 +314,9 @@ namespace UnityEngine
 
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
         public static void UnloadAsset(Object asset) { }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type t) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
 }
 
 namespace UnityEngine.SceneManagement
@@ -379,8 +324,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
-        public bool isLoaded { get { return true; } }
     }
 
     public enum LoadSceneMode { Single, Additive }
@@ -393,14 +336,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() { return new Scene { name = active }; }
         public static void LoadScene(string sceneName) { Engine.RequestScene(sceneName); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.RequestScene(sceneName); }
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            Engine.RequestScene(sceneName);
-            var op = new AsyncOperation();
-            sceneLoaded += Done;
-            void Done(Scene s, LoadSceneMode m) { sceneLoaded -= Done; op.Complete(); }
-            return op;
-        }
         internal static void RaiseLoaded(string name) { sceneLoaded?.Invoke(new Scene { name = name }, LoadSceneMode.Single); }
     }
 }

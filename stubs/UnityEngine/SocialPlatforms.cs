@@ -1,9 +1,8 @@
-// Stand-in for UnityEngine.SocialPlatforms.Impl: the namespace that src/ names; a user profile that no platform fills.
+// Stand-in for UnityEngine.SocialPlatforms.Impl: only the namespace that src/ imports; src/ uses none of its types.
 namespace UnityEngine.SocialPlatforms.Impl
 {
-    public class UserProfile
+    /// <summary>A namespace from another assembly exists only where a type is declared in it.</summary>
+    internal static class NamespaceMarker
     {
-        public string id { get; protected set; } = "";
-        public string userName { get; protected set; } = "";
     }
 }
