@@ -119,16 +119,6 @@ namespace Assets.PeltaLor.Analysis
             }
         }
 
-        /// <summary>
-        /// The number of cached records.
-        /// </summary>
-        public int CachedCount()
-        {
-            DynamicData.GetInstance();
-            DynamicData.Handle.CreateTable<LogCache>();
-            return DynamicData.Handle.Count<LogCache>();
-        }
-
         private void OnPingPass(bool connectivity, int pingCode)
         {
             online = connectivity;

@@ -37,11 +37,6 @@ namespace Assets.Scripts.FireBaseManager
             Rdb = FirebaseDatabase.DefaultInstance.RootReference;
         }
 
-        public void Disconnect()
-        {
-            Rdb = null;
-        }
-
         public DatabaseReference User(string userId)
         {
             return Rdb.Child("users").Child(userId);
