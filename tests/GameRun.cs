@@ -21,8 +21,8 @@ namespace Tests
             Directory.CreateDirectory(DataDir);
         }
 
-        /// <summary>Starts the game, types the commands and returns what it printed.</summary>
-        public string Play(string commands, string hostMap = null)
+        /// <summary>The host as the README starts it, on this run's data folder, its input and output redirected.</summary>
+        private Process StartHost(string hostMap)
         {
             var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"")
             {
@@ -33,7 +33,13 @@ namespace Tests
             };
             info.Environment["GAME_DATA_DIR"] = DataDir;
             if (hostMap != null) info.Environment["GAME_HOST_MAP"] = hostMap;
-            using (Process p = Process.Start(info))
+            return Process.Start(info);
+        }
+
+        /// <summary>Starts the game, types the commands and returns what it printed.</summary>
+        public string Play(string commands, string hostMap = null)
+        {
+            using (Process p = StartHost(hostMap))
             {
                 var stderr = p.StandardError.ReadToEndAsync();
                 p.StandardInput.Write(commands.Replace("; ", "\n") + "\nquit\n");
@@ -56,15 +62,7 @@ namespace Tests
         {
             if (session == null)
             {
-                var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"")
-                {
-                    RedirectStandardInput = true,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                    UseShellExecute = false,
-                };
-                info.Environment["GAME_DATA_DIR"] = DataDir;
-                session = Process.Start(info);
+                session = StartHost(null);
                 session.OutputDataReceived += (o, e) => { if (e.Data != null) lines.Add(e.Data); };
                 session.ErrorDataReceived += (o, e) => { if (e.Data != null) lines.Add(e.Data); };
                 session.BeginOutputReadLine();
