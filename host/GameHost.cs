@@ -218,7 +218,7 @@ namespace Host
 
         private static void Describe(GameObject go, int depth, StringBuilder sb)
         {
-            if (!go.activeInHierarchy) return;
+            if (!go.activeInHierarchy || go.GetComponent("Canvas") is Canvas canvas && !canvas.enabled) return;
             sb.Append(' ', depth * 2).Append(go.name);
             foreach (Text t in go.GetComponents<Text>()) sb.Append(" [text: ").Append(t.text).Append(']');
             foreach (Image i in go.GetComponents<Image>())

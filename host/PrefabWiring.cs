@@ -23,6 +23,17 @@ namespace Host
                 "animator/root/Email/Email_content/reward_panel/Reward1", "animator/root/Email/Email_content/reward_panel/Reward2",
                 "animator/root/Email/Email_content/reward_panel/Reward3",
             },
+            ["prefab/UI/Guide"] = new[] { "CloseBtn", "LeftBtn", "RightBtn", "Page_1", "Page_2", "Page_3", "Page_4" },
+        };
+
+        /// <summary>Prefabs that hold no children beyond those listed above (so no "animator" child: PopWinManager shows and hides their Canvas).</summary>
+        public static readonly HashSet<string> OnlyListedChildren = new HashSet<string> { "prefab/UI/Guide" };
+
+        /// <summary>Prefab path or scene root name to the children it holds inactive.</summary>
+        public static readonly Dictionary<string, string[]> Inactive = new Dictionary<string, string[]>
+        {
+            ["CommonFront"] = new[] { "Menu/Button_Sale" },
+            ["prefab/UI/Guide"] = new[] { "Page_2", "Page_3", "Page_4" },
         };
 
         /// <summary>Prefab path or scene root name to its buttons' wired calls.</summary>
@@ -32,6 +43,7 @@ namespace Host
             {
                 ["Menu/Button_Profile"] = "MainFrontController.OnProfileClick",
                 ["Menu/Button_Heart"] = "MainFrontController.OnHeartPurchaseClick",
+                ["Menu/Button_Map"] = "MainFrontController.OnBackToPlanetClick",
             },
             ["prefab/UI/Profile"] = new Dictionary<string, string>
             {
@@ -52,6 +64,9 @@ namespace Host
         {
             if (Children.TryGetValue(path, out string[] children))
                 foreach (string c in children) go.transform.Find(c);
+            go.transform.childrenKnown = OnlyListedChildren.Contains(path);
+            if (Inactive.TryGetValue(path, out string[] inactive))
+                foreach (string c in inactive) go.transform.Find(c).gameObject.SetActive(false);
             if (!Clicks.TryGetValue(path, out Dictionary<string, string> clicks)) return;
             foreach (var pair in clicks)
             {

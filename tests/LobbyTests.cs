@@ -38,6 +38,23 @@ namespace Tests
         }
 
         [Fact]
+        public void TheMapButtonGoesBackToThePlanetListWhereAnotherPlanetCanBeChosen()
+        {
+            using (var run = new GameRun())
+            {
+                NewPlayerPastTheTutorial(run);
+                run.Scalar("player.db", "UPDATE PlayerInfo SET stage = $0", 10020001);
+                const string second = "click Planet/PlanetScroll/Panel/Item_chapter(Clone)#1; wait 2; ";
+                string output = run.Play(ToMap + "show " + Stones + "; click CommonFront/Menu/Button_Map; wait 2; show " + Stones + "; "
+                    + second + second + "show " + Stones);
+                Assert.DoesNotContain("Exception", output);
+                // The first planet's map, none once back on the planet list, then the second planet's map.
+                IEnumerable<string> maps = output.Split("> show " + Stones).Skip(1).Select(m => m.Substring(0, m.IndexOf("\n> ")));
+                Assert.Equal(new[] { 3, 0, 4 }, maps.Select(m => m.Split("game_level(Clone)").Length - 1));
+            }
+        }
+
+        [Fact]
         public void AToolBoughtOnTheBoardCostsItsGoldIsSavedAndPlaySpendsALifeAndLoadsTheLevel()
         {
             using (var run = new GameRun())

@@ -476,6 +476,7 @@ namespace UnityEngine
             RectTransform ot = (RectTransform)original.transform, ct = (RectTransform)copy.transform;
             ct.localPosition = ot.localPosition; ct.localRotation = ot.localRotation; ct.localScale = ot.localScale;
             ct.sizeDelta = ot.sizeDelta; ct.pivot = ot.pivot; ct.anchorMin = ot.anchorMin; ct.anchorMax = ot.anchorMax;
+            ct.childrenKnown = ot.childrenKnown;
             foreach (Component c in original.components)
             {
                 if (c is Transform || c.destroyed) continue;

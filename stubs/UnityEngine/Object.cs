@@ -334,7 +334,7 @@ namespace UnityEngine
                 if (part.Length == 0) continue;
                 if (part == "..") { t = t._parent ?? t; continue; }
                 Transform next = t.children.FirstOrDefault(c => c.name == part);
-                if (next == null && GameObject.RuntimeNames.Contains(part)) return null;
+                if (next == null && (t.childrenKnown || GameObject.RuntimeNames.Contains(part))) return null;
                 if (next == null)
                 {
                     GameObject go = new GameObject(part, gameObject.isAsset);
@@ -345,6 +345,9 @@ namespace UnityEngine
             }
             return t;
         }
+
+        /// <summary>Set by the host where it knows every child that the unwritten prefab held: Find makes no other child directly below.</summary>
+        public bool childrenKnown;
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
