@@ -24,10 +24,12 @@ namespace Host
                 "animator/root/Email/Email_content/reward_panel/Reward3",
             },
             ["prefab/UI/Guide"] = new[] { "CloseBtn", "LeftBtn", "RightBtn", "Page_1", "Page_2", "Page_3", "Page_4" },
+            ["prefab/UI/SubReward"] = new[] { "Button_ok", "chest", "Text_coin" },
+            ["prefab/UI/WheelReward"] = new[] { "Button_ok", "chest", "Text_coin" },
         };
 
         /// <summary>Prefabs that hold no children beyond those listed above (so no "animator" child: PopWinManager shows and hides their Canvas).</summary>
-        public static readonly HashSet<string> OnlyListedChildren = new HashSet<string> { "prefab/UI/Guide" };
+        public static readonly HashSet<string> OnlyListedChildren = new HashSet<string> { "prefab/UI/Guide", "prefab/UI/SubReward", "prefab/UI/WheelReward" };
 
         /// <summary>Prefab path or scene root name to the children it holds inactive.</summary>
         public static readonly Dictionary<string, string[]> Inactive = new Dictionary<string, string[]>

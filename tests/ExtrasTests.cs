@@ -103,7 +103,8 @@ namespace Tests
                 Assert.Contains("EventTracker: upload done", output);
                 lock (received)
                 {
-                    Assert.Contains(received, r => r.StartsWith("POST /log/upload") && r.Contains("event=Funel_StartLoading") && r.Contains("game_id=1002"));
+                    Assert.Contains(received, r => r.StartsWith("POST /log/upload") && r.Contains("event=Funel_StartLoading") && r.Contains("game_id=1002")
+                        && r.Contains("playerId=headless-device")); // nobody signed in: the device id
                 }
                 Assert.Equal(0L, run.Scalar("player.db", "SELECT count(*) FROM LogCache WHERE Action IN ('Funel_EndSplash', 'Funel_StartLoading')"));
             }
@@ -152,7 +153,9 @@ namespace Tests
             return Encoding.UTF8.GetByteCount(request) - end - 4 >= length;
         }
 
-        // J18: a reached milestone opens the wheel; the spin pays the coins it shows, once.
+        // J18: a reached milestone opens the wheel of items and their counts; the spin claims its prize
+        // once, through ClaimUtil.ClaimWheelItem. Seed 13 lands on the Astronaut (20400001), a design
+        // already owned here, which pays half its price (500) in gold through the reward window.
         [Fact]
         public void MilestoneWheelPaysItsPrizeOnce()
         {
@@ -164,16 +167,19 @@ namespace Tests
                 string before = run.Play(ToLobby + "click " + planet + "; wait 6; click " + stone + "; wait 1; show Wheel");
                 Assert.Contains("Host: no active object at Wheel", before);
                 run.Play(ToLobby + "key F1; gui 星球 | 关卡ID:=10010003; gui 开启");
+                run.Scalar("player.db", "INSERT INTO ItemData (itemID, Count, isTemp) VALUES ($0, 1, 0)", 20400001);
                 long gold = Gold(run);
-                string output = run.Play(ToLobby + "click " + planet + "; wait 6; click " + stone + "; wait 1; " +
+                run.Seed = "13";
+                string output = run.Play(ToLobby + "click " + planet + "; wait 6; click " + stone + "; wait 1; show Wheel/animator/root/Wheel; " +
                     "click Wheel/animator/root/Button_spin; wait 5; show WheelReward; click WheelReward/Button_ok; wait 3; " +
                     "click " + stone + "; wait 1; show Wheel/animator");
-                string shown = After(output, "show WheelReward");
-                int at = shown.IndexOf("Text_coin [text: ", StringComparison.Ordinal);
-                Assert.True(at > 0, output);
-                int coins = int.Parse(shown.Substring(at + 17, shown.IndexOf(']', at) - at - 17));
-                Assert.Contains(coins, new[] { 200, 500, 300, 1000, 400, 2000, 600, 800 });
-                Assert.Equal(gold + coins, Gold(run));
+                string wheel = After(output, "show Wheel/animator/root/Wheel");
+                Assert.Contains("Image_item [image: coin]", wheel);
+                Assert.Contains("Text_count [text: 1000]", wheel);
+                Assert.Contains("Image_item [image: figure_1]", wheel);
+                Assert.Contains("Text_coin [text: 250]", After(output, "show WheelReward"));
+                Assert.Equal(gold + 250, Gold(run));
+                Assert.Equal(1L, run.Scalar("player.db", "SELECT sum(Count) FROM ItemData WHERE itemID = 20400001"));
                 Assert.Equal(10010003L, run.Scalar("player.db", "SELECT UnlockLevel FROM MileStoneData"));
                 Assert.True((long)run.Scalar("player.db", "SELECT LotteryTime FROM MileStoneData") > 0);
                 // Played: the stone no longer opens the wheel (the window stays hidden).
@@ -244,7 +250,8 @@ namespace Tests
             File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), prefs.ToString());
         }
 
-        // J17: inside its time window the event pops its guide and lists its tools; the reset costs gold.
+        // J17: inside its time window the event pops its guide and lists its tools; with "don't ask
+        // again" ticked before, the reset costs gold at once.
         [Fact]
         public void HolidayEventOpensInItsWindowAndTheResetCostsGold()
         {
@@ -252,6 +259,7 @@ namespace Tests
             {
                 long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 SetFestival(run, now - 3600, now + 86400, now + 172800);
+                run.SetPref("LDD_ResetHintShow", 1);
                 long gold = Gold(run);
                 const string item = "HolidayPanel/animator/TaskPanel/TaskScroll/Panel/GoldItem0";
                 string output = run.Play(ToLobby + "show Holiday; click Holiday/animator/root/Button_go; wait 2; show " + item + "; click " + item + "/Button_reset; wait 1");
@@ -259,6 +267,24 @@ namespace Tests
                 Assert.Contains("Text_cost [text: 200]", After(output, "show " + item));
                 Assert.Contains("Text_process [text: 0/2]", After(output, "show " + item));
                 Assert.Equal(gold - 200, Gold(run));
+            }
+        }
+
+        // J17: the first reset asks, showing its cost; Yes with the box ticked resets for gold and saves the tick.
+        [Fact]
+        public void HolidayResetAsksFirstAndSavesDontAskAgain()
+        {
+            using (GameRun run = PastTutorial(true))
+            {
+                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                SetFestival(run, now - 3600, now + 86400, now + 172800);
+                long gold = Gold(run);
+                const string item = "HolidayPanel/animator/TaskPanel/TaskScroll/Panel/GoldItem0";
+                string output = run.Play(ToLobby + "click Holiday/animator/root/Button_go; wait 2; click " + item + "/Button_reset; wait 1; show Reset; "
+                    + "click Reset/animator/root/Button_hint; click Reset/animator/root/Button_yes; wait 1");
+                Assert.Contains("Text_gold [text: 200]", After(output, "show Reset"));
+                Assert.Equal(gold - 200, Gold(run));
+                Assert.Equal(1, (int)run.Prefs["LDD_ResetHintShow"]);
             }
         }
 

@@ -15,6 +15,8 @@ namespace Tests
     {
         public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         public string Output = "";
+        /// <summary>GAME_SEED for the runs that follow; the host's default when null.</summary>
+        public string Seed;
 
         public GameRun()
         {
@@ -33,6 +35,7 @@ namespace Tests
             };
             info.Environment["GAME_DATA_DIR"] = DataDir;
             if (hostMap != null) info.Environment["GAME_HOST_MAP"] = hostMap;
+            if (Seed != null) info.Environment["GAME_SEED"] = Seed;
             return Process.Start(info);
         }
 

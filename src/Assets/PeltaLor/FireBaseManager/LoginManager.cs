@@ -7,13 +7,13 @@ namespace Assets.PeltaLor.FireBaseManager
 {
     /// <summary>
     /// The Firebase sign-in: anonymous, or with a Facebook token. UserId is the signed-in user's
-    /// id, null while nobody is signed in.
+    /// id, empty while nobody is signed in (BaseLog.GetPlayerId then sends the device id).
     /// </summary>
     public class LoginManager
     {
         private static LoginManager instance;
 
-        public static string UserId { get; private set; }
+        public static string UserId { get; private set; } = string.Empty;
 
         public static LoginManager Instance
         {
@@ -61,7 +61,7 @@ namespace Assets.PeltaLor.FireBaseManager
         {
             FirebaseAuth.DefaultInstance.SignOut();
             CurFirebaseUser = null;
-            UserId = null;
+            UserId = string.Empty;
         }
     }
 }

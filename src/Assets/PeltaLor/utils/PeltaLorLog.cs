@@ -85,7 +85,7 @@ namespace Assets.PeltaLor.utils
         /// </summary>
         public void RequestUserType()
         {
-            string url = Constance.UserTypeUrl + "?playerId=" + (LoginManager.UserId ?? DeviceUtils.GetUuid());
+            string url = Constance.UserTypeUrl + "?playerId=" + (string.Empty.Equals(LoginManager.UserId) ? DeviceUtils.GetUuid() : LoginManager.UserId);
             StartCoroutine(HttpUtils.HttpGet(url, "UserType", OnUserType));
         }
 

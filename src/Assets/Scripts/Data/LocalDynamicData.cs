@@ -54,11 +54,12 @@ namespace Assets.Scripts.Data
         }
 
         /// <summary>
-        /// 1 when the festival reset hint is switched on.
+        /// 1 once the player ticked "don't show again" on the festival reset's confirmation, which
+        /// the reset then skips; 0 (the default) asks first.
         /// </summary>
         public int ResetHintShow
         {
-            get { return PlayerPrefs.GetInt("LDD_ResetHintShow", 1); }
+            get { return PlayerPrefs.GetInt("LDD_ResetHintShow", 0); }
             set { PlayerPrefs.SetInt("LDD_ResetHintShow", value); }
         }
 

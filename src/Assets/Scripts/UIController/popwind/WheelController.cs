@@ -9,15 +9,18 @@ namespace Assets.Scripts.UIController.popwind
 {
     /// <summary>
     /// The milestone wheel. A milestone whose level the player has reached can be spun once: the
-    /// spin picks a coin prize by weight, saves the milestone as played, turns the wheel onto the
-    /// prize and then opens the reward window, which pays it.
+    /// spin picks a prize (an item and its count) by weight, saves the milestone as played, turns
+    /// the wheel onto the prize and then claims it through ClaimUtil.ClaimWheelItem (a design the
+    /// player owns is paid in gold through the reward window).
     /// </summary>
     public class WheelController : MonoBehaviour
     {
         /// <summary>
-        /// The prizes on the wheel's sectors, clockwise from the top, and their weights.
+        /// The prizes on the wheel's sectors, clockwise from the top: the items (coins are 20000001,
+        /// designs 20400001-20500010), their counts and their weights.
         /// </summary>
-        public static readonly int[] Coins = { 200, 500, 300, 1000, 400, 2000, 600, 800 };
+        public static readonly int[] Items = { 20000001, 20300003, 20000001, 20400001, 20000001, 20500002, 20000001, 20300004 };
+        public static readonly int[] Counts = { 200, 1, 500, 1, 1000, 1, 300, 2 };
         public static readonly int[] Weights = { 20, 10, 20, 5, 20, 2, 13, 10 };
 
         private const float SPIN_TIME = 3f;
@@ -34,9 +37,11 @@ namespace Assets.Scripts.UIController.popwind
             buttonSpin = transform.Find("animator/root/Button_spin").GetComponent<Button>();
             buttonSpin.onClick.AddListener(OnSpinClick);
             transform.Find("animator/root/Button_close").GetComponent<Button>().onClick.AddListener(OnCloseClick);
-            for (int i = 0; i < Coins.Length; i++)
+            for (int i = 0; i < Items.Length; i++)
             {
-                wheel.Find("Sector_" + i + "/Text_coin").GetComponent<Text>().text = Coins[i] + string.Empty;
+                Transform sector = wheel.Find("Sector_" + i);
+                sector.Find("Image_item").GetComponent<Image>().sprite = Resources.Load<Sprite>("Texture/UI/" + StaticData.GetInstance().GetItemById(Items[i]).Icon);
+                sector.Find("Text_count").GetComponent<Text>().text = Counts[i] + string.Empty;
             }
         }
 
@@ -73,19 +78,20 @@ namespace Assets.Scripts.UIController.popwind
             buttonSpin.enabled = false;
             MonoSingleton<AudioManager>.Instance.PlaySound(AudioName.BTNClick);
 
-            int[] sectors = new int[Coins.Length];
+            int[] sectors = new int[Items.Length];
             for (int i = 0; i < sectors.Length; i++)
             {
                 sectors[i] = i;
             }
             Result = Utility.RandomWithWeight(sectors, Weights);
-            int coins = Coins[Result];
+            Item prize = StaticData.GetInstance().GetItemById(Items[Result]);
+            int count = Counts[Result];
 
             // Saved before the wheel turns, so the prize is won once even if the window closes
             // during the turn.
             DynamicData.GetInstance().Insert(new MileStoneData(mileStone.ID, mileStone.UnlockLevel, (int)TimeUtil.GetTimeStamp()));
 
-            float angle = 360f * SPIN_ROUNDS + 360f / Coins.Length * Result;
+            float angle = 360f * SPIN_ROUNDS + 360f / Items.Length * Result;
             wheel.DOLocalRotate(new Vector3(0f, 0f, -angle), SPIN_TIME, RotateMode.FastBeyond360).SetEase(Ease.InOutQuad).OnComplete(() =>
             {
                 isSpinning = false;
@@ -93,7 +99,7 @@ namespace Assets.Scripts.UIController.popwind
                 PopWinManager.Instance.HideWind(gameObject, false);
                 // The milestone on the map turns to played.
                 MainFrontController.Instance.RefreshMailStone();
-                MainFrontController.Instance.PopWheelReward(coins);
+                ClaimUtil.ClaimWheelItem(prize, count, "Wheel", null);
             });
         }
 
