@@ -73,7 +73,7 @@ namespace Tests
                 long now = GameRun.Now;
                 ExtrasTests.SetFestival(run, now - 3600, now + 86400, now + 172800);
                 LevelBoard board = PlayTests.EnterLevel(run, 1, "click Holiday/animator/root/Button_go; wait 2; click HolidayPanel/animator/Button_close; wait 2; ");
-                Assert.Equal("10010001|10010002|10010003", run.Scalar("player.db", "SELECT Levels FROM Festival WHERE ID = 10010000"));
+                Assert.Equal("10010001|10010002|10010003|10010004|10010005|10010006|10010007", run.Scalar("player.db", "SELECT Levels FROM Festival WHERE ID = 10010000"));
                 // Card Saver (ID 16, row 12) counts down from 100, the value the lobby gives it.
                 Assert.Equal(100L, Achievement(run, 12));
 
@@ -81,7 +81,7 @@ namespace Tests
                 int score = int.Parse(Regex.Match(shown, @"Text_Score \[text: (\d+)\]").Groups[1].Value);
                 // The tool showed on a card of the board (once that card was turned up).
                 Assert.Contains("Gift(Clone)", run.Output);
-                Assert.Equal("1|0|0", run.Scalar("player.db", "SELECT State FROM Festival WHERE ID = 10010000"));
+                Assert.Equal("1|0|0|0|0|0|0", run.Scalar("player.db", "SELECT State FROM Festival WHERE ID = 10010000"));
                 Assert.Equal(1L, Count(run, 30000002));
                 // Longest streak (row 6), sub cards used of the level's 20 (row 12), planets (row 1),
                 // stars (row 2); level 1 has no timer, so Speed Runner (row 10) keeps its 100.
@@ -94,7 +94,7 @@ namespace Tests
                 // A second festival level: two tools, the task of planet 1 is done.
                 run.Send("click " + Map + "1; wait 2; click PlayBoard/animator/Level_Info/Button_Play; wait 5");
                 Win(run, LevelBoard.Read(run));
-                Assert.Equal("1|1|0", run.Scalar("player.db", "SELECT State FROM Festival WHERE ID = 10010000"));
+                Assert.Equal("1|1|0|0|0|0|0", run.Scalar("player.db", "SELECT State FROM Festival WHERE ID = 10010000"));
                 Assert.Equal(2L, Count(run, 30000002));
 
                 long gold = ExtrasTests.Gold(run);

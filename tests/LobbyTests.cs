@@ -29,9 +29,9 @@ namespace Tests
                 string output = run.Play(ToMap + "show Planet/PlanetScroll/Panel; drag Planet/MapCanvas/MapScroll -200 0; "
                     + "show " + Stones);
                 Assert.DoesNotContain("Exception", output);
-                Assert.Contains("Text_star [text: 0/9]", output); // the first planet: three levels, no stars yet
+                Assert.Contains("Text_star [text: 0/21]", output); // the first planet: seven levels, no stars yet
                 List<string> stones = Blocks(output, "show " + Stones, "game_level(Clone)");
-                Assert.Equal(new[] { "1", "2", "3" }, stones.Select(s => Between(s, "Text_Level [text: ", "]")));
+                Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7" }, stones.Select(s => Between(s, "Text_Level [text: ", "]")));
                 Assert.DoesNotContain("Lock", stones[0]);
                 Assert.All(stones.Skip(1), s => Assert.Contains("Lock", s));
             }
@@ -50,7 +50,7 @@ namespace Tests
                 Assert.DoesNotContain("Exception", output);
                 // The first planet's map, none once back on the planet list, then the second planet's map.
                 IEnumerable<string> maps = output.Split("> show " + Stones).Skip(1).Select(m => m.Substring(0, m.IndexOf("\n> ")));
-                Assert.Equal(new[] { 3, 0, 4 }, maps.Select(m => m.Split("game_level(Clone)").Length - 1));
+                Assert.Equal(new[] { 7, 0, 10 }, maps.Select(m => m.Split("game_level(Clone)").Length - 1));
             }
         }
 
@@ -66,13 +66,13 @@ namespace Tests
                 Assert.DoesNotContain("Exception", output);
                 Assert.Contains("Text_Level [text: 1]", output);
                 Assert.Contains("gold [text: 100]", output);      // the level's cost
-                Assert.Contains("Image [image: tool_3]", output); // its three tools
-                Assert.Contains("Text_coin [text: 100]", output); // the tool's price
+                Assert.Contains("Image [image: star]", output); // its three tools
+                Assert.Contains("Text_coin [text: 250]", output); // the first tool's price
                 Assert.Contains("Text [text: 1]", output.Substring(output.IndexOf("show " + Board + "/Props/Prop_1")));
                 Assert.EndsWith("Host: scene Main", output.Substring(0, output.IndexOf("> wait 2", output.IndexOf("Button_Play"))).Trim());
-                Assert.Equal(1L, run.Scalar("player.db", "SELECT Count FROM ItemData WHERE ItemId = 20200001"));
-                Assert.Equal(1L, run.Scalar("player.db", "SELECT State FROM PropInfo WHERE ID = 20200001"));
-                Assert.Equal(25000L - 100 - 100, run.Scalar("player.db", "SELECT Gold FROM PlayerInfo"));
+                Assert.Equal(1L, run.Scalar("player.db", "SELECT Count FROM ItemData WHERE ItemId = 20300003"));
+                Assert.Equal(1L, run.Scalar("player.db", "SELECT State FROM PropInfo WHERE ID = 20300003"));
+                Assert.Equal(25000L - 250 - 100, run.Scalar("player.db", "SELECT Gold FROM PlayerInfo"));
                 Assert.Equal(4L, run.Scalar("player.db", "SELECT Life FROM PlayerInfo")); // Play spends one of five lives
                 Assert.Equal(10010001, (int)run.Prefs["LDD_CurrentLevel"]);
             }
@@ -92,7 +92,7 @@ namespace Tests
                 Assert.Contains("Status=OnHeartPurchaseClick", output);
                 Assert.DoesNotContain("Host: scene Main", output);
                 Assert.Equal(2, output.Split("Button_yes").Length - 1);
-                Assert.Null(run.Scalar("player.db", "SELECT Count FROM ItemData WHERE ItemId = 20200001"));
+                Assert.Null(run.Scalar("player.db", "SELECT Count FROM ItemData WHERE ItemId = 20300003"));
                 Assert.Equal(50L, run.Scalar("player.db", "SELECT Gold FROM PlayerInfo"));
                 Assert.Equal(5L, run.Scalar("player.db", "SELECT Life FROM PlayerInfo"));
             }

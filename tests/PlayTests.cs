@@ -159,13 +159,13 @@ namespace Tests
                 Assert.Equal(board.Upper.Count, back.Upper.Count);
                 Assert.Equal(board.Waste.Rank, back.Waste.Rank);
 
-                string shown = run.Send("show Canvas/UIAboveTheCard/RightCenter/20200001; click Canvas/UIAboveTheCard/RightCenter/20200001; wait 1; "
-                    + "click Canvas/UIAboveTheCard/RightCenter/20200001; wait 1; show Canvas/UIAboveTheCard/RightCenter/20200001");
+                string shown = run.Send("show Canvas/UIAboveTheCard/RightCenter/20300003; click Canvas/UIAboveTheCard/RightCenter/20300003; wait 1; "
+                    + "click Canvas/UIAboveTheCard/RightCenter/20300003; wait 1; show Canvas/UIAboveTheCard/RightCenter/20300003");
                 Assert.Equal(new[] { "2", "1" }, Regex.Matches(shown, @"Num \[text: (\d+)\]").Cast<Match>().Select(m => m.Groups[1].Value).ToArray());
                 run.Quit();
                 // Undo costs BackoutCost (50); the tool's second click is refused (once a level).
                 Assert.Equal(gold - 50, run.Scalar("player.db", "SELECT Gold FROM PlayerInfo"));
-                Assert.Equal(1L, run.Scalar("player.db", "SELECT Count FROM ItemData WHERE itemID = 20200001"));
+                Assert.Equal(1L, run.Scalar("player.db", "SELECT Count FROM ItemData WHERE itemID = 20300003"));
             }
         }
     }

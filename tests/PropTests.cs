@@ -27,13 +27,13 @@ namespace Tests
                 run.Scalar("player.db", "INSERT INTO ItemData (itemID, Count, isTemp) VALUES ($0, $1, 0)", items[i], items[i + 1]);
         }
 
-        /// <summary>From the lobby to a level: the planet (a second click opens one not shown first), its stone, Play.</summary>
-        internal static LevelBoard Enter(GameRun run, int planet, int number)
+        /// <summary>From the lobby to a level: the planet (a second click opens one not shown first), its stone, the clicks on its board, Play.</summary>
+        internal static LevelBoard Enter(GameRun run, int planet, int number, string onBoard = "")
         {
             string chapter = "click Planet/PlanetScroll/Panel/Item_chapter(Clone)#" + (planet - 1) + "; wait 3; ";
             run.Send("wait 8; tap; wait 3; click EmailBox/animator/root/Button_close; wait 1; " + chapter + (planet > 1 ? chapter : "")
                 + "click Planet/MapCanvas/MapScroll/Panel/Item/LevelMap/Maps/game_level(Clone)#" + (number - 1) + "; wait 2; "
-                + "click PlayBoard/animator/Level_Info/Button_Play; wait 5");
+                + onBoard + "click PlayBoard/animator/Level_Info/Button_Play; wait 5");
             return LevelBoard.Read(run);
         }
 
@@ -80,6 +80,39 @@ namespace Tests
                 run.Quit();
                 Assert.Equal(1L, Count(run, 20300001));
                 Assert.Equal(1L, Count(run, 20300002));
+            }
+        }
+
+        [Fact]
+        public void AStarPickedOnTheBoardTurnsEveryCardUpAtTheLevelsStart()
+        {
+            using (var run = new GameRun())
+            {
+                Player(run, 10010002, 20300012, 1);
+                LevelBoard board = Enter(run, 1, 2, "click PlayBoard/animator/Level_Info/Props/Prop_3; wait 1; ");
+                Assert.Equal(board.Upper.Count, board.Open.Count());
+                Assert.DoesNotContain("Exception", run.Output);
+                run.Quit();
+                Assert.Equal(0L, Count(run, 20300012));
+            }
+        }
+
+        [Fact]
+        public void LevelFourPlaysTheRabbitJokersGuideOnceAndItsButtonStays()
+        {
+            using (var run = new GameRun())
+            {
+                Player(run, 10010004);
+                run.SetPref("10010004_Guide", 0);
+                run.SetPref("10010006_Guide", 0); // a player who has not reached 1-6 yet
+                Enter(run, 1, 4);
+                string shown = run.Send("show Canvas/UIAboveTheCard/RightBottom");
+                Assert.Contains("RabbitJoker", shown);
+                Assert.DoesNotContain("LaserGun", shown);
+                Assert.DoesNotContain("Exception", run.Output);
+                run.Quit();
+                Assert.Equal(1, (int)run.Prefs["10010004_Guide"]);
+                Assert.Equal(1L, Count(run, 20300002)); // the guide's joker
             }
         }
 
