@@ -107,8 +107,7 @@ namespace Framework.SQLite3
                 int id = Convert.ToInt32(key.GetValue(InRow));
                 if (handle.SelectTByID<T>(id) != null)
                 {
-                    object max = handle.Scalar("SELECT max(\"" + key.Name + "\") FROM \"" + typeof(T).Name + "\"");
-                    key.SetValue(InRow, Convert.ToInt32(max ?? 0) + 1);
+                    key.SetValue(InRow, NextId<T>());
                 }
             }
             handle.InsertT(InRow);
@@ -371,7 +370,7 @@ namespace Framework.SQLite3
                 }
             }
             AchievementData planets = GetAchievementDataByIndex(0);
-            int planetCount = Player.Instance.Level / 10000 % 1000;
+            int planetCount = StaticData.PlanetNumber(Player.Instance.Level);
             if (planets.Count != planetCount)
             {
                 planets.Count = planetCount;
@@ -464,7 +463,7 @@ namespace Framework.SQLite3
         /// </summary>
         public Festival CreateFestival(ChristmasEvent InEvent)
         {
-            List<Level> levels = StaticData.GetInstance().GetLevelsByPlanetId(InEvent.Planet / 10000 % 1000 - 1);
+            List<Level> levels = StaticData.GetInstance().GetLevelsByPlanetId(StaticData.PlanetNumber(InEvent.Planet) - 1);
             string ids = string.Join("|", levels.Select(l => l.ID.ToString()));
             string states = string.Join("|", levels.Select(l => "0"));
             return new Festival(InEvent.Planet, ids, states, 0);
@@ -533,7 +532,7 @@ namespace Framework.SQLite3
             FestivalTime time = PlayerPrefsUtility.GetT<FestivalTime>();
             long start;
             long end;
-            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            long now = Assets.Scripts.Utils.TimeUtil.GetTimeStamp();
             if (time == null || !long.TryParse(time.StartTime, out start) || !long.TryParse(time.EndTime, out end) || now < start || now > end)
             {
                 return false;

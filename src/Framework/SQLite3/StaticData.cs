@@ -393,7 +393,10 @@ namespace Framework.SQLite3
 
         // ------------------------------------------------------------------ helpers
 
-        private static int PlanetNumber(int InID)
+        /// <summary>
+        /// The planet number (1 for the first planet) of a level or planet id.
+        /// </summary>
+        public static int PlanetNumber(int InID)
         {
             return InID / 10000 % 1000;
         }

@@ -1,4 +1,5 @@
 using System;
+using Assets.Scripts.Utils;
 using UnityEngine;
 
 namespace Assets.Scripts.Data
@@ -133,7 +134,7 @@ namespace Assets.Scripts.Data
         {
             get
             {
-                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                long now = TimeUtil.GetTimeStamp();
                 string first = PlayerPrefs.GetString("LDD_RegistTime", string.Empty);
                 long start;
                 if (!long.TryParse(first, out start))
@@ -184,7 +185,7 @@ namespace Assets.Scripts.Data
                 return false;
             }
             long.TryParse(Player.Instance.SaleActiveTime, out active);
-            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            long now = TimeUtil.GetTimeStamp();
             return now >= start && now <= end && active < start;
         }
 
@@ -197,7 +198,7 @@ namespace Assets.Scripts.Data
             long next;
             long.TryParse(RateTime, out next);
             return PlayerPrefs.GetInt("isRate", 0) == 0 && Player.Instance.Level >= InRateLevel &&
-                   DateTimeOffset.UtcNow.ToUnixTimeSeconds() >= next;
+                   TimeUtil.GetTimeStamp() >= next;
         }
     }
 }
