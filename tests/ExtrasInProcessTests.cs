@@ -6,8 +6,11 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using AppStore;
+using Assets.Scripts.UIController.popwind;
 using Facebook.Unity;
 using Host;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Xunit.Abstractions;
 using Xunit.Sdk;
@@ -115,6 +118,21 @@ namespace Tests
             Assert.Contains("FB: app request 'Here is a life for you!' to fb-2,fb-3", sent);
             // One life a friend invited.
             Assert.Equal(lives + 2, Player.Instance.Life);
+        }
+
+        // J18: the wheel's designs take their art from the collection window's folders, and the
+        // turn stops with the paid sector (45 degrees apiece, clockwise from the top) at the top.
+        [Fact]
+        public void WheelStopsWithThePaidSectorAtTheTop()
+        {
+            Lobby();
+            Run("click Planet/PlanetScroll/Panel/Item_chapter(Clone); wait 6; click Planet/MapCanvas/MapScroll/Panel/Item/LevelMap/MileStone/Item_stone(Clone); wait 1");
+            WheelController wheel = UnityEngine.Object.FindObjectOfType<WheelController>();
+            Transform sectors = wheel.transform.Find("animator/root/Wheel");
+            Assert.Same(Resources.Load<Sprite>("Texture/figure/figure_1"), sectors.Find("Sector_3/Image_item").GetComponent<Image>().sprite);
+            Assert.Same(Resources.Load<Sprite>("Texture/Card/front_2"), sectors.Find("Sector_5/Image_item").GetComponent<Image>().sprite);
+            Run("click Wheel/animator/root/Button_spin; wait 5");
+            Assert.Equal(45f * wheel.Result, sectors.localEulerAngles.z, 1f);
         }
 
         // J20: closing the daily chain's shop offers the Facebook reward (the level is past

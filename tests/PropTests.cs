@@ -121,8 +121,9 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                Player(run, 10010001);
-                LevelBoard board = Enter(run, 1, 1);
+                // Level 1-3 holds a backup slot (NewCardSpace 1); its stock is only cards the game plays.
+                Player(run, 10010003);
+                LevelBoard board = Enter(run, 1, 3);
                 const string more = "Canvas/UIAboveTheCard/BottomLeft/MoreCards";
                 string shown = run.Send("show " + more);
                 Assert.Contains("no active object", shown);

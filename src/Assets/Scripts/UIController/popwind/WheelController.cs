@@ -1,3 +1,4 @@
+using Assets.Scripts.define;
 using Assets.Scripts.Utils;
 using DG.Tweening;
 using Framework.SQLite3;
@@ -40,7 +41,11 @@ namespace Assets.Scripts.UIController.popwind
             for (int i = 0; i < Items.Length; i++)
             {
                 Transform sector = wheel.Find("Sector_" + i);
-                sector.Find("Image_item").GetComponent<Image>().sprite = Resources.Load<Sprite>("Texture/UI/" + StaticData.GetInstance().GetItemById(Items[i]).Icon);
+                // Art from the folders the collection window uses: card designs, avatars, the rest UI.
+                int id = Items[i];
+                string folder = id == 20300001 || id == 20300002 || (id >= 20500001 && id < 20600000) ? Constants.CARD_PATH
+                    : id >= 20400001 && id < 20500000 ? Constants.FIGURE_PATH : Constants.UI_PATH;
+                sector.Find("Image_item").GetComponent<Image>().sprite = Resources.Load<Sprite>(folder + StaticData.GetInstance().GetItemById(id).Icon);
                 sector.Find("Text_count").GetComponent<Text>().text = Counts[i] + string.Empty;
             }
         }
@@ -91,7 +96,9 @@ namespace Assets.Scripts.UIController.popwind
             // during the turn.
             DynamicData.GetInstance().Insert(new MileStoneData(mileStone.ID, mileStone.UnlockLevel, (int)TimeUtil.GetTimeStamp()));
 
-            float angle = 360f * SPIN_ROUNDS + 360f / Items.Length * Result;
+            // Sectors run clockwise from the top, so a clockwise turn of whole rounds less the
+            // sector's angle stops with the sector at the top.
+            float angle = 360f * SPIN_ROUNDS - 360f / Items.Length * Result;
             wheel.DOLocalRotate(new Vector3(0f, 0f, -angle), SPIN_TIME, RotateMode.FastBeyond360).SetEase(Ease.InOutQuad).OnComplete(() =>
             {
                 isSpinning = false;
