@@ -36,6 +36,7 @@ namespace Host
         {
             ["CommonFront"] = new[] { "Menu/Button_Sale" },
             ["prefab/UI/Guide"] = new[] { "Page_2", "Page_3", "Page_4" },
+            ["prefab/Item_task"] = new[] { "Button_reset" },
         };
 
         /// <summary>Prefab path or scene root name to its buttons' wired calls.</summary>

@@ -2926,7 +2926,7 @@ public class CardHandle : MonoBehaviour
         }
 
         // Play time is logged only for signed-in users.
-        if (Assets.PeltaLor.FireBaseManager.LoginManager.UserId != null)
+        if (!string.Empty.Equals(Assets.PeltaLor.FireBaseManager.LoginManager.UserId))
         {
             TimeSpan nowTime = new TimeSpan(DateTime.Now.Ticks);
 
@@ -2960,7 +2960,7 @@ public class CardHandle : MonoBehaviour
 
         float cutTime = (float)Math.Round(reduce.TotalSeconds, 2);
 
-        if (Assets.PeltaLor.FireBaseManager.LoginManager.UserId != null)
+        if (!string.Empty.Equals(Assets.PeltaLor.FireBaseManager.LoginManager.UserId))
         {
             Level levelInfo = StaticData.GetInstance().GetLevelById(LocalDynamicData.GetInstance().CurrentLevel);
             int star = StaticData.GetInstance().GetLevelStar(levelInfo, trueScore);

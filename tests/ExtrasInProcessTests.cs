@@ -6,8 +6,10 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using AppStore;
+using Assets.PeltaLor.FireBaseManager;
 using Assets.Scripts.UIController.popwind;
 using Facebook.Unity;
+using Firebase.Auth;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
@@ -133,6 +135,28 @@ namespace Tests
             Assert.Same(Resources.Load<Sprite>("Texture/Card/front_2"), sectors.Find("Sector_5/Image_item").GetComponent<Image>().sprite);
             Run("click Wheel/animator/root/Button_spin; wait 5");
             Assert.Equal(45f * wheel.Result, sectors.localEulerAngles.z, 1f);
+        }
+
+        // J23: a signed-in player's level logs its play time (here a level given up); without a
+        // user none is logged.
+        [Fact]
+        public void WhileSignedInALevelLogsItsPlayTime()
+        {
+            Lobby();
+            FirebaseAuth.SetTestUser("fb-7", "Eve");
+            try
+            {
+                LoginController.Instance.StartLogin();
+                string played = Run("wait 1; click Planet/MapCanvas/MapScroll/Panel/Item/LevelMap/Maps/game_level(Clone); wait 2; click PlayBoard/animator/Level_Info/Button_Play; wait 5; " +
+                    "click Canvas/UIAboveTheCard/TopRight/Exit; wait 2; click QuitTool/animator/root/Quit/Button_yes; wait 5");
+                Assert.Contains("LoginManager: signed in as fb-7", played);
+                Assert.Contains("PeltaLorLog: GameTime", played);
+            }
+            finally
+            {
+                FirebaseAuth.SetTestUser(null, null);
+                LoginManager.Instance.SignOut();
+            }
         }
 
         // J20: closing the daily chain's shop offers the Facebook reward (the level is past

@@ -250,41 +250,63 @@ namespace Tests
             File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), prefs.ToString());
         }
 
-        // J17: inside its time window the event pops its guide and lists its tools; with "don't ask
-        // again" ticked before, the reset costs gold at once.
+        // J17: inside its time window the event pops its guide and lists its tools; while gifts
+        // are left a planet's row offers Go and no Reset.
         [Fact]
-        public void HolidayEventOpensInItsWindowAndTheResetCostsGold()
+        public void HolidayEventOpensInItsWindowWithGoWhileGiftsAreLeft()
         {
             using (GameRun run = PastTutorial(true))
             {
                 long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 SetFestival(run, now - 3600, now + 86400, now + 172800);
-                run.SetPref("LDD_ResetHintShow", 1);
-                long gold = Gold(run);
-                const string item = "HolidayPanel/animator/TaskPanel/TaskScroll/Panel/GoldItem0";
-                string output = run.Play(ToLobby + "show Holiday; click Holiday/animator/root/Button_go; wait 2; show " + item + "; click " + item + "/Button_reset; wait 1");
+                string output = run.Play(ToLobby + "show Holiday; click Holiday/animator/root/Button_go; wait 2; show " + HolidayItem);
                 Assert.Contains("Button_go", After(output, "show Holiday"));
-                Assert.Contains("Text_cost [text: 200]", After(output, "show " + item));
-                Assert.Contains("Text_process [text: 0/2]", After(output, "show " + item));
-                Assert.Equal(gold - 200, Gold(run));
+                string item = After(output, "show " + HolidayItem);
+                Assert.Contains("Text_process [text: 0/2]", item);
+                Assert.Contains("Button_go", item);
+                Assert.DoesNotContain("Button_reset", item);
             }
         }
 
-        // J17: the first reset asks, showing its cost; Yes with the box ticked resets for gold and saves the tick.
+        private const string HolidayItem = "HolidayPanel/animator/TaskPanel/TaskScroll/Panel/GoldItem0";
+
+        // J17: quitting the last level that holds a gift takes its marker and gives no tool; with
+        // the tools short, the row offers only the Reset. The first Reset asks, costs its gold, puts
+        // the gifts back and saves "don't ask again"; the next one costs the gold at once.
         [Fact]
-        public void HolidayResetAsksFirstAndSavesDontAskAgain()
+        public void LosingTheLastGiftOffersTheResetWhichAsksFirstAndThenCostsGoldAtOnce()
         {
-            using (GameRun run = PastTutorial(true))
+            using (var run = new GameRun())
             {
-                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-                SetFestival(run, now - 3600, now + 86400, now + 172800);
+                PropTests.Player(run, 10010007, 30000002, 1);
+                SetFestival(run, GameRun.Now - 3600, GameRun.Now + 86400, GameRun.Now + 172800);
+                run.Scalar("player.db", "INSERT INTO Festival VALUES ($0, $1, $2, 0)", 10010000, "10010001|10010002|10010003|10010004|10010005|10010006|10010007", "1|1|1|1|1|1|0");
+                PropTests.Enter(run, 1, 7);
+                run.Send("click Canvas/UIAboveTheCard/TopRight/Exit; wait 2; click QuitTool/animator/root/QuitProp/Button_yes; wait 5");
+                run.Quit();
+                Assert.Equal("1|1|1|1|1|1|1", run.Scalar("player.db", "SELECT State FROM Festival WHERE ID = 10010000"));
+                Assert.Equal(1L, run.Scalar("player.db", "SELECT Count FROM ItemData WHERE itemID = 30000002"));
                 long gold = Gold(run);
-                const string item = "HolidayPanel/animator/TaskPanel/TaskScroll/Panel/GoldItem0";
-                string output = run.Play(ToLobby + "click Holiday/animator/root/Button_go; wait 2; click " + item + "/Button_reset; wait 1; show Reset; "
-                    + "click Reset/animator/root/Button_hint; click Reset/animator/root/Button_yes; wait 1");
+
+                const string level7 = "Planet/MapCanvas/MapScroll/Panel/Item/LevelMap/Maps/game_level(Clone)#6";
+                string output = run.Play(ToLobby + "click EmailBox/animator/root/Button_close; wait 1; click Planet/PlanetScroll/Panel/Item_chapter(Clone); wait 3; show " + level7 + "; "
+                    + "click CommonFront/ScorllList/Board/2; wait 2; show " + HolidayItem + "; "
+                    + "click " + HolidayItem + "/Button_reset; wait 1; show Reset; click Reset/animator/root/Button_hint; click Reset/animator/root/Button_yes; wait 1");
+                string map = After(output, "show " + level7), item = After(output, "show " + HolidayItem);
+                Assert.DoesNotContain("Event [image", map.Substring(0, map.IndexOf("> click")));
+                item = item.Substring(0, item.IndexOf("> click"));
+                Assert.Contains("Button_reset", item);
+                Assert.DoesNotContain("Button_go", item);
                 Assert.Contains("Text_gold [text: 200]", After(output, "show Reset"));
                 Assert.Equal(gold - 200, Gold(run));
                 Assert.Equal(1, (int)run.Prefs["LDD_ResetHintShow"]);
+                // The gifts are back.
+                Assert.Equal("0|0|0|0|0|0|0", run.Scalar("player.db", "SELECT State FROM Festival WHERE ID = 10010000"));
+
+                run.Scalar("player.db", "UPDATE Festival SET State = $0 WHERE ID = 10010000", "1|1|1|1|1|1|1");
+                output = run.Play(ToLobby + "click EmailBox/animator/root/Button_close; wait 1; click CommonFront/ScorllList/Board/2; wait 2; click " + HolidayItem + "/Button_reset; wait 1; show Reset");
+                Assert.Contains("Host: no active object at Reset", output);
+                Assert.Equal(gold - 400, Gold(run));
             }
         }
 

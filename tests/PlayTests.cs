@@ -110,6 +110,8 @@ namespace Tests
                 Assert.Equal(stars, Regex.Matches(shown, @"Stars\s+(\s+Star_\d)+").Cast<Match>().Sum(m => Regex.Matches(m.Value, "Star_").Count));
                 string lobby = run.Send("click Success/animator/root/Level_Info/Button_Close; wait 3");
                 Assert.Contains("Host: scene Lobby", lobby);
+                // Play time is logged only for a signed-in player.
+                Assert.DoesNotContain("PeltaLorLog: GameTime", run.Output);
                 run.Quit();
                 Assert.Equal((long)score, run.Scalar("player.db", "SELECT highscore FROM Highscore WHERE stage_id = 10010001"));
                 Assert.Equal(1L, run.Scalar("player.db", "SELECT SuccessTime FROM LevelInfo WHERE ID = 10010001"));

@@ -450,7 +450,7 @@ namespace Framework.SQLite3
 
         // ------------------------------------------------------------------ festival
         // A Festival row per planet (ID = the planet's id): Levels lists the planet's levels that
-        // hide a festival gift, State holds "0" (gift there) or "1" (taken) for each, IsFinish is
+        // hide a festival gift, State holds "0" (gift there) or "1" (gone) for each, IsFinish is
         // 1 once the planet's task reward was claimed.
 
         public Festival GetFestivalByPlanet(int InPlanetId)
@@ -503,13 +503,13 @@ namespace Framework.SQLite3
         }
 
         /// <summary>
-        /// After a level: a won level that still held its festival gift gives the planet's
-        /// festival tool and is marked taken. A lost level changes nothing.
+        /// After a level that still held its festival gift: the gift is gone, and only a win
+        /// gives the planet's festival tool.
         /// </summary>
         public void ProcessFestival(bool InIsSuccess)
         {
             int levelId = LocalDynamicData.GetInstance().CurrentLevel;
-            if (!InIsSuccess || !ContainsFestival(levelId))
+            if (!ContainsFestival(levelId))
             {
                 return;
             }
@@ -521,7 +521,10 @@ namespace Framework.SQLite3
             states[index] = "1";
             festival.State = string.Join("|", states);
             UpdateFestival(festival);
-            UpdateItemCount(christmasEvent.ToolID, 1);
+            if (InIsSuccess)
+            {
+                UpdateItemCount(christmasEvent.ToolID, 1);
+            }
         }
 
         /// <summary>
