@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Text.RegularExpressions;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests
@@ -215,10 +214,7 @@ namespace Tests
                 run.Quit();
 
                 // In a festival level that still holds its gift, time up asks first.
-                long now = GameRun.Now;
-                JObject prefs = run.Prefs;
-                prefs["FestivalTime"] = new JObject { ["StartTime"] = now - 3600 + "", ["EndTime"] = now + 86400 + "", ["LastTime"] = now + 86400 + "" }.ToString(Newtonsoft.Json.Formatting.None);
-                System.IO.File.WriteAllText(System.IO.Path.Combine(run.DataDir, "playerprefs.json"), prefs.ToString());
+                ExtrasTests.SetFestival(run, GameRun.Now - 3600, GameRun.Now + 86400, GameRun.Now + 86400);
                 run.Scalar("player.db", "INSERT INTO Festival (ID, Levels, State, IsFinish) VALUES (10020000, $0, '0|0|0', 0)", "10020001|10020002|10020003");
                 Enter(run, 2, 2);
                 long gold = Gold(run);
