@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Assets.Scripts.define;
 using Framework.DataStruct;
 using Framework.SQLite3;
 using UnityEngine;
@@ -95,8 +96,8 @@ public class PlayerInfo : Base
     [Sync(20)] public string SaleActiveTime { get; set; }
 
     /// <summary>
-    /// A new player: level 0 (the game raises it to the first level), five lives, the default
-    /// avatar, border and cards.
+    /// A new player: level 0 (the game raises it to the first level), the new-player gold,
+    /// five lives, the default avatar, border and cards.
     /// </summary>
     public static PlayerInfo NewPlayer()
     {
@@ -104,7 +105,7 @@ public class PlayerInfo : Base
         {
             ID = 1,
             stage = 0,
-            Gold = 0,
+            Gold = Constants.NEWER_GOLD,
             Life = 5,
             MaxLife = 5,
             MaxLifeTime = "0",

@@ -49,6 +49,8 @@ namespace Tests
                 Assert.Contains("connect server ok 200", output);
                 Assert.Contains("touchIcon", output);
                 Assert.Equal("Tutorial", SceneAfterTap(output));
+                // The online start grants nothing: a new player starts with the new-player gold.
+                Assert.Equal(25000L, ExtrasTests.Gold(run));
             }
             listener.Stop();
         }
