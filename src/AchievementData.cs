@@ -67,7 +67,7 @@ public class AchievementData : Framework.DataStruct.Base
     
     /// <summary>
     /// IDs are 1-based here: ID 1 reads achievement index 0. If the lookup returns null, achiId
-    /// keeps its value. hashCode does not follow the new ID.
+    /// keeps its value.
     /// </summary>
     public void SetId(int id)
     {
@@ -77,13 +77,13 @@ public class AchievementData : Framework.DataStruct.Base
     }
 
     /// <summary>
-    /// Only the value constructor sets this; the other constructors leave it 0.
+    /// Only the value constructor sets this; the other constructors leave it 0. The hash is the ID.
     /// </summary>
     readonly int hashCode;
 
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

@@ -7,8 +7,7 @@ public class DailyLogin : Framework.DataStruct.Base
     }
 
     /// <summary>
-    /// Copies the saved map. hashCode stays 0 here, because only the value constructor ties the
-    /// hash to ID.
+    /// Copies the saved map.
     /// </summary>
     public DailyLogin(DailyLoginMap map)
     {
@@ -59,7 +58,7 @@ public class DailyLogin : Framework.DataStruct.Base
 
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

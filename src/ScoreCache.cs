@@ -23,7 +23,7 @@ public class ScoreCache : Base
 
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

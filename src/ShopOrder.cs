@@ -25,7 +25,7 @@ public class ShopOrder : Base
     public int hot { get; set; }
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()
