@@ -85,6 +85,19 @@ namespace Tests
             }
         }
 
+        // J23: a second start on the same day keeps the login streak.
+        [Fact]
+        public void ASecondStartTheSameDayKeepsTheLoginStreak()
+        {
+            using (var run = new GameRun())
+            {
+                run.Play("wait 8; tap; wait 1");
+                run.SetPref("ConsistentLogin", 2);
+                run.Play("wait 8; tap; wait 1");
+                Assert.Equal(2, (int)run.Prefs["ConsistentLogin"]);
+            }
+        }
+
         // J23: online (the ping passes) the cached events are posted to the log server and removed.
         [Fact]
         public void OnlineTheCachedEventsArePostedAndCleared()

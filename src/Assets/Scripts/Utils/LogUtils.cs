@@ -56,7 +56,7 @@ namespace Assets.Scripts.Utils {
 				int consistentLogin = PlayerPrefs.GetInt("ConsistentLogin", 0);
 				PlayerPrefs.SetInt("ConsistentLogin", consistentLogin + 1);
 				CheckConsistentEvent(consistentLogin + 1);
-			} else {
+			} else if (diff != 0) {
 				PlayerPrefs.SetInt("ConsistentLogin", 1);
 			}
 			//第二次进入游戏
@@ -66,7 +66,7 @@ namespace Assets.Scripts.Utils {
 				int login1After7 = PlayerPrefs.GetInt("Login1After7", 0);
 				PlayerPrefs.SetInt("LoginCount", loginCount);
 				//七日内进三次
-				if (diff < 7 && loginCount == 3 && login3In7 == 0 && !string.Empty.Equals(unqueLogin)) {
+				if (PlayerInfoUtil.GetSubTime("FirstEnterGame") / (3600 * 24) < 7 && loginCount == 3 && login3In7 == 0 && !string.Empty.Equals(unqueLogin)) {
 					EventTracker.Instance().LogEvent("Login3In7");
 					PlayerPrefs.SetInt("Login3In7", 1);
 				}
