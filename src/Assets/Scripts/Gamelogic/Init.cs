@@ -259,8 +259,8 @@ namespace Assets.Scripts.Gamelogic
             {
                 string perPath = Application.persistentDataPath + "/";
                 // Same version as last run: only the flagged files whose MD5 differs from the
-                // local copy are copied again. A new version copies every file and records the
-                // version first.
+                // local copy are copied again. A new version copies every file and then records
+                // the version.
                 if (PlayerPrefs.GetString("LOCAL_VERSION", string.Empty) == fileList.CurrentVersion)
                 {
                     int fileCount = fileList.FilesNeedCheck.Length;
@@ -270,6 +270,7 @@ namespace Assets.Scripts.Gamelogic
                         
                         for (int i = 0; i < fileCount; ++i)
                         {
+                            float start = LoginProcess;
                             if (fileList.FilesNeedCheck[i].IsNeedCheck)
                             {
                                 string localPath = perPath +
@@ -280,7 +281,7 @@ namespace Assets.Scripts.Gamelogic
                                     {
                                         while (!www.isDone)
                                         {
-                                            LoginProcess += www.progress * delta;
+                                            LoginProcess = start + www.progress * delta;
                                             yield return wait;
                                         }
                                         if (www.isDone && string.IsNullOrEmpty(www.error))
@@ -296,23 +297,23 @@ namespace Assets.Scripts.Gamelogic
                             }
                             // Each checked entry adds 0.02 to the bar, whether or not it was
                             // copied.
-                            LoginProcess += delta;
+                            LoginProcess = start + delta;
                         }
                     }
                 }
                 else
                 {
-                    PlayerPrefs.SetString("LOCAL_VERSION", fileList.CurrentVersion);
                     int fileCount = fileList.Files.Length;
                     if (fileCount > 0)
                     {
                         for (int i = 0; i < fileCount; ++i)
                         {
+                            float start = LoginProcess;
                             using (WWW www = new WWW(Utility.GetStreamingAssetsPath() + fileList.Files[i].AssetFileName))
                             {
                                 while (!www.isDone)
                                 {
-                                    LoginProcess += www.progress * delta;
+                                    LoginProcess = start + www.progress * delta;
                                     yield return wait;
                                 }
                                 if (www.isDone && string.IsNullOrEmpty(www.error))
@@ -324,10 +325,10 @@ namespace Assets.Scripts.Gamelogic
                                     Debug.LogError(www.error);
                                 }
                             }
-                            LoginProcess += delta;
+                            LoginProcess = start + delta;
                         }
                     }
-                  
+                    PlayerPrefs.SetString("LOCAL_VERSION", fileList.CurrentVersion);
 
                 }
             }
