@@ -7,6 +7,7 @@ public class TestGuiCommand : MonoBehaviour
     bool isShowGUIWindow = false;
     public GUISkin CommandGUISkin;
     int commandIndex = 0;
+    int lastTouchCount = 0;
     /// <summary>
     /// Anchors a 512x480 window to the bottom-right corner, using the screen size when the
     /// component is created.
@@ -41,11 +42,12 @@ public class TestGuiCommand : MonoBehaviour
         {
             isShowGUIWindow = !isShowGUIWindow;
         }
-        // Toggles on every frame with six or more touches down, not only when they begin.
-        if (Input.touchCount > 5)
+        // Toggles once when a sixth touch comes down, not on every frame it stays down.
+        if (Input.touchCount > 5 && lastTouchCount <= 5)
         {
             isShowGUIWindow = !isShowGUIWindow;
         }
+        lastTouchCount = Input.touchCount;
     }
 
     void OnGUI()

@@ -171,7 +171,7 @@ namespace UnityEngine.Networking
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
 
     /// <summary>Send runs the request at once (see WebHostMap) and answers an operation that is already done, so a coroutine that yields it goes on next frame.</summary>
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public UnityWebRequest(string url, string method)
         {
@@ -204,6 +204,8 @@ namespace UnityEngine.Networking
             op.Complete();
             return op;
         }
+
+        public void Dispose() { }
     }
 }
 

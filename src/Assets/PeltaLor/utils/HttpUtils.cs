@@ -31,7 +31,7 @@ namespace Assets.PeltaLor.utils
                 Debug.LogError("connect server ok " + request.responseCode);
                 OnPingPass(true, requestCode);
             }
-
+            request.Dispose();
         }
 
         private static void OnPingPass(bool arg1, int arg2)
@@ -63,6 +63,7 @@ namespace Assets.PeltaLor.utils
             {
                 if (httpResult != null) httpResult(true, flag, request.downloadHandler.text);
             }
+            request.Dispose();
         }
 
         public static IEnumerator HttpPost(string url, WWWForm form, string flag, Action<bool, string, string> httpResult = null, int timeout = 10)
@@ -83,6 +84,7 @@ namespace Assets.PeltaLor.utils
 				Debug.LogError("request result " + request.downloadHandler.text);
                 if (httpResult != null) httpResult(true, flag, request.downloadHandler.text);
             }
+            request.Dispose();
         }
 
     }
