@@ -56,6 +56,10 @@ namespace Host
                 ["animator/Button_fb"] = "ProfileController.OnFacebookClick",
                 ["animator/Button_close"] = "ProfileController.OnProfileClose",
             },
+            ["prefab/UI/PlayBoard"] = new Dictionary<string, string>
+            {
+                ["animator/Button_close"] = "PlayBoardController.OnBoardClose",
+            },
             ["prefab/UI/Heart"] = new Dictionary<string, string>
             {
                 ["animator/root/Button_fb"] = "HeartController.OnFbFriendRequest",

@@ -35,6 +35,7 @@ namespace Assets.Scripts.Gamelogic
                 gameObject.SetActive(false);
                 return;
             }
+            gameObject.SetActive(true);
 
             // Listeners are cleared first so that calling InitData again does not stack clicks.
             // Only an unlocked, unplayed wheel gets a listener.

@@ -117,9 +117,9 @@ namespace Assets.Scripts.UIController
             Debug.Log("tab:" + tab);
             Debug.Log("isMoving:" + isMoving);
 
-            // Calls are dropped while the auto-scroll tween from an earlier call is running.
-            // WaitStop clears the flag.
-            if (isMoving)
+            // Tab switches are dropped while the auto-scroll tween from an earlier call is running;
+            // a refresh after a claim (isMove) still runs. WaitStop clears the flag.
+            if (isMoving && !isMove)
             {
 
                 return;

@@ -344,8 +344,9 @@ namespace Assets.Scripts.UIController
                 DynamicData.GetInstance().UpdateFestival(festival);
                 boxAnimations[index].state.SetAnimation(0, "Box" + (index + 1) + "_open", false);
                 // The half-second delay lets the box-open animation start before the bonus-gift
-                // check runs.
-                StartCoroutine(AfterOpenBox());
+                // check runs; a check still pending from an earlier box is replaced by this one.
+                StopCoroutine("AfterOpenBox");
+                StartCoroutine("AfterOpenBox");
 
                 giftCount--;
             }

@@ -97,9 +97,9 @@ namespace Assets.Scripts.UIController
 
                     btn.onClick.RemoveAllListeners();
 
-                    // A saved selection is loaded once per slot; if none exists it starts
-                    // unselected (state 0).
-                    if (propInfos[i] == null)
+                    // A saved selection is loaded when the slot holds no record or another
+                    // booster's; if none exists it starts unselected (state 0).
+                    if (propInfos[i] == null || propInfos[i].ID != tools[index].ID)
                     {
                        propInfos[i] = DynamicData.Handle.SelectOrInsertByID<PropInfo>(tools[index].ID);
                         if (propInfos[i] == null)
@@ -181,7 +181,10 @@ namespace Assets.Scripts.UIController
             // Booster selections are saved whether the level started or not.
             for (int i = 0; i < propInfos.Length; i++)
             {
-                DynamicData.Handle.UpdateOrInsert<PropInfo>(propInfos[i]);
+                if (propInfos[i] != null)
+                {
+                    DynamicData.Handle.UpdateOrInsert<PropInfo>(propInfos[i]);
+                }
             }
         }
         void EnterGame()
@@ -204,7 +207,10 @@ namespace Assets.Scripts.UIController
         {
             for (int i = 0; i < propInfos.Length; i++)
             {
-                DynamicData.Handle.UpdateOrInsert<PropInfo>(propInfos[i]);
+                if (propInfos[i] != null)
+                {
+                    DynamicData.Handle.UpdateOrInsert<PropInfo>(propInfos[i]);
+                }
             }
             PopWinManager.Instance.HideWind(this.gameObject, false);
         }

@@ -30,7 +30,7 @@ namespace Assets.Scripts.Utils {
 			if (define.Constants.planet_index == 5) {
 				// Planets 5 and 6 rotate instead of scrolling; the allowed angle band depends on
 				// aspect ratio, and base drag is skipped.
-				if (Screen.width * 0.1f / Screen.height < 1.5) {
+				if (Screen.width * 1f / Screen.height < 1.5) {
 					lowAngle = 26.4f;
 					highAngle = 27.3f;
 				} else {
@@ -38,7 +38,7 @@ namespace Assets.Scripts.Utils {
 					highAngle = 26.4f;
 				}
 			} else if (define.Constants.planet_index == 6) {
-				if (Screen.width * 0.1f / Screen.height < 1.5) {
+				if (Screen.width * 1f / Screen.height < 1.5) {
 					lowAngle = 30f;
 					highAngle = 31f;
 				} else {

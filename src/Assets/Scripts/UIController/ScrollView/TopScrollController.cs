@@ -130,7 +130,7 @@ namespace Assets.Scripts.UIController.ScrollView
                      });
                 // StartCoroutine fails on an inactive object, so fxBoom is then left on until
                 // something else hides it.
-                if (gameObject.activeSelf)
+                if (gameObject.activeInHierarchy)
                 {
                     StartCoroutine(WaitHideFx());
                 }
@@ -176,8 +176,8 @@ namespace Assets.Scripts.UIController.ScrollView
                 boardTransform = board.Find((i + 1) + string.Empty);
                 boardTransform.GetComponent<Image>().sprite = sprite;
                 boardTransform.Find("redIcon").gameObject.SetActive(iconState[code]);
-                // Listeners are added without clearing first, so each rebuild stacks another
-                // handler and one click can fire OnBoardItemClick several times.
+                // Listeners are cleared first, so each rebuild leaves one handler for the slot's code.
+                boardTransform.GetComponent<Button>().onClick.RemoveAllListeners();
                 boardTransform.GetComponent<Button>().onClick.AddListener(() =>
                 {
                     OnBoardItemClick(code);
@@ -197,7 +197,10 @@ namespace Assets.Scripts.UIController.ScrollView
             {
                 transform.Find("Content" + (i + 1)).gameObject.SetActive(false);
             }
-            currentContent.gameObject.SetActive(true);
+            if (currentContent != null)
+            {
+                currentContent.gameObject.SetActive(true);
+            }
         }
 
         /// <summary>

@@ -344,7 +344,7 @@ namespace Assets.Scripts.UIController.popwind
                                         itemTrans.Find("cover/normal/icon").GetComponent<Image>().sprite = goldSprite;
                                     }
                                     else {
-                                        itemTrans.Find("Image_lock").GetComponent<Image>().sprite = starSprite;
+                                        itemTrans.Find("cover/normal/icon").GetComponent<Image>().sprite = starSprite;
                                     }
                                     itemTrans.Find("cover/normal/Text").GetComponent<Text>().text = item.ActualNeedNum + string.Empty;
                                 }

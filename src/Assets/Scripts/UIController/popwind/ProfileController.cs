@@ -167,14 +167,14 @@ namespace Assets.Scripts.UIController.popwind
         public void Init()
         {
             starCount = DynamicData.GetInstance().GetAchievementDataByIndex(1).Count;
+            // A new list is made on each open, before the front tab collects the ids it shows as
+            // new; ids collected before it are kept only if OnProfileClose ran.
+            newItemIds = new List<int>();
             InitUserInfo();
             OnTabClick(1);
             // Assigning AchiList to itself appears to fire the registered AchiList callback, so
             // the achievement red dot is refreshed on open.
             Player.Instance.AchiList = Player.Instance.AchiList;
-            // A new list is made on each open; ids collected before it are kept only if
-            // OnProfileClose ran.
-            newItemIds = new List<int>();
             if (FB.IsLoggedIn)
             {
                 fbText.text = "Log out";
