@@ -310,6 +310,22 @@ namespace Tests
             }
         }
 
+        // J17: with both planets' tools collected, two boxes opened within half a second give the
+        // Santa gift once.
+        [Fact]
+        public void TwoBoxesOpenedAtOnceGiveTheSantaGiftOnce()
+        {
+            using (GameRun run = PastTutorial())
+            {
+                SetFestival(run, GameRun.Now - 3600, GameRun.Now + 86400, GameRun.Now + 172800);
+                run.Scalar("player.db", "INSERT INTO ItemData (itemID, Count, isTemp) VALUES (30000002, 2, 0), (30000003, 2, 0)");
+                run.Scalar("player.db", "INSERT INTO Festival VALUES (10010000, '10010001', '1', 0), (10020000, '10020001', '1', 0)");
+                string output = run.Play(ToLobby + "click EmailBox/animator/root/Button_close; wait 1; click CommonFront/ScorllList/Board/2; wait 2; "
+                    + "click HolidayPanel/animator/Button_1; wait 0.2; click HolidayPanel/animator/Button_2; wait 5");
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, "count,1000,from,Santa"));
+            }
+        }
+
         // J17: outside the window (the stored default, long past) the guide does not pop.
         [Fact]
         public void HolidayEventStaysShutOutsideItsWindow()

@@ -98,6 +98,41 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void APickOnTheNextLevelsBoardGoesToThatLevelsOwnTool()
+        {
+            using (var run = new GameRun())
+            {
+                NewPlayerPastTheTutorial(run);
+                run.Scalar("player.db", "UPDATE PlayerInfo SET stage = $0", 10020001);
+                run.Scalar("player.db", "INSERT INTO ItemData (itemID, Count, isTemp) VALUES (20300009, 1, 0), (20300004, 1, 0)");
+                const string second = "click Planet/PlanetScroll/Panel/Item_chapter(Clone)#1; wait 2; ";
+                // The second slot holds 20300009 on level 1-1 and 20300004 on level 2-1.
+                string output = run.Play(ToMap + "click " + Stones + "/game_level(Clone); wait 2; click " + Board + "/Props/Prop_2; click PlayBoard/animator/Button_close; wait 1; "
+                    + "click CommonFront/Menu/Button_Map; wait 2; " + second + second + "click " + Stones + "/game_level(Clone); wait 2; show " + Board + "/Props/Prop_2; "
+                    + "click " + Board + "/Props/Prop_2; click PlayBoard/animator/Button_close; wait 1");
+                Assert.DoesNotContain("Exception", output);
+                Assert.DoesNotContain("Image_check", output.Substring(output.IndexOf("> show " + Board)));
+                Assert.Equal(1L, run.Scalar("player.db", "SELECT State FROM PropInfo WHERE ID = 20300009"));
+                Assert.Equal(1L, run.Scalar("player.db", "SELECT State FROM PropInfo WHERE ID = 20300004"));
+            }
+        }
+
+        [Fact]
+        public void AfterTheFestivalsEndItsIconAloneFillsTheTopStripAndOpensOnlyItsWindow()
+        {
+            using (var run = new GameRun())
+            {
+                NewPlayerPastTheTutorial(run);
+                // Past its end, within its last day: the festival's icon replaces the mail's.
+                ExtrasTests.SetFestival(run, GameRun.Now - 7200, GameRun.Now - 3600, GameRun.Now + 86400);
+                string output = run.Play("wait 8; tap; wait 3; click EmailBox/animator/root/Button_close; wait 1; click CommonFront/ScorllList/Board/1; wait 1");
+                string click = output.Substring(output.IndexOf("> click CommonFront/ScorllList/Board/1"));
+                Assert.Contains("ButtonClick=HolidayOpen", click);
+                Assert.DoesNotContain("ButtonClick=OnEmailClick", click);
+            }
+        }
+
         /// <summary>The blocks of a show's output that start with the named object, each with its lines below.</summary>
         private static List<string> Blocks(string output, string command, string name)
         {

@@ -141,6 +141,33 @@ namespace Tests
         }
 
         [Fact]
+        public void AClaimTappedWhileTheListStillScrollsPaysItsStageOnce()
+        {
+            using (GameRun run = Installed())
+            {
+                const string claim = "click Achieve/animator/root/AchiScroll/Panel/Item_achi(Clone)/Button_claim; ";
+                run.Play(ToLobby + "click CommonFront/Menu/Button_Profile; click Profile/animator/Button_achieve; " + claim + claim + "wait 1");
+                Assert.Equal(1, Long(run, "SELECT Level FROM AchievementData WHERE achiId = 1"));
+                Assert.Equal(25000 + 50, Long(run, "SELECT Gold FROM PlayerInfo"));
+            }
+        }
+
+        [Fact]
+        public void AStarDesignShownNewIsSavedAsOwnedOnCloseAndAStarLockedAvatarShowsTheStar()
+        {
+            using (GameRun run = Installed())
+            {
+                // Three three-star levels give the 9 stars that Star Front (20500003) needs.
+                run.Scalar("player.db", "INSERT INTO Highscore (stage_id, highscore, time_cost) VALUES (10010001, 999999, 0), (10010002, 999999, 0), (10010003, 999999, 0)");
+                string output = run.Play(ToLobby + "click CommonFront/Menu/Button_Profile; click Profile/animator/Button_close; wait 1; "
+                    + "click CommonFront/Menu/Button_Profile; click Profile/animator/Image_Face; wait 1; show Photo/animator/root/PageScroll/Panel");
+                Assert.Equal(1, Long(run, "SELECT Count FROM ItemData WHERE itemID = 20500003"));
+                // Alien (20400003) needs stars: its lock icon shows the star.
+                Assert.Matches(new Regex(@"cover \[image: figure_3\]\s+normal\s+icon \[image: det_star1\]"), output);
+            }
+        }
+
+        [Fact]
         public void ARenameAfterThreeCostsThreeIntervalsAndWithTooLittleGoldOpensNeedGoldAndChangesNothing()
         {
             using (GameRun run = Installed())
