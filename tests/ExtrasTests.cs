@@ -270,6 +270,33 @@ namespace Tests
 
         private const string HolidayItem = "HolidayPanel/animator/TaskPanel/TaskScroll/Panel/GoldItem0";
 
+        /// <summary>The seconds left that the top bar's festival icon shows.</summary>
+        private static int FestivalSeconds(string shown)
+        {
+            int start = shown.IndexOf("Text_timer [text: ") + 18;
+            return (int)TimeSpan.Parse(shown.Substring(start, shown.IndexOf(']', start) - start)).TotalSeconds;
+        }
+
+        // J17: the top bar's festival countdown loses one second a second, after the map button is
+        // pressed again and again and after a level played (whose scene reloads the bar).
+        [Fact]
+        public void TheFestivalCountdownKeepsTimeAfterTheMapButtonAndALevel()
+        {
+            using (GameRun run = PastTutorial(true))
+            {
+                SetFestival(run, GameRun.Now - 3600, GameRun.Now + 7200, GameRun.Now + 172800);
+                const string show = "show CommonFront/ScorllList";
+                int left = FestivalSeconds(run.Send(ToLobby + "click EmailBox/animator/root/Button_close; wait 1; "
+                    + "click CommonFront/Menu/Button_Map; click CommonFront/Menu/Button_Map; " + show));
+                Assert.InRange(left - FestivalSeconds(run.Send("wait 10; " + show)), 9, 11);
+                left = FestivalSeconds(run.Send("click Planet/PlanetScroll/Panel/Item_chapter(Clone); wait 3; "
+                    + "click Planet/MapCanvas/MapScroll/Panel/Item/LevelMap/Maps/game_level(Clone); wait 2; click PlayBoard/animator/Level_Info/Button_Play; wait 5; "
+                    + "click Canvas/UIAboveTheCard/TopRight/Exit; wait 2; click QuitTool/animator/root/QuitProp/Button_yes; wait 5; "
+                    + "click Fail/animator/root/Level_Info/Button_Close; wait 5; " + show));
+                Assert.InRange(left - FestivalSeconds(run.Send("wait 10; " + show)), 9, 11);
+            }
+        }
+
         // J17: quitting the last level that holds a gift takes its marker and gives no tool; with
         // the tools short, the row offers only the Reset. The first Reset asks, costs its gold, puts
         // the gifts back and saves "don't ask again"; the next one costs the gold at once.

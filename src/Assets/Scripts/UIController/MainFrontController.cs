@@ -103,6 +103,7 @@ namespace Assets.Scripts.UIController
         System.Action adCallback;
         bool isFestStop;
         bool isFestCount;
+        Coroutine festivalCount;
 
         /// <summary>
         /// A second instance here means a scene containing this bar was reloaded. The kept Instance
@@ -233,6 +234,11 @@ namespace Assets.Scripts.UIController
             StopAllCoroutines();
             isCountSale = false;
             isShopSale = false;
+            // A festival countdown started before goes on from the time it had left.
+            if (festivalCount != null)
+            {
+                festivalCount = StartCoroutine(UpdateFestivalTime());
+            }
 
             // Without stored sale data, defaults are written once so the sale and Facebook-reward
             // checks always find a bundle. The string times are Unix seconds parsed with
@@ -325,9 +331,12 @@ namespace Assets.Scripts.UIController
                 // Remaining seconds, counted down by UpdateFestivalTime. Example: end 1000 and now
                 // 400 gives 600.
                 festivalTime = (endTime - curTime);
-                // A new coroutine starts on every call without checking for a running one.
-                // Repeated calls then share festivalTime and each subtracts 1 per second.
-                StartCoroutine(UpdateFestivalTime());
+                // A running countdown is stopped first, so only one subtracts 1 per second.
+                if (festivalCount != null)
+                {
+                    StopCoroutine(festivalCount);
+                }
+                festivalCount = StartCoroutine(UpdateFestivalTime());
 
                 string festActive = LocalDynamicData.Instance.FestActiveTime;
                 long festActiveTime;
