@@ -41,7 +41,7 @@ public class ItemMonoHandler3 : MonoBehaviour {
 		if (this.reset_x == true) {
 			this.timer_x += Time.deltaTime;
 			this.anchor_root.speed = this.reset_width * Time.deltaTime;
-			this.OnMoveX ();
+			this.OnMoveXNormal ();
 			if (this.timer_x >= 0.1f) {
 				reset_x = false;
 				this.reset_width = 0;

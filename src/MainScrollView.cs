@@ -35,7 +35,7 @@ public class MainScrollView : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
         {
             totalDistance = totalDistance + (AnchorPositionArray[i].Position.x - AnchorPositionArray[i - 1].Position.x);
         }
-        averageAnchorSpace = totalDistance / AnchorArrayLength;
+        averageAnchorSpace = totalDistance / (AnchorArrayLength - 1);
 
         // Off-screen anchors 100 units beyond each end at scale 0.1. Lerps use them when an item
         // enters or leaves past the ends.
@@ -50,7 +50,7 @@ public class MainScrollView : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
 
     void Init()
     {
-        childArray = GetComponentsInChildren<MainScrollViewItem>();
+        childArray = GetComponentsInChildren<MainScrollViewItem>(true);
         childArrayLength = childArray.Length;
 
         // Children fill anchors from FirstAnchorIndex onward, and the rest get indices past the
@@ -111,8 +111,8 @@ public class MainScrollView : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
     {
         float offset = InEventData.position.x - beginDragPosition.x;
         // Only the part of the drag within the current step counts, as a fraction in (-1, 1). For
-        // a -200 drag with a spacing of 147.6, this gives -52.4, then -0.355, so it moves left by
-        // 0.355.
+        // a -200 drag with a spacing of 184.5, this gives -15.5, then -0.084, so it moves left by
+        // 0.084.
         offset = offset % averageAnchorSpace;
         offset = offset / averageAnchorSpace;
         MoveLerp(offset < 0 ? Direction.Left : Direction.Right, Mathf.Abs(offset));
@@ -327,6 +327,7 @@ public class MainScrollViewItem : MonoBehaviour, IPointerClickHandler
         this.currentAnchorIndex = InIndex;
         if (InConfig != null)
         {
+            this.gameObject.SetActive(true);
             rectTrans.localPosition = InConfig.Position;
             rectTrans.localScale = InConfig.Scale;
         }

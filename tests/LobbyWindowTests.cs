@@ -48,6 +48,20 @@ namespace Tests
             }
         }
 
+        // J14: a broadcast mail whose key is part of a longer claimed key is still unclaimed and pays.
+        [Fact]
+        public void AMailWhoseKeyIsPartOfAClaimedKeyStillPays()
+        {
+            using (GameRun run = Installed())
+            {
+                run.Scalar("player.db", "UPDATE PlayerInfo SET EmailKey = 'launch10'");
+                run.Scalar("player.db", "INSERT INTO GlobalEmail VALUES (1, 'Launch party', 'For everyone', '20000001', '300', $0, '', $0, 'launch1')", GameRun.Now.ToString());
+                run.Play(ToLobby + "click " + Mail + "Tab_email; click " + Mail + "Email/EmailScroll/Panel/Global_0; click " + Mail + "Email/Email_content/Button");
+                Assert.Equal(25300, Long(run, "SELECT Gold FROM PlayerInfo"));
+                Assert.Equal("launch10|launch1", Text(run, "SELECT EmailKey FROM PlayerInfo"));
+            }
+        }
+
         [Fact]
         public void AfterYesterdaysClaimTheNextDayPaysOnceAndTheBoxStaysShutTheSameDay()
         {

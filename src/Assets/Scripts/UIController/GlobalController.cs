@@ -478,24 +478,23 @@ namespace Assets.Scripts.UIController
         public void MovePanelEnter(int index)
         {
            
-            // isEntering stays true when the planet is locked or the click is ignored, which stops
-            // Update snapping the panel.
-            isEntering = true;
-            
             if (!plantClick)
             {
                 StartCoroutine(WaitClick());
                 return;
             }
-            plantClick = false;
             StartCoroutine(WaitClick());
             float time = MovePanel(index);
+            // MovePanel turns clicks back on, so the cooldown is set after it.
+            plantClick = false;
 
             // Same lock rule as IsUnlockPlanet, but without the 0-level default.
             int levelId = Player.Instance.Level % 10000;
             int planetId = Player.Instance.Level - levelId;
             if (planetList[currentId].ID <= planetId)
             {
+                // Only an entry that will run holds Update from snapping the panel.
+                isEntering = true;
                 StartCoroutine(WaitPanelEnter(time));
             }
 

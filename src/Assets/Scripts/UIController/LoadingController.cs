@@ -24,8 +24,9 @@ namespace Assets.Scripts.UIController
         public void StartLoading()
         {
             SetActive(true);
-            // Invoke finds HideSelf by name, so renaming it silently stops the hide; each repeated
-            // call queues another hide.
+            // Invoke finds HideSelf by name, so renaming it silently stops the hide; a repeated
+            // call drops the hide queued before and queues its own.
+            CancelInvoke("HideSelf");
             Invoke("HideSelf", 3f);
         }
 

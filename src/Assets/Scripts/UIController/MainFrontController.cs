@@ -781,7 +781,7 @@ namespace Assets.Scripts.UIController
             List<GlobalEmail> globalEmail = DynamicData.GetInstance().GetGlobalEmails();            
             for (int i = 0; i < globalEmail.Count; i++)
             {                
-                if (!Player.Instance.EmailKey.Contains(globalEmail[i].EmailKey))
+                if (!Player.Instance.EmailKey.Split('|').Contains(globalEmail[i].EmailKey))
                 {
                     isWorldPost = false;
                     break;

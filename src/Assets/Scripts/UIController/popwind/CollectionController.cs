@@ -79,7 +79,7 @@ namespace Assets.Scripts.UIController.popwind
             size.x = bundlePanel.childCount * 192;
             bundlePanel.GetComponent<RectTransform>().sizeDelta = size;
             // Shifting left by half the width centres the strip on its parent.
-            bundlePanel.localPosition = new Vector3(-size.x / 2, bundlePanel.localPosition.y, bundlePanel.localPosition.y);
+            bundlePanel.localPosition = new Vector3(-size.x / 2, bundlePanel.localPosition.y, bundlePanel.localPosition.z);
 
             // Up to five items, the scroll view shrinks to fit them; with more, it keeps its own
             // width and scrolls.

@@ -116,9 +116,9 @@ using Assets.PeltaLor.Analysis;
 		/// </summary>
 		public void Init(Action emailcallback) {
 			this.callback = emailcallback;
-			this.EmailWind ();
-			// The daily badge shows only when the last claim was not today.
+			// The daily badge shows only when the last claim was not today. EmailWind reads it.
 			this.dailyIcon.SetActive (!TimeUtil.IsSameDay (Player.Instance.DailyTime));
+			this.EmailWind ();
 			this.InitEmailPanel ();
 			// The window always opens on the daily tab. That call also builds the daily panel.
 			this.OnTabClick (1);
@@ -133,9 +133,8 @@ using Assets.PeltaLor.Analysis;
 			bool isEmail = true;
 			globalEmails = DynamicData.GetInstance ().GetGlobalEmails ();
 			for (int i = 0; i < globalEmails.Count; i++) {
-				// The claimed check is a substring search on the '|'-joined key string. A key that
-				// is part of a longer claimed key also counts as claimed.
-				if (!Player.Instance.EmailKey.Contains (globalEmails [i].EmailKey)) {
+				// The claimed check looks for the whole key among the '|'-separated claimed keys.
+				if (Array.IndexOf (Player.Instance.EmailKey.Split ('|'), globalEmails [i].EmailKey) < 0) {
 					isEmail = false;
 					break;
 				}
@@ -218,12 +217,11 @@ using Assets.PeltaLor.Analysis;
 		/// </summary>
 		private void RemoveUnusedEmail(GlobalEmail inEmail) {
 			DynamicData.GetInstance ().Delete<GlobalEmail> (inEmail);
-			if (inEmail.EmailKey != null && Player.Instance.EmailKey.Contains (inEmail.EmailKey)) {
+			if (inEmail.EmailKey != null && Array.IndexOf (Player.Instance.EmailKey.Split ('|'), inEmail.EmailKey) >= 0) {
 				string emailKeys = Player.Instance.EmailKey;
 				Debug.Log (emailKeys);
-				// Replace drops every copy of the key but keeps the '|' next to it. Only the
-				// leading separators are trimmed below, so inner or trailing '|' may stay.
-				emailKeys = emailKeys.Replace (inEmail.EmailKey, string.Empty);
+				// Every whole copy of the key is dropped with its separator; other keys stay as they are.
+				emailKeys = string.Join ("|", Array.FindAll (emailKeys.Split ('|'), key => key != inEmail.EmailKey));
 				while (emailKeys.Length > 0 && emailKeys[0].Equals ('|')) {
 					emailKeys = emailKeys.Remove (0, 1);
 				}
@@ -285,7 +283,7 @@ using Assets.PeltaLor.Analysis;
 			for (int i = 0; i < count; i++) {
 				// For broadcast emails, "claimed" means the key is in the player's key string. For
 				// personal emails, it means ReceiveTime is set.
-				if (Player.Instance.EmailKey.Contains (globalEmails [i].EmailKey)) {
+				if (Array.IndexOf (Player.Instance.EmailKey.Split ('|'), globalEmails [i].EmailKey) >= 0) {
 					g_commonItems.Add (new EmailStruct (i, globalEmails[i], this.OnGlobalEmailClick));
 				} else {
 					g_uncommonItems.Add (new EmailStruct (i, globalEmails[i], this.OnGlobalEmailClick));
@@ -358,7 +356,7 @@ using Assets.PeltaLor.Analysis;
 
 			this.currenGlobalEmail = this.globalEmails [index];
 			this.currenEmail = null;
-			if (Player.Instance.EmailKey.Contains (this.currenGlobalEmail.EmailKey)) {
+			if (Array.IndexOf (Player.Instance.EmailKey.Split ('|'), this.currenGlobalEmail.EmailKey) >= 0) {
 				this.claimButton.gameObject.SetActive (false);
 			} else {
 				this.claimButton.gameObject.SetActive (true);
@@ -622,7 +620,7 @@ using Assets.PeltaLor.Analysis;
 					Player.Instance.EmailKey = this.currenGlobalEmail.EmailKey;
 				} else {
 					// Claimed broadcast keys are kept as one '|'-separated string. EmailWind and
-					// the row builder test it with Contains.
+					// the row builder look for the whole key in it.
 					Player.Instance.EmailKey = Player.Instance.EmailKey + "|" + this.currenGlobalEmail.EmailKey;
 				}
 

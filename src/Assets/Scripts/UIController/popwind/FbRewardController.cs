@@ -179,6 +179,7 @@ namespace Assets.Scripts.UIController.popwind
 			// While a bind is running, further taps are ignored so only one login starts at a
 			// time.
 			if (isFbRequest) return;
+			isFbRequest = true;
 			// Id 101 lets the ping callback tell this check from others; the bind only starts if
 			// the host answers.
 			StartCoroutine(HttpUtils.Detect("http://console.firebase.google.com", 101, 2));
@@ -199,6 +200,7 @@ namespace Assets.Scripts.UIController.popwind
                 }
                 else
                 {
+                    isFbRequest = false;
                     MainFrontController.Instance.PopNetworkError();
                 }
 			}
