@@ -1714,6 +1714,8 @@ public class CardHandle : MonoBehaviour
                             this.backStepCount = 0;
                             ContinueClick(InNode.Suit);
                             this.ClearAddTimeCard(InNode);
+                            this.UpdateAddOrSubCardNum(true);
+                            ShowCardAnimation(InNode.Index);
 
                             var achievement = DynamicData.GetInstance().GetAchievementDataByIndex(13);
                             achievement.Count++;
@@ -2040,9 +2042,12 @@ public class CardHandle : MonoBehaviour
         }
 
         // The head moves to the next card down through NextIndex, and that card becomes the
-        // clickable one.
+        // clickable one unless the pile is now empty (head below tail).
         this.subCardInfosHead = this.allNodes[this.subCardInfosHead].NextIndex;
-        this.allNodes[this.subCardInfosHead].RaycastEnable = true;
+        if (this.subCardInfosHead >= this.subCardInfosTail)
+        {
+            this.allNodes[this.subCardInfosHead].RaycastEnable = true;
+        }
 
         this.SetShadowActivity(false);
     }
@@ -2073,7 +2078,7 @@ public class CardHandle : MonoBehaviour
         }
         else
         {
-            float delta = nodeTrans.position.x < mainHeadPos.x ? -360 : 360;
+            float delta = nodeTrans.localPosition.x < mainHeadPos.x ? -360 : 360;
             nodeTrans.DOLocalMove(this.mainHeadPos, animTime).SetEase(Ease.InBack);
             nodeTrans.DOLocalRotate(Vector3.forward * delta, animTime, RotateMode.FastBeyond360);
         }
@@ -2359,6 +2364,8 @@ public class CardHandle : MonoBehaviour
                 }
             }
         }
+        // A prop card lit as one of a pair stays lit when a later pass finds no partner for it.
+        HashSet<int> litProps = new HashSet<int>();
         foreach (var first in this.propDict)
         {
             if (this.allNodes[first.Key].CanBeEliminated())
@@ -2370,8 +2377,10 @@ public class CardHandle : MonoBehaviour
                         isSafe = false;
                         this.allNodes[first.Key].SetTooltipHighLightActive(true);
                         this.allNodes[second.Key].SetTooltipHighLightActive(true);
+                        litProps.Add(first.Key);
+                        litProps.Add(second.Key);
                     }
-                    else
+                    else if (!litProps.Contains(second.Key))
                     {
                         this.allNodes[second.Key].SetTooltipHighLightActive(false);
                     }
@@ -3407,9 +3416,9 @@ public class CardHandle : MonoBehaviour
                         {
                             if (null == this.allCardInfos[second.Key].UpperNodes || 0 == this.allCardInfos[second.Key].UpperNodes.Count)
                             {
-                                // The Contains check stops a card already taken as a second
-                                // partner from being paired again.
-                                if (CardUtility.IsMatch(first.Value, second.Value) && !tmpList.Contains(second.Key))
+                                // The Contains checks stop a card already taken in a pair from
+                                // being paired again.
+                                if (CardUtility.IsMatch(first.Value, second.Value) && !tmpList.Contains(first.Key) && !tmpList.Contains(second.Key))
                                 {
                                     tmpList.Add(first.Key);
                                     tmpList.Add(second.Key);

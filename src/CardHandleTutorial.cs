@@ -560,6 +560,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
                                         tutorialText.text = tutorialContent[3];
                                     }
                                     backStepCount++;
+                                    continueTime++;
                                     if (continueTime > 2)
                                     {
                                         StartCoroutine(ShowContinueEffect(InNode.Index));
@@ -838,7 +839,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
         }
 		else
 		{
-			float temp = (nodeTrans.position.x < mainHeadPos.x ? -360 : 360);
+			float temp = (nodeTrans.localPosition.x < mainHeadPos.x ? -360 : 360);
 			nodeTrans.DOLocalMove(mainHeadPos, animTime).SetEase(Ease.InBack);
 			nodeTrans.DOLocalRotate(Vector3.forward * temp, animTime, RotateMode.FastBeyond360);
 		}

@@ -99,9 +99,9 @@ public class CardInfo {
     }
     //clone 方法
     public CardInfo Clone() {
-        // Level is not passed on, so a clone always has Level 0 whatever the source holds.
         CardInfo dst = new CardInfo(IsShow, Type, LocalPosition, LocalRotation, LocalScale,SiblingIndex) {
             //扩大可修改内容,则对应代码也要适配
+            Level = this.Level,
             UpperNodes = Framework.Tools.Utility.CloneListSerializable(this.UpperNodes),
             SubNodes = Framework.Tools.Utility.CloneListSerializable(this.SubNodes),
         };

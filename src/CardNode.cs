@@ -376,9 +376,9 @@ public class CardNode : MonoBehaviour, IPointerClickHandler {
     }
 
     public void ChangeToNormal(CardType InType = CardType.Normal) {
-        // Only the two "Second" types have their prop removed here; other prop types keep their
-        // child object when the type changes.
-        if (Info.Type == CardType.SecondElimination || Info.Type == CardType.SecondMatchFrontElimination) {
+        // Only the "Second" types have their prop removed here; other prop types keep their child
+        // object when the type changes.
+        if (Info.Type == CardType.SecondElimination || Info.Type == CardType.SecondMatchFrontElimination || Info.Type == CardType.SecondMatchBackElimination) {
             if (null != propChild) {
                 DestroyImmediate(propChild);
             }

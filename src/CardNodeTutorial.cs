@@ -381,6 +381,7 @@ public class CardNodeTutorial : MonoBehaviour, IPointerClickHandler
 
     public void BackSelf()
     {
+        SetTooltipHighLightActive(false);
         if (null != bigNumParent)
         {
             BackGameObject(bigNumParent);

@@ -96,9 +96,9 @@ public class DynamicAlgorithm
         }
         for (int i = tmpTotal - 1; i > 0; i--)
         {
-            // Random.Range with int arguments excludes its upper bound, so i never swaps with
-            // itself. This is a Sattolo-style shuffle rather than Fisher–Yates.
-            Framework.Tools.Utility.SwapNumber(ref numArray[i], ref numArray[Random.Range(0, i)]);
+            // Random.Range with int arguments excludes its upper bound, so i + 1 lets i keep its
+            // place (Fisher–Yates).
+            Framework.Tools.Utility.SwapNumber(ref numArray[i], ref numArray[Random.Range(0, i + 1)]);
         }
         head = 0;
     }
@@ -293,7 +293,7 @@ public class DynamicAlgorithm
             }
             for (int i = 51; i > 0; i--)
             {
-                Framework.Tools.Utility.SwapNumber(ref numArray[i], ref numArray[UnityEngine.Random.Range(0, i)]);
+                Framework.Tools.Utility.SwapNumber(ref numArray[i], ref numArray[UnityEngine.Random.Range(0, i + 1)]);
             }
 
             // Fewer cards left means fewer guaranteed helpful cards, e.g. 3 left gives 2 helpful
@@ -419,6 +419,10 @@ public class DynamicAlgorithm
                 }
                 if (tmpReturn == -1)
                 {
+                    while (!stateArray[numArray[head]])
+                    {
+                        head++;
+                    }
                     tmpReturn = numArray[head];
                     stateArray[tmpReturn] = false;
                     head++;

@@ -140,7 +140,7 @@ namespace Card.UI
             if (rewardParent != null)
             {
                 Transform cardBackTrans;
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < 4; i++)
                 {
                     cardBackTrans = rewardParent[i].Find("CardBack");
                     if (null != cardBackTrans)
@@ -795,6 +795,7 @@ namespace Card.UI
                 Text rabbitText = propsParent.Find("RabbitJoker/Count/Num").GetComponent<Text>();
                 propsParent.Find("RabbitJoker/Count").gameObject.SetActive(true);
                 rabbitText.text = DynamicData.GetInstance().GetItemData(20300002).Count.ToString();
+                propsParent.Find("RabbitJoker").GetComponent<Button>().onClick.RemoveAllListeners();
                 propsParent.Find("RabbitJoker").GetComponent<Button>().onClick.AddListener(() =>
                 {
                     // The rabbit button does nothing unless the handle allows the almighty card
@@ -837,6 +838,7 @@ namespace Card.UI
                 Text laserGunText = propsParent.Find("LaserGun/Count/Num").GetComponent<Text>();
                 propsParent.Find("LaserGun/Count").gameObject.SetActive(true);
                 laserGunText.text = DynamicData.GetInstance().GetItemData(20300001).Count.ToString();
+                propsParent.Find("LaserGun").GetComponent<Button>().onClick.RemoveAllListeners();
                 propsParent.Find("LaserGun").GetComponent<Button>().onClick.AddListener(() =>
                 {
                     int count = DynamicData.GetInstance().GetItemData(20300001).Count;
