@@ -62,7 +62,7 @@ namespace Tests
         [Fact]
         public void AStreakAsLongAsTheGoldBonusAsksPaysFiftyPlusATenthOfTheLevelsCostDoubledForOneColour()
         {
-            using (var run = new GameRun())
+            using (var run = new GameRun { Seed = "2" }) // a seed whose deal draws the gold bonus first
             {
                 PropTests.Player(run, 10010002);
                 LevelBoard board = PropTests.Enter(run, 1, 2);

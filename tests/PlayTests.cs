@@ -35,7 +35,16 @@ namespace Tests
                 Assert.Contains("finishType=Win cardNum=3 UpperCardNum=0", output);
                 Assert.Equal(1, (int)run.Prefs["IsPlayedTutorial"]);
                 Assert.Contains("Host: scene Lobby", output);
+                // The longest streak (achievement 6): the cards 1, 0, 5 and 6 played in a row.
+                Assert.Equal(4L, run.Scalar("player.db", "SELECT Count FROM AchievementData WHERE ID = 6"));
             }
+        }
+
+        [Fact]
+        public void ACopiedCardKeepsItsLayerSoTheDealPausesBetweenLayers()
+        {
+            var info = new CardInfo(true, CardType.Normal, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity, UnityEngine.Vector3.one, 0) { Level = 2 };
+            Assert.Equal(2, info.Clone().Level);
         }
 
         /// <summary>From the start through the lobby: the map of the first planet, the level's stone, Play.</summary>
