@@ -2624,8 +2624,11 @@ public class CardHandle : MonoBehaviour
         }
 
         // The returned card becomes the new head and links to the old head, which stops taking
-        // clicks.
-        this.allNodes[this.subCardInfosHead].RaycastEnable = false;//取消末尾碰撞
+        // clicks (an empty pile has no old head: head is below tail).
+        if (this.subCardInfosHead >= this.subCardInfosTail)
+        {
+            this.allNodes[this.subCardInfosHead].RaycastEnable = false;//取消末尾碰撞
+        }
         node.NextIndex = this.subCardInfosHead;//交换前侧引用值
         node.RaycastEnable = true;//启用即将移动到末尾的碰撞组件
         this.subCardInfosHead = node.Index;//更新头部索引
@@ -4438,8 +4441,11 @@ public class CardHandle : MonoBehaviour
         float animTime = 0.8f;
         SetShadowActivity(true);
         // The current head ignores clicks while reward cards arrive; the last card added is
-        // enabled at the end.
-        this.allNodes[this.subCardInfosHead].RaycastEnable = false;
+        // enabled at the end. An empty pile (head below tail) has no head.
+        if (this.subCardInfosHead >= this.subCardInfosTail)
+        {
+            this.allNodes[this.subCardInfosHead].RaycastEnable = false;
+        }
         this.backStepCount = 0;
         for (int i = 0; i < InCount; i++)
         {
