@@ -1714,6 +1714,8 @@ public class CardHandle : MonoBehaviour
                             this.backStepCount = 0;
                             ContinueClick(InNode.Suit);
                             this.ClearAddTimeCard(InNode);
+                            this.UpdateAddOrSubCardNum(true);
+                            ShowCardAnimation(InNode.Index);
 
                             var achievement = DynamicData.GetInstance().GetAchievementDataByIndex(13);
                             achievement.Count++;
@@ -2040,9 +2042,12 @@ public class CardHandle : MonoBehaviour
         }
 
         // The head moves to the next card down through NextIndex, and that card becomes the
-        // clickable one.
+        // clickable one unless the pile is now empty (head below tail).
         this.subCardInfosHead = this.allNodes[this.subCardInfosHead].NextIndex;
-        this.allNodes[this.subCardInfosHead].RaycastEnable = true;
+        if (this.subCardInfosHead >= this.subCardInfosTail)
+        {
+            this.allNodes[this.subCardInfosHead].RaycastEnable = true;
+        }
 
         this.SetShadowActivity(false);
     }
@@ -2073,7 +2078,7 @@ public class CardHandle : MonoBehaviour
         }
         else
         {
-            float delta = nodeTrans.position.x < mainHeadPos.x ? -360 : 360;
+            float delta = nodeTrans.localPosition.x < mainHeadPos.x ? -360 : 360;
             nodeTrans.DOLocalMove(this.mainHeadPos, animTime).SetEase(Ease.InBack);
             nodeTrans.DOLocalRotate(Vector3.forward * delta, animTime, RotateMode.FastBeyond360);
         }
@@ -2359,6 +2364,8 @@ public class CardHandle : MonoBehaviour
                 }
             }
         }
+        // A prop card lit as one of a pair stays lit when a later pass finds no partner for it.
+        HashSet<int> litProps = new HashSet<int>();
         foreach (var first in this.propDict)
         {
             if (this.allNodes[first.Key].CanBeEliminated())
@@ -2370,8 +2377,10 @@ public class CardHandle : MonoBehaviour
                         isSafe = false;
                         this.allNodes[first.Key].SetTooltipHighLightActive(true);
                         this.allNodes[second.Key].SetTooltipHighLightActive(true);
+                        litProps.Add(first.Key);
+                        litProps.Add(second.Key);
                     }
-                    else
+                    else if (!litProps.Contains(second.Key))
                     {
                         this.allNodes[second.Key].SetTooltipHighLightActive(false);
                     }
@@ -2615,8 +2624,11 @@ public class CardHandle : MonoBehaviour
         }
 
         // The returned card becomes the new head and links to the old head, which stops taking
-        // clicks.
-        this.allNodes[this.subCardInfosHead].RaycastEnable = false;//取消末尾碰撞
+        // clicks (an empty pile has no old head: head is below tail).
+        if (this.subCardInfosHead >= this.subCardInfosTail)
+        {
+            this.allNodes[this.subCardInfosHead].RaycastEnable = false;//取消末尾碰撞
+        }
         node.NextIndex = this.subCardInfosHead;//交换前侧引用值
         node.RaycastEnable = true;//启用即将移动到末尾的碰撞组件
         this.subCardInfosHead = node.Index;//更新头部索引
@@ -3407,9 +3419,9 @@ public class CardHandle : MonoBehaviour
                         {
                             if (null == this.allCardInfos[second.Key].UpperNodes || 0 == this.allCardInfos[second.Key].UpperNodes.Count)
                             {
-                                // The Contains check stops a card already taken as a second
-                                // partner from being paired again.
-                                if (CardUtility.IsMatch(first.Value, second.Value) && !tmpList.Contains(second.Key))
+                                // The Contains checks stop a card already taken in a pair from
+                                // being paired again.
+                                if (CardUtility.IsMatch(first.Value, second.Value) && !tmpList.Contains(first.Key) && !tmpList.Contains(second.Key))
                                 {
                                     tmpList.Add(first.Key);
                                     tmpList.Add(second.Key);
@@ -4429,8 +4441,11 @@ public class CardHandle : MonoBehaviour
         float animTime = 0.8f;
         SetShadowActivity(true);
         // The current head ignores clicks while reward cards arrive; the last card added is
-        // enabled at the end.
-        this.allNodes[this.subCardInfosHead].RaycastEnable = false;
+        // enabled at the end. An empty pile (head below tail) has no head.
+        if (this.subCardInfosHead >= this.subCardInfosTail)
+        {
+            this.allNodes[this.subCardInfosHead].RaycastEnable = false;
+        }
         this.backStepCount = 0;
         for (int i = 0; i < InCount; i++)
         {
