@@ -41,7 +41,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ACopiedCardKeepsItsLayerSoTheDealPausesBetweenLayers()
+        public void ACopiedCardKeepsItsLayer()
         {
             var info = new CardInfo(true, CardType.Normal, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity, UnityEngine.Vector3.one, 0) { Level = 2 };
             Assert.Equal(2, info.Clone().Level);
