@@ -100,7 +100,7 @@ public class Email : Framework.DataStruct.Base
 
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

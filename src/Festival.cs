@@ -7,8 +7,7 @@ public class Festival : Framework.DataStruct.Base
     }
 
     /// <summary>
-    /// Copies the saved progress. hashCode stays 0 here, because only the value constructor sets
-    /// it.
+    /// Copies the saved progress.
     /// </summary>
     public Festival(UserFestival festival)
     {
@@ -59,7 +58,7 @@ public class Festival : Framework.DataStruct.Base
 
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

@@ -7,7 +7,7 @@ public class ItemData : Framework.DataStruct.Base
     }
 
     /// <summary>
-    /// Copies the saved item, including isTemp as an int. hashCode stays 0 here.
+    /// Copies the saved item, including isTemp as an int.
     /// </summary>
     public ItemData(UserItemData userItemData)
     {
@@ -58,7 +58,7 @@ public class ItemData : Framework.DataStruct.Base
 
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

@@ -21,7 +21,7 @@ public class LeaderBoard : Base
 
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

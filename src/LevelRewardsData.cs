@@ -23,7 +23,7 @@ public class LevelRewardsData : Base
 
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

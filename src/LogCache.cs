@@ -27,7 +27,7 @@ public class LogCache : Base
 
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

@@ -33,7 +33,7 @@ public class MileStoneData : Base
 
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()
