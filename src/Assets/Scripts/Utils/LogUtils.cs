@@ -65,15 +65,15 @@ namespace Assets.Scripts.Utils {
 				int login3In7 = PlayerPrefs.GetInt("Login3In7", 0);
 				int login1After7 = PlayerPrefs.GetInt("Login1After7", 0);
 				PlayerPrefs.SetInt("LoginCount", loginCount);
+				long subTime = PlayerInfoUtil.GetSubTime("FirstEnterGame");
+				// Whole days since the first recorded launch, from seconds.
+				int days = (int)(subTime / (3600 * 24));
 				//七日内进三次
-				if (PlayerInfoUtil.GetSubTime("FirstEnterGame") / (3600 * 24) < 7 && loginCount == 3 && login3In7 == 0 && !string.Empty.Equals(unqueLogin)) {
+				if (days < 7 && loginCount == 3 && login3In7 == 0 && !string.Empty.Equals(unqueLogin)) {
 					EventTracker.Instance().LogEvent("Login3In7");
 					PlayerPrefs.SetInt("Login3In7", 1);
 				}
 				//七日后进一次
-				long subTime = PlayerInfoUtil.GetSubTime("FirstEnterGame");
-				// Whole days since the first recorded launch, from seconds.
-				int days = (int)(subTime / (3600 * 24));
 				if (days > 7 && login1After7 == 0 && !string.Empty.Equals(firstEnter)) {
 					EventTracker.Instance().LogEvent("Login1After7");
 					PlayerPrefs.SetInt("Login1After7", 1);
