@@ -378,7 +378,7 @@ namespace Assets.Scripts.Gamelogic
             StaticData.GetInstance();
             // The tutorial opens only if it was never played and the level is still at or below
             // the first-level id.
-            GameSceneManager.Instance.LoadScene(PlayerPrefs.GetInt("IsPlayedTutorial", 0) == 0 && Player.Instance.Level <= 10010001 ? Constants.Scene.Tutorial : Constants.Scene.MainFront);
+            GameSceneManager.Instance.LoadScene(PlayerPrefs.GetInt("IsPlayedTutorial", 0) == 0 && Player.Instance.Level <= Constants.LEVEL_1 ? Constants.Scene.Tutorial : Constants.Scene.MainFront);
         }
 
         private void Update()
@@ -422,13 +422,13 @@ namespace Assets.Scripts.Gamelogic
             // ADDGOLDUSER.
             if (PlayerPrefs.GetInt("ADDGOLDUSER", 0) == 0)
             {
-                if (Player.Instance.Level <= 10010001)
+                if (Player.Instance.Level <= Constants.LEVEL_1)
                 {
-                    Player.Instance.Gold = 25000;
+                    Player.Instance.Gold = Constants.NEWER_GOLD;
                 }
                 else
                 {
-                    Player.Instance.Gold *= 48;
+                    Player.Instance.Gold *= Constants.USER_ADD_TIMES;
                     Player.Instance.DailyId = 1;
                     Player.Instance.DailyTime = "0";
                     
