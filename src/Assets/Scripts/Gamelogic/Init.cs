@@ -225,8 +225,8 @@ namespace Assets.Scripts.Gamelogic
             isShow = true;
 			TimeSpan now = new TimeSpan(DateTime.Now.Ticks);
 			TimeSpan old = new TimeSpan(Int64.Parse(LocalDynamicData.GetInstance().LoadingTime));
-			TimeSpan configTime = now.Subtract(old).Duration();
-			var time = (float)Math.Round(configTime.TotalSeconds, 2);
+			TimeSpan loadingTime = now.Subtract(old).Duration();
+			var time = (float)Math.Round(loadingTime.TotalSeconds, 2);
 			Assets.PeltaLor.utils.PeltaLorLog.Instance.GpLogLoading(time+"");
 			CancelInvoke("AutoLoad");
             CancelInvoke("SlowMove");
