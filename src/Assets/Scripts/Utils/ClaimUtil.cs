@@ -52,7 +52,7 @@ using UnityEngine;
             PeltaLorLog.Instance.GpLogBonus(itemId + string.Empty, count + string.Empty, from);
             // The bonus log is sent before the branch, so every grant is logged, including parts
             // that ignore count.
-            if (itemId == 20000001) {
+            if (itemId == Constants.ITEM_GOLD) {
                 //金币
                 Player.Instance.Gold += count;
                 if (null != target) {
