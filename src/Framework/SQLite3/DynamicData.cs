@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Microsoft.Data.Sqlite;
 using Assets.Scripts.Data;
+using Assets.Scripts.define;
 using Assets.Scripts.Extension;
 using Assets.Scripts.SQLite3;
 using Framework.DataStruct;
@@ -18,11 +19,6 @@ namespace Framework.SQLite3
     public class DynamicData
     {
         public const string FileName = "player.db";
-
-        /// <summary>
-        /// Item id of the festival's final gift.
-        /// </summary>
-        private const int SantaItemID = 30000001;
 
         private static DynamicData instance;
         private SQLite3Handle handle;
@@ -577,7 +573,7 @@ namespace Framework.SQLite3
         /// </summary>
         public bool HaveFinalGift()
         {
-            return ContainsItem(SantaItemID);
+            return ContainsItem(Constants.ITEM_SANTA);
         }
 
         /// <summary>
@@ -612,7 +608,7 @@ namespace Framework.SQLite3
             {
                 DeleteItemRows(christmasEvent.ToolID);
             }
-            DeleteItemRows(SantaItemID);
+            DeleteItemRows(Constants.ITEM_SANTA);
             DeleteAll<Festival>();
         }
 
