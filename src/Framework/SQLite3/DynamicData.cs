@@ -336,7 +336,7 @@ namespace Framework.SQLite3
             {
                 stars += StaticData.GetInstance().GetLevelStar(StaticData.GetInstance().GetLevelById(score.stage_id), score.highscore);
             }
-            AchievementData data = GetAchievementDataByIndex(1);
+            AchievementData data = GetAchievementDataByIndex((int)Constants.AchieveInfo.StarCount);
             data.Count = stars;
             UpdateAchievementData(data);
         }
@@ -365,7 +365,7 @@ namespace Framework.SQLite3
                     Player.Instance.Level = open;
                 }
             }
-            AchievementData planets = GetAchievementDataByIndex(0);
+            AchievementData planets = GetAchievementDataByIndex((int)Constants.AchieveInfo.PlanetCount);
             int planetCount = StaticData.PlanetNumber(Player.Instance.Level);
             if (planets.Count != planetCount)
             {
