@@ -33,15 +33,13 @@ namespace Assets.Scripts.Utils {
                     return 0;
                 }
             }
-            long dt;
             long curStamp; long maxStamp;
             long.TryParse(GetTimeStamp(), out curStamp);
             long.TryParse(Player.Instance.MaxLifeTime, out maxStamp);
             long dif = curStamp - maxStamp;
             // Seconds until the next heart: with a 900-second cooldown and 1000 seconds elapsed,
             // 900 - 100 = 800.
-            dt = GetCoolingTime() - (int)(dif % GetCoolingTime());
-            return dt;
+            return GetCoolingTime() - (int)(dif % GetCoolingTime());
         }
 
         public static void CalcLifeByTime() {
@@ -140,9 +138,7 @@ namespace Assets.Scripts.Utils {
         }
 
         public static long StampSub(DateTime dateTime1, DateTime dateTime2) {
-            Int64 retval;
-            retval = Convert.ToInt64((dateTime1 - dateTime2).TotalSeconds);
-            return retval;
+            return Convert.ToInt64((dateTime1 - dateTime2).TotalSeconds);
         }
 
         public static long StampDaySub(DateTime dateTime1, DateTime dateTime2) {
