@@ -5,13 +5,12 @@ namespace Assets.Scripts.Utils
 {
     public class TimeUtil
     {
-        public static DateTime ConvertLongToDateTime(long d)
+        public static DateTime ConvertLongToDateTime(long timeStamp)
         {
             // The epoch is shifted to local time first, so the result is a local clock time, not
             // UTC.
             DateTime time = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-            DateTime t = time.AddSeconds(d);
-            return t;
+            return time.AddSeconds(timeStamp);
         }
 
         public static long GetTimeStamp()
@@ -26,8 +25,7 @@ namespace Assets.Scripts.Utils
         public static long GetTimeStampByDate(DateTime dateTime)
         {
             DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            long result = (long)((dateTime - startTime).TotalSeconds);
-            return result;
+            return (long)((dateTime - startTime).TotalSeconds);
         }
 
         /// <summary>
