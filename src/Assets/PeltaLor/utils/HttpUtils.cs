@@ -34,12 +34,12 @@ namespace Assets.PeltaLor.utils
             request.Dispose();
         }
 
-        private static void OnPingPass(bool arg1, int arg2)
+        private static void OnPingPass(bool connectivity, int requestCode)
         {
             // Copying the delegate first keeps a handler that unsubscribes after the null check
             // from causing a null call.
-            var temp = PingPass;
-            if (temp != null) temp(arg1, arg2);
+            var handler = PingPass;
+            if (handler != null) handler(connectivity, requestCode);
          
         }
 
