@@ -39,8 +39,8 @@ namespace Assets.Scripts.SQLite3
 			ExcuteSql(handle,sqlCreate);
 			// Seven rows, ids 1 to 7, one for each day of the login cycle.
 			string dailyLoginString = "{\"target\":[{\"id\":1,\"ItemID\":20000001,\"ItemName\":\"Coins\",\"ItemNum\":20},{\"id\":2,\"ItemID\":20300002,\"ItemName\":\"Rabbit Joker\",\"ItemNum\":1},{\"id\":3,\"ItemID\":20000001,\"ItemName\":\"Coins\",\"ItemNum\":20},{\"id\":4,\"ItemID\":20000001,\"ItemName\":\"Coins\",\"ItemNum\":40},{\"id\":5,\"ItemID\":20300001,\"ItemName\":\"Laser Gun\",\"ItemNum\":1},{\"id\":6,\"ItemID\":20000001,\"ItemName\":\"Coins\",\"ItemNum\":20},{\"id\":7,\"ItemID\":20500009,\"ItemName\":\"Moon Card Back\",\"ItemNum\":1}]}";
-			List<DailyLoginMap> moneyTable = JsonUtility.FromJson<Serialization<DailyLoginMap>>(dailyLoginString).ToList();
-			List<DailyLogin> targetTable = moneyTable.ConvertAll (x => new DailyLogin(x));
+			List<DailyLoginMap> mapTable = JsonUtility.FromJson<Serialization<DailyLoginMap>>(dailyLoginString).ToList();
+			List<DailyLogin> targetTable = mapTable.ConvertAll (x => new DailyLogin(x));
 
 			// The rows go in through DynamicData rather than the handle passed in.
 			DynamicData.GetInstance ().InsertAll (targetTable);
@@ -89,8 +89,8 @@ namespace Assets.Scripts.SQLite3
 			if (!handle.FieldExists ("ItemData", "isTemp")) 
 			{
 				//添加新列;
-				string sqlFestiva = "alter table ItemData add column isTemp;";
-				ExcuteSql(handle,sqlFestiva);
+				string sqlAlter = "alter table ItemData add column isTemp;";
+				ExcuteSql(handle,sqlAlter);
 				Debug.Log("UpgradeItemData");
 			}
 		}
@@ -113,8 +113,8 @@ namespace Assets.Scripts.SQLite3
             if (!handle.TableExists<MileStoneData>())
             {
                 //创建新表;
-                string sqlFestiva = "create table MileStoneData(ID integer PRIMARY KEY NOT NULL,UnlockLevel,LotteryTime);";
-                ExcuteSql(handle, sqlFestiva);
+                string sqlCreate = "create table MileStoneData(ID integer PRIMARY KEY NOT NULL,UnlockLevel,LotteryTime);";
+                ExcuteSql(handle, sqlCreate);
                 Debug.Log("UpgradeMileStoneData");
             }
         }
