@@ -45,7 +45,7 @@ namespace Assets.Scripts.Utils {
                 //达到星级门槛可解锁
                 if (info == null || DynamicData.GetInstance().ContainsItemTmp(InItems[i].ID)) {
                     lv = 1;
-                } else if (info.UnlockType == 2 && starCount >= info.ActualNeedNum) {
+                } else if (info.UnlockType == UnlockType.STAR && starCount >= info.ActualNeedNum) {
                     lv = 2;
                     //剩余的道具中有与planetID相符的，按类型排序，从低到高
                     //大头怪，钉子，破雨伞等道具
