@@ -11,12 +11,12 @@ namespace Card.Controller
         int[] addTimeProbability;
         AddTime() {
             List<AddTimePsb> tempData = StaticData.Handle.SelectListT<AddTimePsb>(string.Empty);
-            int entriEd = tempData.Count;
-            addTimeArray = new int[entriEd];
-            addTimeProbability = new int[entriEd];
+            int rowCount = tempData.Count;
+            addTimeArray = new int[rowCount];
+            addTimeProbability = new int[rowCount];
             // Both arrays share index i, so each weight stays paired with the bonus time from the
             // same row.
-            for (int i = 0; i < entriEd; i++) {
+            for (int i = 0; i < rowCount; i++) {
                 addTimeArray[i] = tempData[i].AddTime;
                 addTimeProbability[i] = tempData[i].Possibility;
             }
