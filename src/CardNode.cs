@@ -328,25 +328,21 @@ public class CardNode : MonoBehaviour, IPointerClickHandler {
 
         string suitName = Suit == CardSuit.Diamond || Suit == CardSuit.Heart ? "/Red_" : "/Black_";
 
-        Transform deta = content.Find("BigNum");
-        bigNumParent = deta;
+        bigNumParent = content.Find("BigNum");
 
         string assetName = "ImagePrefab/" + objType + suitName + "Big (" + Card + ")";
-        UGUITools.AddChild(gameObjectPools.GetGameObject(objType, assetName), deta);
+        UGUITools.AddChild(gameObjectPools.GetGameObject(objType, assetName), bigNumParent);
 
-        deta = content.Find("Suit");
-        suitParent = deta;
+        suitParent = content.Find("Suit");
 
         assetName = "ImagePrefab/" + objType + "/" + Suit;
-        UGUITools.AddChild(gameObjectPools.GetGameObject(objType, assetName), deta);
+        UGUITools.AddChild(gameObjectPools.GetGameObject(objType, assetName), suitParent);
 
         if (objType == ObjectType.Card_Front_2) {
-            deta = content.Find("SmallNum");
-
-            smallNumParent = deta;
+            smallNumParent = content.Find("SmallNum");
 
             assetName = "ImagePrefab/" + objType + suitName + "Small (" + Card + ")";
-            UGUITools.AddChild(gameObjectPools.GetGameObject(objType, assetName), deta);
+            UGUITools.AddChild(gameObjectPools.GetGameObject(objType, assetName), smallNumParent);
         }
 
         // The old face is destroyed only once its slide-out ends, so both stay visible during the
@@ -383,9 +379,9 @@ public class CardNode : MonoBehaviour, IPointerClickHandler {
                 DestroyImmediate(propChild);
             }
             else {
-                Transform deta = Trans.Find(Info.Type.ToString());
-                if (null != deta) {
-                    DestroyImmediate(deta.gameObject);
+                Transform propTrans = Trans.Find(Info.Type.ToString());
+                if (null != propTrans) {
+                    DestroyImmediate(propTrans.gameObject);
                 }
             }
         }
@@ -545,9 +541,9 @@ public class CardNode : MonoBehaviour, IPointerClickHandler {
                 DestroyImmediate(propChild);
             }
             else {
-                Transform deta = Trans.Find(Info.Type.ToString());
-                if (null != deta) {
-                    DestroyImmediate(deta.gameObject);
+                Transform propTrans = Trans.Find(Info.Type.ToString());
+                if (null != propTrans) {
+                    DestroyImmediate(propTrans.gameObject);
                 }
             }
         }
