@@ -49,12 +49,12 @@ public class CardNodeTutorial : MonoBehaviour, IPointerClickHandler
                 {
                     // The counter stops at zero, so an extra enable cannot bank credit against a
                     // later disable.
-                    graphicIndex = --graphicIndex < 0 ? 0 : graphicIndex;
-                    graphic.raycastTarget = 0 == graphicIndex;
+                    disableCount = --disableCount < 0 ? 0 : disableCount;
+                    graphic.raycastTarget = 0 == disableCount;
                 }
                 else
                 {
-                    graphicIndex++;
+                    disableCount++;
                     graphic.raycastTarget = false;
                 }
             }
@@ -65,7 +65,7 @@ public class CardNodeTutorial : MonoBehaviour, IPointerClickHandler
         }
     }
     private Graphic graphic;
-    private int graphicIndex;
+    private int disableCount;
 
     /// <summary>
     /// 初始化
@@ -92,7 +92,7 @@ public class CardNodeTutorial : MonoBehaviour, IPointerClickHandler
         {
             graphic.raycastTarget = true;
         }
-        graphicIndex = 0;
+        disableCount = 0;
 
         // Numbered types get a value, a suit and a drawn face. Prop types only get a Spine child,
         // so CardNum, Card and Suit keep whatever values they had before.
@@ -103,9 +103,9 @@ public class CardNodeTutorial : MonoBehaviour, IPointerClickHandler
             case CardType.SecondMatchFrontElimination:
             case CardType.TimeCard:
                 CardNum = InCard;
-                int tmp;
-                Suit = ChangeCardColor(InCard, out tmp);
-                Card = tmp;
+                int rank;
+                Suit = ChangeCardColor(InCard, out rank);
+                Card = rank;
                 SetDetails(Handle.Type);
                 break;
             case CardType.MatchFrontElimination:
@@ -324,8 +324,8 @@ public class CardNodeTutorial : MonoBehaviour, IPointerClickHandler
     {
         if (Info.IsShow)
         {
-            var tmp = InType.ToString();
-            if (null == Trans.Find(tmp))
+            var childName = InType.ToString();
+            if (null == Trans.Find(childName))
             {
                 if (null != child)
                 {
@@ -357,7 +357,7 @@ public class CardNodeTutorial : MonoBehaviour, IPointerClickHandler
                 }
                 // child is still null for a type without a case in the switch, so the call below
                 // would throw.
-                child.name = tmp;
+                child.name = childName;
                 child.SetAsFirstSibling();
             }
             return child.GetComponent<SkeletonAnimation>();
