@@ -43,8 +43,8 @@ public static class CardUtility
     {
         // Cards match when their ranks differ by exactly one, or by twelve so that 1 and 13 wrap
         // round (A next to K); equal ranks never match.
-        int tmp = Mathf.Abs(InCard1 - InCard2);
-        return 1 == tmp || 12 == tmp;
+        int difference = Mathf.Abs(InCard1 - InCard2);
+        return 1 == difference || 12 == difference;
     }
 
     public static bool IsMatch(CardType InType1, CardType InType2)
@@ -112,18 +112,18 @@ public static class CardUtility
 
     private static Vector3[] CalcutePos(Vector3 InEndPos)
     {
-        Vector3 tmp1 = InEndPos;
+        Vector3 curveStart = InEndPos;
         // Mirrors the end point about y = 540 when y is above zero; for example y = 200 gives 200
         // + 2 * 340 = 880. At or below zero the result is 1080 - y instead, for example y = -100
         // gives 1180.
-        tmp1.y += InEndPos.y > 0 ? 2 * (540 - InEndPos.y) : 1080 - 2 * InEndPos.y;
+        curveStart.y += InEndPos.y > 0 ? 2 * (540 - InEndPos.y) : 1080 - 2 * InEndPos.y;
         // Both middle control points sit at x = -1100, so the curve bulges out left of the screen
         // before reaching the end point.
-        tmp1.x = -1100;
-        Vector3 tmp2 = new Vector3(-1100, 540, 0);
-        Vector3 tmp3 = InEndPos;
-        tmp3.x = -1100;
-        return new Vector3[]{tmp1, tmp2, tmp3, InEndPos};
+        curveStart.x = -1100;
+        Vector3 control1 = new Vector3(-1100, 540, 0);
+        Vector3 control2 = InEndPos;
+        control2.x = -1100;
+        return new Vector3[]{curveStart, control1, control2, InEndPos};
     }
 
     //new pkpy动画
