@@ -85,9 +85,8 @@ public class LevelInfo : Framework.DataStruct.Base
     /// </summary>
     public bool Compare(LevelInfo InInfo)
     {
-        bool Result = ID == InInfo.ID && SuccessTime == InInfo.SuccessTime && FailTime == InInfo.FailTime &&
+        return ID == InInfo.ID && SuccessTime == InInfo.SuccessTime && FailTime == InInfo.FailTime &&
                       IsProp0Selected == InInfo.IsProp0Selected && IsProp1Selected == InInfo.IsProp1Selected && IsProp2Selected == InInfo.IsProp2Selected;
-        return Result;
     }
 
     public override string ToString()
