@@ -107,9 +107,9 @@ public class CardPools : MonoSingleton<CardPools>
     }
 	public CardPoolItem NewGameObject(CardType InType)
 	{
-		var go = cardObjects[(int)InType].AddChild(trans).AddComponent<CardPoolItem>();
-        go.Type = InType;
-        return go;
+		var item = cardObjects[(int)InType].AddChild(trans).AddComponent<CardPoolItem>();
+        item.Type = InType;
+        return item;
     }
     public void DressUp(CardPoolItem InItem)
     {
