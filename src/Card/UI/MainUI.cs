@@ -1274,8 +1274,8 @@ namespace Card.UI
         /// <param name="InSuit">花色</param>
         public void AddRewardType(CardSuit InSuit)
         {
-            // Suits with a value below 2 get the red tip, and the rest get the black tip.
-            tipStack.Push(UGUITools.AddChild((int)InSuit < 2 ? redTipObj : blackTipObj, rewardTipParent));
+            // Suits before Spade get the red tip, and the rest get the black tip.
+            tipStack.Push(UGUITools.AddChild(InSuit < CardSuit.Spade ? redTipObj : blackTipObj, rewardTipParent));
         }
 
         /// <summary>
