@@ -481,13 +481,13 @@ namespace Card.UI
         IEnumerator AddScoreEnumerator()
         {
             isAddScoreAnimPlaying = true;
-            int count = 7;
+            int step = 7;
             WaitForSeconds wait = new WaitForSeconds(0.01f);
             // The display climbs 7 points every 0.01s and then snaps to the exact value. For
             // example, from 0 to 20 it shows 7, 14, then 20.
-            while (trueScore - displayScore > count)
+            while (trueScore - displayScore > step)
             {
-                displayScore += count;
+                displayScore += step;
                 DisplayScore(displayScore);
                 yield return wait;
             }
@@ -499,13 +499,13 @@ namespace Card.UI
         IEnumerator SubScoreEnumerator()
         {
             isSubScoreAnimPlaying = true;
-            int count = 5;
+            int step = 5;
             WaitForSeconds wait = new WaitForSeconds(0.01f);
             // Decreases step by 5 in the same way. For example, from 12 to 0 it shows 7, 2, then
             // 0.
-            while (displayScore - trueScore > count)
+            while (displayScore - trueScore > step)
             {
-                displayScore -= count;
+                displayScore -= step;
                 DisplayScore(displayScore);
                 yield return wait;
             }
