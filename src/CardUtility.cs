@@ -49,9 +49,9 @@ public static class CardUtility
 
     public static bool IsMatch(CardType InType1, CardType InType2)
     {
-        // An almighty card matches only the default CardType value, in either argument order.
-        if (InType1 == CardType.AlmightyCard && default(CardType) == InType2
-        || default(CardType) == InType1 && CardType.AlmightyCard == InType2)
+        // An almighty card matches only a Normal card, in either argument order.
+        if (InType1 == CardType.AlmightyCard && CardType.Normal == InType2
+        || CardType.Normal == InType1 && CardType.AlmightyCard == InType2)
             return true;
         // Front and back elimination types match only as a pair, in either order; two of the same
         // kind never match.
