@@ -404,7 +404,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 			allNodes.Add(poolItems[i].TutorialNode);
 			// Only card types that show a face value take the next value from cardNum; every other
 			// card gets -100.
-			allNodes[i].Init(i, ((int)allCardInfos[i].Type == (int)CardType.Normal || allCardInfos[i].Type == CardType.SecondElimination || allCardInfos[i].Type == CardType.SecondMatchFrontElimination) ? cardNum[k++] : -100, allCardInfos[i], this);
+			allNodes[i].Init(i, (allCardInfos[i].Type == CardType.Normal || allCardInfos[i].Type == CardType.SecondElimination || allCardInfos[i].Type == CardType.SecondMatchFrontElimination) ? cardNum[k++] : -100, allCardInfos[i], this);
 
 			if (allCardInfos[i].Type == CardType.MatchBackElimination
 				|| allCardInfos[i].Type == CardType.MatchFrontElimination
@@ -581,7 +581,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
                                     // Picks the streak sound from continueTime and caps it at
                                     // Streaks10.
                                     AudioName audioName = AudioName.Streaks1 + (continueTime - 1);
-                                    if ((int)audioName > (int)AudioName.Streaks10)
+                                    if (audioName > AudioName.Streaks10)
                                     {
                                         audioName = AudioName.Streaks10;
                                     }
@@ -793,7 +793,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 
 		// Only normal stock cards take one from the usable count; for a special card the buttons
 		// show only when it is the last child left in the stock.
-		if ((int)allCardInfos[subCardInfosHead].Type == (int)CardType.Normal)
+		if (allCardInfos[subCardInfosHead].Type == CardType.Normal)
 		{
 			usableCardNum -= 1;
 		}
@@ -1070,8 +1070,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 
 	private void OnClickAddCardBtn()
 	{
-		AudioName audio = AudioName.BTNClick;
-		MonoSingleton<AudioManager>.Instance.PlaySound(audio);
+		MonoSingleton<AudioManager>.Instance.PlaySound(AudioName.BTNClick);
 
 		backStepCount = 0;
 
