@@ -670,7 +670,7 @@ public class CardHandle : MonoBehaviour
         anim.state.SetAnimation(0, "animation", true);
         // The guide runs for IDs above 10010001 whose last four digits are 1. The scene is built
         // only after the guide ends or is skipped.
-        if (levelId > 10010001 && levelId % 10000 == 1)
+        if (levelId > Constants.LEVEL_1 && levelId % 10000 == 1)
         {
             // Cleared when the animation completes, so a later skip click cannot build the scene a
             // second time.

@@ -178,7 +178,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		spine.Initialize(true);
 		MeshRenderer mr = spine.GetComponent<MeshRenderer>();
 		// Draws the background behind the cards.
-		mr.sortingOrder = -1;
+		mr.sortingOrder = Framework.Define.ConstValue.UnderDeffaultOIL;
 		spine.state.SetAnimation(0, "animation", true);
 
 		tempTrans = uiAboveTheCard.Find("BottomCenter/Back");
@@ -236,7 +236,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 
 		shuffle = new Shuffle();
 		// This level id selects the tutorial level's configuration.
-		InitData(10000000);
+		InitData(Constants.LEVEL_0);
 	}
 
 	protected override void OnEnable()
