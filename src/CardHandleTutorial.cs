@@ -428,8 +428,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 
 		float animTime = 0.8f;
 
-		WaitForSeconds wait1 = new WaitForSeconds(0.05f);
-		WaitForSeconds wait2 = new WaitForSeconds(0.4f);
+		WaitForSeconds cardWait = new WaitForSeconds(0.05f);
+		WaitForSeconds layerWait = new WaitForSeconds(0.4f);
 
 		// Sized for at most five face-up second-elimination cards in the deal.
 		int[] secondIndexes = new int[5];
@@ -445,14 +445,14 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 			{
 				secondIndexes[++secondIndex] = index;
 			}
-			yield return wait1;
+			yield return cardWait;
 			// An extra pause is added between layers; the check starts at i = 2.
 			if (i > 1 && allCardInfos[InDeal[i - 1]].Level != allCardInfos[index].Level)
 			{
-				yield return wait2;
+				yield return layerWait;
 			}
 		}
-		yield return wait2;
+		yield return layerWait;
 		// Turns the last written index into a count.
 		secondIndex++;
 		for (int i = 0; i < secondIndex; i++)
@@ -839,9 +839,9 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
         }
 		else
 		{
-			float temp = (nodeTrans.localPosition.x < mainHeadPos.x ? -360 : 360);
+			float delta = (nodeTrans.localPosition.x < mainHeadPos.x ? -360 : 360);
 			nodeTrans.DOLocalMove(mainHeadPos, animTime).SetEase(Ease.InBack);
-			nodeTrans.DOLocalRotate(Vector3.forward * temp, animTime, RotateMode.FastBeyond360);
+			nodeTrans.DOLocalRotate(Vector3.forward * delta, animTime, RotateMode.FastBeyond360);
 		}
 
 		// Waits only half the move so cards underneath flip while the card is still travelling.
@@ -900,9 +900,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		}
 		else
 		{
-			float x = pos.x;
 			int move = (pos.x < mainHeadPos.x ? -960 : 960);
-			pos.x = x + move;
+			pos.x += move;
 			pos.y += 200;
 		}
 		node.Trans.DOLocalMove(pos, animTime);
@@ -1110,15 +1109,15 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		// New cards are added after every existing card, so their indices continue from
 		// allCardInfos.Count.
 		int index = allCardInfos.Count;
-		for (int i = 0, index1 = index; i < InAddCount; i++)
+		for (int i = 0; i < InAddCount; i++)
 		{
 			allCardInfos.Add(new CardInfo(false, CardType.Normal, allCardInfos[splitUpperAndSubIndex]));
 			poolItems.Add(CreateCardGameObject(subParent, CardType.BackCard, path[0], Vector3.one, new Quaternion(0, 0, 0.7f, 0.7f), int.MaxValue));
-			allNodes.Add(poolItems[index1].TutorialNode);
-			allNodes[index1].Init(index1, cards[i], allCardInfos[index1], this);
+			allNodes.Add(poolItems[index].TutorialNode);
+			allNodes[index].Init(index, cards[i], allCardInfos[index], this);
 
-			allNodes[index1].Trans.DOLocalPath(path, animTime);
-			allNodes[index1].Trans.DOLocalRotate(Vector3.zero, animTime);
+			allNodes[index].Trans.DOLocalPath(path, animTime);
+			allNodes[index].Trans.DOLocalRotate(Vector3.zero, animTime);
 
 			MonoSingleton<AudioManager>.Instance.PlaySound(AudioName.CardFlip);
 
@@ -1126,7 +1125,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 
 			usableCardNum = usableCardNum + 1;
 
-			index = ++index1;
+			index++;
 		}
 		// When the stock was down to its tail, the head moves to the newest added card.
 		if (subCardInfosHead == subCardInfosTail)
