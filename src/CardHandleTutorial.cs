@@ -537,16 +537,16 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
             // Only face-up cards with nothing resting on them can be played.
             if (null == InNode.Info.UpperNodes || 0 == InNode.Info.UpperNodes.Count)
             {
-                int mainTopTemp = mainCardStack.Peek();
+                int mainTopIndex = mainCardStack.Peek();
                 CardType cardType = InNode.Info.Type;
-                CardType mainTopCardType = allCardInfos[mainTopTemp].Type;
+                CardType mainTopCardType = allCardInfos[mainTopIndex].Type;
                 switch (cardType)
                 {
                     case CardType.Normal:
                         {
                             if (mainTopCardType == CardType.Normal || mainTopCardType == CardType.TimeCard)
                             {
-                                if (CardUtility.IsMatch(InNode.Card, allNodes[mainTopTemp].Card))
+                                if (CardUtility.IsMatch(InNode.Card, allNodes[mainTopIndex].Card))
                                 {
                                     // Moves the hint text forward: the first match shows the
                                     // praise line, and a match after the stock hint shows the last
@@ -621,7 +621,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
                         {
                             // A second-elimination card takes either a matching normal or time
                             // card, or an almighty card, on top of the main pile.
-                            if (((mainTopCardType == CardType.Normal || mainTopCardType == CardType.TimeCard) && CardUtility.IsMatch(InNode.Card, allNodes[mainTopTemp].Card)) || mainTopCardType == CardType.AlmightyCard)
+                            if (((mainTopCardType == CardType.Normal || mainTopCardType == CardType.TimeCard) && CardUtility.IsMatch(InNode.Card, allNodes[mainTopIndex].Card)) || mainTopCardType == CardType.AlmightyCard)
                             {
                                 StartCoroutine(ClearSecondEliminationCardEnumerator(InNode));
                             }
@@ -952,10 +952,10 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 				{
 					if (allCardInfos[mainTop].Type == CardType.AlmightyCard || CardUtility.IsMatch(allNodes[pair.Key].Card, allNodes[mainTop].Card))
 					{
-						CardNodeTutorial temp = allNodes[pair.Key];
-						temp.Trans.DOShakeRotation(time, strength, 10, 90, true).OnComplete(() =>
+						CardNodeTutorial node = allNodes[pair.Key];
+						node.Trans.DOShakeRotation(time, strength, 10, 90, true).OnComplete(() =>
 						{
-							temp.Trans.localRotation = temp.Info.LocalRotation;
+							node.Trans.localRotation = node.Info.LocalRotation;
 						});
 					}
 				}
@@ -963,31 +963,31 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		}
 
 
-		foreach (var i in propDict)
+		foreach (var first in propDict)
 		{
-		    if (allCardInfos[i.Key].IsShow)
+		    if (allCardInfos[first.Key].IsShow)
             {
-		        if (null == allCardInfos[i.Key].UpperNodes || 0 == allCardInfos[i.Key].UpperNodes.Count)
+		        if (null == allCardInfos[first.Key].UpperNodes || 0 == allCardInfos[first.Key].UpperNodes.Count)
 		        {
-		            foreach (var j in propDict)
+		            foreach (var second in propDict)
 		            {
-		                if (i.Key != j.Key)
+		                if (first.Key != second.Key)
 		                {
-		                    if (allCardInfos[j.Key].IsShow)
+		                    if (allCardInfos[second.Key].IsShow)
 		                    {
-		                        if (null == allCardInfos[j.Key].UpperNodes || 0 == allCardInfos[j.Key].UpperNodes.Count)
+		                        if (null == allCardInfos[second.Key].UpperNodes || 0 == allCardInfos[second.Key].UpperNodes.Count)
 		                        {
-		                            if (CardUtility.IsMatch(allCardInfos[i.Key].Type, allCardInfos[j.Key].Type))
+		                            if (CardUtility.IsMatch(allCardInfos[first.Key].Type, allCardInfos[second.Key].Type))
 		                            {
-		                                CardNodeTutorial tempI = allNodes[i.Key];
-		                                tempI.Trans.DOShakeRotation(time, strength, 10, 90, true).OnComplete(() =>
+		                                CardNodeTutorial firstNode = allNodes[first.Key];
+		                                firstNode.Trans.DOShakeRotation(time, strength, 10, 90, true).OnComplete(() =>
 		                                {
-		                                    tempI.Trans.localRotation = tempI.Info.LocalRotation;
+		                                    firstNode.Trans.localRotation = firstNode.Info.LocalRotation;
 		                                });
-		                                CardNodeTutorial tempJ = allNodes[j.Key];
-		                                tempJ.Trans.DOShakeRotation(time, strength, 10, 90, true).OnComplete(() =>
+		                                CardNodeTutorial secondNode = allNodes[second.Key];
+		                                secondNode.Trans.DOShakeRotation(time, strength, 10, 90, true).OnComplete(() =>
 		                                {
-		                                    tempJ.Trans.localRotation = tempJ.Info.LocalRotation;
+		                                    secondNode.Trans.localRotation = secondNode.Info.LocalRotation;
 		                                });
 		                            }
 		                        }
@@ -1040,9 +1040,9 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
                         tutorialText.text = tutorialContent[2];
                     }
 
-                    CardPoolItem temp = CardPools.Instance.GetPoolItem(CardType.Tooltip);
-                    tooltipGameObj = UGUITools.AddChild(temp.GameObj, subParent);
-                    temp.Trans.localPosition = subHeadPos;
+                    CardPoolItem item = CardPools.Instance.GetPoolItem(CardType.Tooltip);
+                    tooltipGameObj = UGUITools.AddChild(item.GameObj, subParent);
+                    item.Trans.localPosition = subHeadPos;
                 }
                 else
                 {
