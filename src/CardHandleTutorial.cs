@@ -226,8 +226,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		cardsRootObject = Resources.Load("Prefab/Card/CardsRoot");
 		bombObject = Resources.Load("Prefab/Card/Bomb");
 
-		Transform temp = cardTrans.Find(CardParentName);
-		cardParent = (null == temp) ? UGUITools.AddChild(cardsRootObject, cardTrans).transform : temp;
+		Transform root = cardTrans.Find(CardParentName);
+		cardParent = (null == root) ? UGUITools.AddChild(cardsRootObject, cardTrans).transform : root;
 		upperParent = cardParent.Find(UpperParentName);
 		subParent = cardParent.Find(SubParentName);
 		bombParent = cardParent.Find(BombParentName);
@@ -1567,8 +1567,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 				tempIndexes.Add(pair.Key);
 			}
 		}
-		int allTemp = tempIndexes.Count;
-		for (int i = 0; i < allTemp; i++)
+		int count = tempIndexes.Count;
+		for (int i = 0; i < count; i++)
 		{
 			if (allCardInfos[tempIndexes[i]].Type == CardType.MatchBackElimination && isUseClearAllMatchProp)
 			{
@@ -1627,8 +1627,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		}
 		else
 		{
-			int allTemp = allNodes.Count;
-			for (int i = 0; i < allTemp; i++)
+			int count = allNodes.Count;
+			for (int i = 0; i < count; i++)
 			{
 				if (allCardInfos[i].IsShow)
 				{
@@ -1645,9 +1645,9 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 	{
         // Elapsed time since InitData, rounded to 0.01 seconds. Duration keeps it positive if the
         // clock changed.
-        TimeSpan time1 = new TimeSpan(DateTime.Now.Ticks);
-        TimeSpan time2 = new TimeSpan(long.Parse(LocalDynamicData.GetInstance().TimeCost));
-        TimeSpan timeSpan = time1.Subtract(time2).Duration();
+        TimeSpan nowTime = new TimeSpan(DateTime.Now.Ticks);
+        TimeSpan startTime = new TimeSpan(long.Parse(LocalDynamicData.GetInstance().TimeCost));
+        TimeSpan timeSpan = nowTime.Subtract(startTime).Duration();
         float time = (float)Math.Round(timeSpan.TotalSeconds, 2);
 
         PeltaLorLog.Instance.GpLogGuide(finishType, inLeftCardNum+string.Empty, inLeftUpperCardNum + string.Empty);
@@ -1763,11 +1763,11 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 	{
 		CardNodeTutorial oldNode = allNodes[InIndex];
 		oldNode.Info.IsShow = !oldNode.Info.IsShow;
-		CardPoolItem newNodeTemp = CreateCardGameObject(oldNode.Trans.parent, (oldNode.Info.IsShow ? CardType.Normal : CardType.BackCard), oldNode.Trans.localPosition, oldNode.Trans.localScale, oldNode.Trans.localRotation, oldNode.Trans.GetSiblingIndex());
-		allNodes[InIndex] = newNodeTemp.TutorialNode;
+		CardPoolItem newItem = CreateCardGameObject(oldNode.Trans.parent, (oldNode.Info.IsShow ? CardType.Normal : CardType.BackCard), oldNode.Trans.localPosition, oldNode.Trans.localScale, oldNode.Trans.localRotation, oldNode.Trans.GetSiblingIndex());
+		allNodes[InIndex] = newItem.TutorialNode;
 		allNodes[InIndex].Init(oldNode.Index, oldNode.CardNum, oldNode.Info, this);
 		BackGameObjectToPool(InIndex);
-		poolItems[InIndex] = newNodeTemp;
+		poolItems[InIndex] = newItem;
 		return allNodes[InIndex];
 	}
 
@@ -1831,11 +1831,11 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		p0.y += (InEndPos.y > 0 ? 2 * (540 - InEndPos.y) : 1080 - 2 * InEndPos.y);
 		p0.x = -1100;
 		Vector3 p1 = new Vector3(-1100f, 540.0f, 0);
-		Vector3 endPos = InEndPos;
-		endPos.x = -1100;
+		Vector3 middle = InEndPos;
+		middle.x = -1100;
 		data[0] = p0;
 		data[1] = p1;
-		data[2] = endPos;
+		data[2] = middle;
 		data[3] = InEndPos;
 		return data;
 	}
