@@ -1318,8 +1318,8 @@ public class CardHandle : MonoBehaviour
         // 创建的时候阻塞
         this.SetShadowActivity(true);
         float animTime = 0.8f;
-        WaitForSeconds wait1 = new WaitForSeconds(0.05f);
-        WaitForSeconds wait2 = new WaitForSeconds(0.4f);
+        WaitForSeconds cardWait = new WaitForSeconds(0.05f);
+        WaitForSeconds layerWait = new WaitForSeconds(0.4f);
         for (int oper = 0, length = InDeal.Count; oper < length; oper++)
         {
             int index = InDeal[oper];
@@ -1331,17 +1331,17 @@ public class CardHandle : MonoBehaviour
             nodeTrans.DOLocalPath(InAnimPath[index], animTime, PathType.Linear, PathMode.Full3D, 10);
             nodeTrans.DOLocalRotateQuaternion(this.allCardInfos[index].LocalRotation, animTime);
 
-            yield return wait1;
+            yield return cardWait;
 
             // Consecutive cards of different Level get an extra 0.4 s pause. The first two cards
             // never get it, since oper must exceed 1.
             if (1 < oper && this.allCardInfos[InDeal[oper - 1]].Level != this.allCardInfos[index].Level)
             {
-                yield return wait2;
+                yield return layerWait;
             }
         }
 
-        yield return wait2;
+        yield return layerWait;
 
         #region 上牌组活动处理以及初始化
         // Only face-up cards that can already be played get their entry animation.
@@ -1513,16 +1513,16 @@ public class CardHandle : MonoBehaviour
             {
                 // Peek needs a non-empty main stack. ClearSecondEliminationCardEnumerator draws a
                 // new card whenever the stack empties.
-                int tmpIndex = this.mainCardStack.Peek();
+                int mainTopIndex = this.mainCardStack.Peek();
                 CardType type = InNode.Info.Type;
-                var mainNodeType = this.allCardInfos[tmpIndex].Type;
+                var mainNodeType = this.allCardInfos[mainTopIndex].Type;
                 switch (type)
                 {
                     case CardType.Normal:
                         {
                             // A wildcard on top accepts any card and is handled in the next
                             // branch; a plain match needs a Normal top card.
-                            if (mainNodeType == CardType.Normal && CardUtility.IsMatch(InNode.Card, allNodes[tmpIndex].Card))
+                            if (mainNodeType == CardType.Normal && CardUtility.IsMatch(InNode.Card, allNodes[mainTopIndex].Card))
                             {
                                 if (type == CardType.Normal)
                                     this.backStepCount++;
@@ -1619,7 +1619,7 @@ public class CardHandle : MonoBehaviour
                         // && binds tighter than ||. This reads: (top card is Normal or TimeCard
                         // and the cards match) or the top card is a wildcard.
                         if ((mainNodeType == CardType.Normal || mainNodeType == CardType.TimeCard) &&
-                            CardUtility.IsMatch(InNode.Card, this.allNodes[tmpIndex].Card) ||
+                            CardUtility.IsMatch(InNode.Card, this.allNodes[mainTopIndex].Card) ||
                             mainNodeType == CardType.AlmightyCard)
                         {
                             this.backStepCount = 0;
@@ -1685,7 +1685,7 @@ public class CardHandle : MonoBehaviour
                     case CardType.TimeCard:
                         // A TimeCard play scores through ClearAddTimeCard, which calls
                         // AddScore(true).
-                        if (mainNodeType == CardType.Normal && CardUtility.IsMatch(InNode.Card, this.allNodes[tmpIndex].Card))
+                        if (mainNodeType == CardType.Normal && CardUtility.IsMatch(InNode.Card, this.allNodes[mainTopIndex].Card))
                         {
                             ContinueClick(InNode.Suit);
                             this.backStepCount = 0;
@@ -1733,7 +1733,7 @@ public class CardHandle : MonoBehaviour
                         break;
                     case CardType.AddNumCard:
                     case CardType.SubNumCard:
-                        if (mainNodeType == CardType.Normal && CardUtility.IsMatch(InNode.Card, this.allNodes[tmpIndex].Card))
+                        if (mainNodeType == CardType.Normal && CardUtility.IsMatch(InNode.Card, this.allNodes[mainTopIndex].Card))
                         {
                             this.backStepCount = 0;
                             this.AddScore(true);
