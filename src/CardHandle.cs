@@ -2144,9 +2144,8 @@ public class CardHandle : MonoBehaviour
         }
         else
         {
-            float x = pos.x;
             float delta = pos.x < this.mainHeadPos.x ? -960 : 960;
-            pos.x = x + delta;
+            pos.x += delta;
             pos.y += 200;
         }
         node.Trans.DOLocalMove(pos, animTime);
@@ -2190,10 +2189,10 @@ public class CardHandle : MonoBehaviour
         clock.SetParent(this.upperParent, true);
         DestroyImmediate(card.gameObject);
 
-        Transform backUp = clock.Find("trail");
-        if (null != backUp)
+        Transform trail = clock.Find("trail");
+        if (null != trail)
         {
-            backUp.gameObject.SetActive(true);
+            trail.gameObject.SetActive(true);
         }
 
         clock.DOMove(this.mainUI.ClockPos, 0.4f).SetEase(Ease.InFlash).OnComplete(() =>
