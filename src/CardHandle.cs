@@ -4031,16 +4031,16 @@ public class CardHandle : MonoBehaviour
             }
             else
             {
-                bool flag = true;
+                bool hasNoPartner = true;
                 foreach (var item in this.propDict)
                 {
                     if (CardUtility.IsMatch(allCardInfos[tmpIndex].Type, item.Value))
                     {
-                        flag = false;
+                        hasNoPartner = false;
                         break;
                     }
                 }
-                if (flag)
+                if (hasNoPartner)
                 {
                     RemovePropCard(tmpIndex);
                 }
@@ -4626,10 +4626,10 @@ public class CardHandle : MonoBehaviour
         {
             this.shadowCount--;
         }
-        bool flag = !(0 == this.shadowCount);
-        if (flag != this.shadowGameObj.activeSelf)
+        bool isActive = !(0 == this.shadowCount);
+        if (isActive != this.shadowGameObj.activeSelf)
         {
-            this.shadowGameObj.SetActive(flag);
+            this.shadowGameObj.SetActive(isActive);
         }
     }
     /// <summary>
@@ -4647,10 +4647,10 @@ public class CardHandle : MonoBehaviour
         {
             this.shadowCanvasCount--;
         }
-        bool flag = !(0 == this.shadowCanvasCount);
-        if (flag != this.shadowCanvas.enabled)
+        bool isEnabled = !(0 == this.shadowCanvasCount);
+        if (isEnabled != this.shadowCanvas.enabled)
         {
-            this.shadowCanvas.enabled = flag;
+            this.shadowCanvas.enabled = isEnabled;
         }
     }
     #endregion
@@ -5038,7 +5038,7 @@ public class CardHandle : MonoBehaviour
     {
         if (null != this.backupNode)
         {
-            var flag = false;
+            var hasMatch = false;
             // A held wildcard fits any face-up card, so all of them shake.
             if (this.backupNode.Info.Type == CardType.AlmightyCard)
             {
@@ -5046,7 +5046,7 @@ public class CardHandle : MonoBehaviour
                 {
                     this.allNodes[first.Key].PlayShakeAnim();
                 }
-                flag = true;
+                hasMatch = true;
             }
             else
             {
@@ -5054,12 +5054,12 @@ public class CardHandle : MonoBehaviour
                 {
                     if (this.allNodes[first.Key].IsMatch(this.backupNode))
                     {
-                        flag = true;
+                        hasMatch = true;
                         this.allNodes[first.Key].PlayShakeAnim();
                     }
                 }
             }
-            if (flag)
+            if (hasMatch)
             {
                 this.backupNode.PlayShakeAnim(() =>
                 {
