@@ -4706,8 +4706,8 @@ public class CardHandle : MonoBehaviour
                     // the pick.
                     if (CardPlace.Sub == oldNode.Place && 0 < this.mainCardStack.Count)
                     {
-                        int oldNodeCardNum = this.allNodes[this.mainCardStack.Peek()].CardNum;
-                        this.RemoveCardFromPool(oldNodeCardNum);
+                        int mainTopCardNum = this.allNodes[this.mainCardStack.Peek()].CardNum;
+                        this.RemoveCardFromPool(mainTopCardNum);
                     }
                     if (this.isAddCard)
                     {
@@ -4726,8 +4726,7 @@ public class CardHandle : MonoBehaviour
         else
         {
             // Turning face down drops the value from the pool, but the node keeps it.
-            int tmpCard = oldNode.CardNum;
-            this.RemoveCardFromPool(tmpCard);
+            this.RemoveCardFromPool(oldNode.CardNum);
             newNode.Init(oldNode.Index, oldNode.CardNum, oldNode.Info, oldNode.Place, this, oldNode.NextIndex);
         }
 
@@ -4755,11 +4754,11 @@ public class CardHandle : MonoBehaviour
         ////保存卡1数据
         int tmpCard = InNode1.CardNum;
         int tmpMinCard = InNode1.Card;
-        CardSuit tmpType = InNode1.Suit;
+        CardSuit tmpSuit = InNode1.Suit;
         ////修改卡1数据
         InNode1.SwapCardNum(InNode2.CardNum, InNode2.Card, InNode2.Suit);
         ////修改卡2数据
-        InNode2.SwapCardNum(tmpCard, tmpMinCard, tmpType);
+        InNode2.SwapCardNum(tmpCard, tmpMinCard, tmpSuit);
     }
 
     public void ChangeCard(int InOldCard, int InNewCard)
