@@ -3176,16 +3176,15 @@ public class CardHandle : MonoBehaviour
     }
     public void UseProp(int InId, Action<bool, int> InResultCalback)
     {
-        int usedId = InId;
         // The stored count is lowered before the effect runs. With none left, a purchase window
         // opens, and the callback reports (false, 1) after a purchase and (false, 0) on cancel.
-        int tmpCount = DynamicData.GetInstance().GetItemData(usedId).Count;
+        int tmpCount = DynamicData.GetInstance().GetItemData(InId).Count;
         if (tmpCount > 0)
         {
-            DynamicData.GetInstance().UpdateItemData(usedId, --tmpCount);
+            DynamicData.GetInstance().UpdateItemData(InId, --tmpCount);
             this.backStepCount = 0;
             // Each case maps one item ID to its prop effect, and using any prop clears undo.
-            switch (usedId)
+            switch (InId)
             {
                 case 20300003: this.isUseTooltipProps = true; this.AddTooltipHighLight(); break;
                 case 20300004: this.isNotUseFrezeProp = false; this.UsePauseTimeProps(); break;
@@ -3204,7 +3203,7 @@ public class CardHandle : MonoBehaviour
         }
         else
         {
-            MainFrontController.Instance.PopPropsWind(usedId, (int coast) =>
+            MainFrontController.Instance.PopPropsWind(InId, (int coast) =>
                 {
                     this.GoldCoastCount += coast;
                     InResultCalback(false, 1);
@@ -4307,10 +4306,10 @@ public class CardHandle : MonoBehaviour
         if (this.tmpSuits != null)
         {
             // This iterates a copy because ContinueClick can add to tmpSuits again.
-            List<CardSuit> tmpTmpSuits = new List<CardSuit>(tmpSuits.ToArray());
-            for (int i = 0; i < tmpTmpSuits.Count; i++)
+            List<CardSuit> suitsCopy = new List<CardSuit>(tmpSuits.ToArray());
+            for (int i = 0; i < suitsCopy.Count; i++)
             {
-                ContinueClick(tmpTmpSuits[i]);
+                ContinueClick(suitsCopy[i]);
             }
             this.tmpSuits.Clear();
         }
