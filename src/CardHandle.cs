@@ -1054,14 +1054,14 @@ public class CardHandle : MonoBehaviour
 
                 #region 分数数据
                 // StarScore holds "|"-separated integers; Convert.ToInt32 throws on anything else.
-                string[] level = currentLevelData.StarScore.Split('|');
-                int count = level.Length;
+                string[] starScoreTexts = currentLevelData.StarScore.Split('|');
+                int count = starScoreTexts.Length;
                 if (count > 0)
                 {
                     int[] Scores = new int[count];
                     for (int i = 0; i < count; i++)
                     {
-                        Scores[i] = Convert.ToInt32(level[i]);
+                        Scores[i] = Convert.ToInt32(starScoreTexts[i]);
                     }
                     this.mainUI.InitScore(Scores);
                 }
@@ -2941,14 +2941,14 @@ public class CardHandle : MonoBehaviour
         {
             TimeSpan nowTime = new TimeSpan(DateTime.Now.Ticks);
 
-            TimeSpan mDate = new TimeSpan(Int64.Parse(Assets.Scripts.Data.LocalDynamicData.GetInstance().TimeCost));
+            TimeSpan startTime = new TimeSpan(Int64.Parse(Assets.Scripts.Data.LocalDynamicData.GetInstance().TimeCost));
             // Elapsed time runs from the tick count stored in InitData. Duration keeps it
             // non-negative, and it is rounded to hundredths of a second.
-            TimeSpan reduce = nowTime.Subtract(mDate).Duration();
-            float cutTime = (float)Math.Round(reduce.TotalSeconds, 2);
+            TimeSpan elapsed = nowTime.Subtract(startTime).Duration();
+            float cutTime = (float)Math.Round(elapsed.TotalSeconds, 2);
 
-            Level levelInfo = StaticData.GetInstance().GetLevelById(LocalDynamicData.GetInstance().CurrentLevel);
-            int starCount = StaticData.GetInstance().GetLevelStar(levelInfo, trueScore);
+            Level level = StaticData.GetInstance().GetLevelById(LocalDynamicData.GetInstance().CurrentLevel);
+            int starCount = StaticData.GetInstance().GetLevelStar(level, trueScore);
 
             Assets.PeltaLor.utils.PeltaLorLog.Instance.GpLogGameTime(cutTime.ToString(),
             Assets.Scripts.Data.LocalDynamicData.GetInstance().CurrentLevel, 0, leftCardNum, this.allUpperCardDict.Count, 0, starCount);
@@ -2966,15 +2966,15 @@ public class CardHandle : MonoBehaviour
         int id = LocalDynamicData.GetInstance().CurrentLevel;
         TimeSpan nowTime = new System.TimeSpan(DateTime.Now.Ticks);
 
-        TimeSpan mDate = new TimeSpan(Int64.Parse(LocalDynamicData.GetInstance().TimeCost));
-        TimeSpan reduce = nowTime.Subtract(mDate).Duration();
+        TimeSpan startTime = new TimeSpan(Int64.Parse(LocalDynamicData.GetInstance().TimeCost));
+        TimeSpan elapsed = nowTime.Subtract(startTime).Duration();
 
-        float cutTime = (float)Math.Round(reduce.TotalSeconds, 2);
+        float cutTime = (float)Math.Round(elapsed.TotalSeconds, 2);
 
         if (!string.Empty.Equals(Assets.PeltaLor.FireBaseManager.LoginManager.UserId))
         {
-            Level levelInfo = StaticData.GetInstance().GetLevelById(LocalDynamicData.GetInstance().CurrentLevel);
-            int star = StaticData.GetInstance().GetLevelStar(levelInfo, trueScore);
+            Level level = StaticData.GetInstance().GetLevelById(LocalDynamicData.GetInstance().CurrentLevel);
+            int star = StaticData.GetInstance().GetLevelStar(level, trueScore);
 
             Assets.PeltaLor.utils.PeltaLorLog.Instance.GpLogGameTime(cutTime.ToString(),
                 LocalDynamicData.GetInstance().CurrentLevel, 1, leftCardNum, 0, trueScore, star);

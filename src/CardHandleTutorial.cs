@@ -1647,8 +1647,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
         // clock changed.
         TimeSpan nowTime = new TimeSpan(DateTime.Now.Ticks);
         TimeSpan startTime = new TimeSpan(long.Parse(LocalDynamicData.GetInstance().TimeCost));
-        TimeSpan timeSpan = nowTime.Subtract(startTime).Duration();
-        float time = (float)Math.Round(timeSpan.TotalSeconds, 2);
+        TimeSpan elapsed = nowTime.Subtract(startTime).Duration();
+        float time = (float)Math.Round(elapsed.TotalSeconds, 2);
 
         PeltaLorLog.Instance.GpLogGuide(finishType, inLeftCardNum+string.Empty, inLeftUpperCardNum + string.Empty);
         EventTracker.Instance()
