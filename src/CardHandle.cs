@@ -492,7 +492,7 @@ public class CardHandle : MonoBehaviour
     /// <summary>
     /// 单回合奖励金额
     /// </summary>
-    private int tmpGold;
+    private int playGold;
     #endregion
 
     #region 提示开关
@@ -1070,7 +1070,7 @@ public class CardHandle : MonoBehaviour
                 #endregion
 
                 #region 结算数据
-                this.tmpGold = 0;
+                this.playGold = 0;
                 #endregion
 
                 #region 猫咪时光
@@ -1830,15 +1830,15 @@ public class CardHandle : MonoBehaviour
     private void ShowCardAnimation(int index)
     {
         bool isAddCoin = false;
-        // tmpGold is cleared only when the streak breaks, not between plays, so each play pays the
+        // playGold is cleared only when the streak breaks, not between plays, so each play pays the
         // running total. Example with CardRemoveInitial 1 and CardRemovePara 1: the first three
         // plays of a streak pay 1, 3 and 6 gold.
-        this.tmpGold += Mathf.RoundToInt(currentLevelData.CardRemoveInitial *
+        this.playGold += Mathf.RoundToInt(currentLevelData.CardRemoveInitial *
                     Mathf.Pow(this.continueTime, this.currentLevelData.CardRemovePara));
-        if (this.tmpGold > 0)
+        if (this.playGold > 0)
         {
-            this.removeCardGold += this.tmpGold;
-            base.StartCoroutine(this.AddGoldIEnumerator(this.tmpGold, index));
+            this.removeCardGold += this.playGold;
+            base.StartCoroutine(this.AddGoldIEnumerator(this.playGold, index));
             isAddCoin = true;
         }
         //当连续消除次数>2时显示连动动画
@@ -3072,9 +3072,9 @@ public class CardHandle : MonoBehaviour
     /// </summary>
     private void InterruptAddScoreContinueTime()
     {
-        // Clearing tmpGold as well restarts the running total that each play pays out.
+        // Clearing playGold as well restarts the running total that each play pays out.
         this.ContinueTime = 0;
-        this.tmpGold = 0;
+        this.playGold = 0;
     }
     /// <summary>
     /// 过关结算
