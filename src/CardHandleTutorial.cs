@@ -363,7 +363,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		allCardInfos = new List<CardInfo>(cardMaxNum * 2);
 		poolItems = new List<CardPoolItem>();
 
-		Dictionary<int, Vector3[]> InAnimPath = new Dictionary<int, Vector3[]>(cardMaxNum);
+		Dictionary<int, Vector3[]> animPath = new Dictionary<int, Vector3[]>(cardMaxNum);
 		Vector3 outScreenPos = new Vector3(-1200, -410, 0);
 
 		// i walks all slots, k walks cardNum, and j walks the sorted joker slots.
@@ -373,8 +373,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 			{
 				allCardInfos.Add(InInfo[i]);
 
-				InAnimPath.Add(i, CardUtility.CalculateThirdOrderBezierPathCard(20, CalcutePos(allCardInfos[i].LocalPosition)));
-				poolItems.Add(CreateCardGameObject(upperParent, (allCardInfos[i].IsShow ? allCardInfos[i].Type : CardType.BackCard), InAnimPath[i][0], allCardInfos[i].LocalScale, Quaternion.identity, allCardInfos[i].SiblingIndex));
+				animPath.Add(i, CardUtility.CalculateThirdOrderBezierPathCard(20, CalcutePos(allCardInfos[i].LocalPosition)));
+				poolItems.Add(CreateCardGameObject(upperParent, (allCardInfos[i].IsShow ? allCardInfos[i].Type : CardType.BackCard), animPath[i][0], allCardInfos[i].LocalScale, Quaternion.identity, allCardInfos[i].SiblingIndex));
 				if (allCardInfos[i].IsShow)
 				{
 					frontUpperCardDict.Add(i, 0);
@@ -419,7 +419,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		subHeadPos = allCardInfos[subCardInfosHead].LocalPosition;
 
 		AddTooltipHighLight();
-		StartCoroutine(UpperCardAnimEnumerator(InDeal, InAnimPath));
+		StartCoroutine(UpperCardAnimEnumerator(InDeal, animPath));
 		StartCoroutine(SubAndMainCardAnimEnumerator());
 	}
 	private IEnumerator UpperCardAnimEnumerator(int[] InDeal, Dictionary<int, Vector3[]> InAnimPath)
