@@ -492,7 +492,7 @@ public class CardHandle : MonoBehaviour
     /// <summary>
     /// 单回合奖励金额
     /// </summary>
-    private int tmpGold;
+    private int playGold;
     #endregion
 
     #region 提示开关
@@ -670,7 +670,7 @@ public class CardHandle : MonoBehaviour
         anim.state.SetAnimation(0, "animation", true);
         // The guide runs for IDs above 10010001 whose last four digits are 1. The scene is built
         // only after the guide ends or is skipped.
-        if (levelId > 10010001 && levelId % 10000 == 1)
+        if (levelId > Constants.LEVEL_1 && levelId % 10000 == 1)
         {
             // Cleared when the animation completes, so a later skip click cannot build the scene a
             // second time.
@@ -1054,14 +1054,14 @@ public class CardHandle : MonoBehaviour
 
                 #region 分数数据
                 // StarScore holds "|"-separated integers; Convert.ToInt32 throws on anything else.
-                string[] level = currentLevelData.StarScore.Split('|');
-                int count = level.Length;
+                string[] starScoreTexts = currentLevelData.StarScore.Split('|');
+                int count = starScoreTexts.Length;
                 if (count > 0)
                 {
                     int[] Scores = new int[count];
                     for (int i = 0; i < count; i++)
                     {
-                        Scores[i] = Convert.ToInt32(level[i]);
+                        Scores[i] = Convert.ToInt32(starScoreTexts[i]);
                     }
                     this.mainUI.InitScore(Scores);
                 }
@@ -1070,7 +1070,7 @@ public class CardHandle : MonoBehaviour
                 #endregion
 
                 #region 结算数据
-                this.tmpGold = 0;
+                this.playGold = 0;
                 #endregion
 
                 #region 猫咪时光
@@ -1318,8 +1318,8 @@ public class CardHandle : MonoBehaviour
         // 创建的时候阻塞
         this.SetShadowActivity(true);
         float animTime = 0.8f;
-        WaitForSeconds wait1 = new WaitForSeconds(0.05f);
-        WaitForSeconds wait2 = new WaitForSeconds(0.4f);
+        WaitForSeconds cardWait = new WaitForSeconds(0.05f);
+        WaitForSeconds layerWait = new WaitForSeconds(0.4f);
         for (int oper = 0, length = InDeal.Count; oper < length; oper++)
         {
             int index = InDeal[oper];
@@ -1331,17 +1331,17 @@ public class CardHandle : MonoBehaviour
             nodeTrans.DOLocalPath(InAnimPath[index], animTime, PathType.Linear, PathMode.Full3D, 10);
             nodeTrans.DOLocalRotateQuaternion(this.allCardInfos[index].LocalRotation, animTime);
 
-            yield return wait1;
+            yield return cardWait;
 
             // Consecutive cards of different Level get an extra 0.4 s pause. The first two cards
             // never get it, since oper must exceed 1.
             if (1 < oper && this.allCardInfos[InDeal[oper - 1]].Level != this.allCardInfos[index].Level)
             {
-                yield return wait2;
+                yield return layerWait;
             }
         }
 
-        yield return wait2;
+        yield return layerWait;
 
         #region 上牌组活动处理以及初始化
         // Only face-up cards that can already be played get their entry animation.
@@ -1513,16 +1513,16 @@ public class CardHandle : MonoBehaviour
             {
                 // Peek needs a non-empty main stack. ClearSecondEliminationCardEnumerator draws a
                 // new card whenever the stack empties.
-                int tmpIndex = this.mainCardStack.Peek();
+                int mainTopIndex = this.mainCardStack.Peek();
                 CardType type = InNode.Info.Type;
-                var mainNodeType = this.allCardInfos[tmpIndex].Type;
+                var mainNodeType = this.allCardInfos[mainTopIndex].Type;
                 switch (type)
                 {
                     case CardType.Normal:
                         {
                             // A wildcard on top accepts any card and is handled in the next
                             // branch; a plain match needs a Normal top card.
-                            if (mainNodeType == CardType.Normal && CardUtility.IsMatch(InNode.Card, allNodes[tmpIndex].Card))
+                            if (mainNodeType == CardType.Normal && CardUtility.IsMatch(InNode.Card, allNodes[mainTopIndex].Card))
                             {
                                 if (type == CardType.Normal)
                                     this.backStepCount++;
@@ -1619,7 +1619,7 @@ public class CardHandle : MonoBehaviour
                         // && binds tighter than ||. This reads: (top card is Normal or TimeCard
                         // and the cards match) or the top card is a wildcard.
                         if ((mainNodeType == CardType.Normal || mainNodeType == CardType.TimeCard) &&
-                            CardUtility.IsMatch(InNode.Card, this.allNodes[tmpIndex].Card) ||
+                            CardUtility.IsMatch(InNode.Card, this.allNodes[mainTopIndex].Card) ||
                             mainNodeType == CardType.AlmightyCard)
                         {
                             this.backStepCount = 0;
@@ -1685,7 +1685,7 @@ public class CardHandle : MonoBehaviour
                     case CardType.TimeCard:
                         // A TimeCard play scores through ClearAddTimeCard, which calls
                         // AddScore(true).
-                        if (mainNodeType == CardType.Normal && CardUtility.IsMatch(InNode.Card, this.allNodes[tmpIndex].Card))
+                        if (mainNodeType == CardType.Normal && CardUtility.IsMatch(InNode.Card, this.allNodes[mainTopIndex].Card))
                         {
                             ContinueClick(InNode.Suit);
                             this.backStepCount = 0;
@@ -1733,7 +1733,7 @@ public class CardHandle : MonoBehaviour
                         break;
                     case CardType.AddNumCard:
                     case CardType.SubNumCard:
-                        if (mainNodeType == CardType.Normal && CardUtility.IsMatch(InNode.Card, this.allNodes[tmpIndex].Card))
+                        if (mainNodeType == CardType.Normal && CardUtility.IsMatch(InNode.Card, this.allNodes[mainTopIndex].Card))
                         {
                             this.backStepCount = 0;
                             this.AddScore(true);
@@ -1830,15 +1830,15 @@ public class CardHandle : MonoBehaviour
     private void ShowCardAnimation(int index)
     {
         bool isAddCoin = false;
-        // tmpGold is cleared only when the streak breaks, not between plays, so each play pays the
+        // playGold is cleared only when the streak breaks, not between plays, so each play pays the
         // running total. Example with CardRemoveInitial 1 and CardRemovePara 1: the first three
         // plays of a streak pay 1, 3 and 6 gold.
-        this.tmpGold += Mathf.RoundToInt(currentLevelData.CardRemoveInitial *
+        this.playGold += Mathf.RoundToInt(currentLevelData.CardRemoveInitial *
                     Mathf.Pow(this.continueTime, this.currentLevelData.CardRemovePara));
-        if (this.tmpGold > 0)
+        if (this.playGold > 0)
         {
-            this.removeCardGold += this.tmpGold;
-            base.StartCoroutine(this.AddGoldIEnumerator(this.tmpGold, index));
+            this.removeCardGold += this.playGold;
+            base.StartCoroutine(this.AddGoldIEnumerator(this.playGold, index));
             isAddCoin = true;
         }
         //当连续消除次数>2时显示连动动画
@@ -2144,9 +2144,8 @@ public class CardHandle : MonoBehaviour
         }
         else
         {
-            float x = pos.x;
             float delta = pos.x < this.mainHeadPos.x ? -960 : 960;
-            pos.x = x + delta;
+            pos.x += delta;
             pos.y += 200;
         }
         node.Trans.DOLocalMove(pos, animTime);
@@ -2190,10 +2189,10 @@ public class CardHandle : MonoBehaviour
         clock.SetParent(this.upperParent, true);
         DestroyImmediate(card.gameObject);
 
-        Transform backUp = clock.Find("trail");
-        if (null != backUp)
+        Transform trail = clock.Find("trail");
+        if (null != trail)
         {
-            backUp.gameObject.SetActive(true);
+            trail.gameObject.SetActive(true);
         }
 
         clock.DOMove(this.mainUI.ClockPos, 0.4f).SetEase(Ease.InFlash).OnComplete(() =>
@@ -2942,14 +2941,14 @@ public class CardHandle : MonoBehaviour
         {
             TimeSpan nowTime = new TimeSpan(DateTime.Now.Ticks);
 
-            TimeSpan mDate = new TimeSpan(Int64.Parse(Assets.Scripts.Data.LocalDynamicData.GetInstance().TimeCost));
+            TimeSpan startTime = new TimeSpan(Int64.Parse(Assets.Scripts.Data.LocalDynamicData.GetInstance().TimeCost));
             // Elapsed time runs from the tick count stored in InitData. Duration keeps it
             // non-negative, and it is rounded to hundredths of a second.
-            TimeSpan reduce = nowTime.Subtract(mDate).Duration();
-            float cutTime = (float)Math.Round(reduce.TotalSeconds, 2);
+            TimeSpan elapsed = nowTime.Subtract(startTime).Duration();
+            float cutTime = (float)Math.Round(elapsed.TotalSeconds, 2);
 
-            Level levelInfo = StaticData.GetInstance().GetLevelById(LocalDynamicData.GetInstance().CurrentLevel);
-            int starCount = StaticData.GetInstance().GetLevelStar(levelInfo, trueScore);
+            Level level = StaticData.GetInstance().GetLevelById(LocalDynamicData.GetInstance().CurrentLevel);
+            int starCount = StaticData.GetInstance().GetLevelStar(level, trueScore);
 
             Assets.PeltaLor.utils.PeltaLorLog.Instance.GpLogGameTime(cutTime.ToString(),
             Assets.Scripts.Data.LocalDynamicData.GetInstance().CurrentLevel, 0, leftCardNum, this.allUpperCardDict.Count, 0, starCount);
@@ -2967,15 +2966,15 @@ public class CardHandle : MonoBehaviour
         int id = LocalDynamicData.GetInstance().CurrentLevel;
         TimeSpan nowTime = new System.TimeSpan(DateTime.Now.Ticks);
 
-        TimeSpan mDate = new TimeSpan(Int64.Parse(LocalDynamicData.GetInstance().TimeCost));
-        TimeSpan reduce = nowTime.Subtract(mDate).Duration();
+        TimeSpan startTime = new TimeSpan(Int64.Parse(LocalDynamicData.GetInstance().TimeCost));
+        TimeSpan elapsed = nowTime.Subtract(startTime).Duration();
 
-        float cutTime = (float)Math.Round(reduce.TotalSeconds, 2);
+        float cutTime = (float)Math.Round(elapsed.TotalSeconds, 2);
 
         if (!string.Empty.Equals(Assets.PeltaLor.FireBaseManager.LoginManager.UserId))
         {
-            Level levelInfo = StaticData.GetInstance().GetLevelById(LocalDynamicData.GetInstance().CurrentLevel);
-            int star = StaticData.GetInstance().GetLevelStar(levelInfo, trueScore);
+            Level level = StaticData.GetInstance().GetLevelById(LocalDynamicData.GetInstance().CurrentLevel);
+            int star = StaticData.GetInstance().GetLevelStar(level, trueScore);
 
             Assets.PeltaLor.utils.PeltaLorLog.Instance.GpLogGameTime(cutTime.ToString(),
                 LocalDynamicData.GetInstance().CurrentLevel, 1, leftCardNum, 0, trueScore, star);
@@ -3073,9 +3072,9 @@ public class CardHandle : MonoBehaviour
     /// </summary>
     private void InterruptAddScoreContinueTime()
     {
-        // Clearing tmpGold as well restarts the running total that each play pays out.
+        // Clearing playGold as well restarts the running total that each play pays out.
         this.ContinueTime = 0;
-        this.tmpGold = 0;
+        this.playGold = 0;
     }
     /// <summary>
     /// 过关结算
@@ -3177,16 +3176,15 @@ public class CardHandle : MonoBehaviour
     }
     public void UseProp(int InId, Action<bool, int> InResultCalback)
     {
-        int usedId = InId;
         // The stored count is lowered before the effect runs. With none left, a purchase window
         // opens, and the callback reports (false, 1) after a purchase and (false, 0) on cancel.
-        int tmpCount = DynamicData.GetInstance().GetItemData(usedId).Count;
+        int tmpCount = DynamicData.GetInstance().GetItemData(InId).Count;
         if (tmpCount > 0)
         {
-            DynamicData.GetInstance().UpdateItemData(usedId, --tmpCount);
+            DynamicData.GetInstance().UpdateItemData(InId, --tmpCount);
             this.backStepCount = 0;
             // Each case maps one item ID to its prop effect, and using any prop clears undo.
-            switch (usedId)
+            switch (InId)
             {
                 case 20300003: this.isUseTooltipProps = true; this.AddTooltipHighLight(); break;
                 case 20300004: this.isNotUseFrezeProp = false; this.UsePauseTimeProps(); break;
@@ -3205,7 +3203,7 @@ public class CardHandle : MonoBehaviour
         }
         else
         {
-            MainFrontController.Instance.PopPropsWind(usedId, (int coast) =>
+            MainFrontController.Instance.PopPropsWind(InId, (int coast) =>
                 {
                     this.GoldCoastCount += coast;
                     InResultCalback(false, 1);
@@ -4032,16 +4030,16 @@ public class CardHandle : MonoBehaviour
             }
             else
             {
-                bool flag = true;
+                bool hasNoPartner = true;
                 foreach (var item in this.propDict)
                 {
                     if (CardUtility.IsMatch(allCardInfos[tmpIndex].Type, item.Value))
                     {
-                        flag = false;
+                        hasNoPartner = false;
                         break;
                     }
                 }
-                if (flag)
+                if (hasNoPartner)
                 {
                     RemovePropCard(tmpIndex);
                 }
@@ -4308,10 +4306,10 @@ public class CardHandle : MonoBehaviour
         if (this.tmpSuits != null)
         {
             // This iterates a copy because ContinueClick can add to tmpSuits again.
-            List<CardSuit> tmpTmpSuits = new List<CardSuit>(tmpSuits.ToArray());
-            for (int i = 0; i < tmpTmpSuits.Count; i++)
+            List<CardSuit> suitsCopy = new List<CardSuit>(tmpSuits.ToArray());
+            for (int i = 0; i < suitsCopy.Count; i++)
             {
-                ContinueClick(tmpTmpSuits[i]);
+                ContinueClick(suitsCopy[i]);
             }
             this.tmpSuits.Clear();
         }
@@ -4627,10 +4625,10 @@ public class CardHandle : MonoBehaviour
         {
             this.shadowCount--;
         }
-        bool flag = !(0 == this.shadowCount);
-        if (flag != this.shadowGameObj.activeSelf)
+        bool isActive = !(0 == this.shadowCount);
+        if (isActive != this.shadowGameObj.activeSelf)
         {
-            this.shadowGameObj.SetActive(flag);
+            this.shadowGameObj.SetActive(isActive);
         }
     }
     /// <summary>
@@ -4648,10 +4646,10 @@ public class CardHandle : MonoBehaviour
         {
             this.shadowCanvasCount--;
         }
-        bool flag = !(0 == this.shadowCanvasCount);
-        if (flag != this.shadowCanvas.enabled)
+        bool isEnabled = !(0 == this.shadowCanvasCount);
+        if (isEnabled != this.shadowCanvas.enabled)
         {
-            this.shadowCanvas.enabled = flag;
+            this.shadowCanvas.enabled = isEnabled;
         }
     }
     #endregion
@@ -4707,8 +4705,8 @@ public class CardHandle : MonoBehaviour
                     // the pick.
                     if (CardPlace.Sub == oldNode.Place && 0 < this.mainCardStack.Count)
                     {
-                        int oldNodeCardNum = this.allNodes[this.mainCardStack.Peek()].CardNum;
-                        this.RemoveCardFromPool(oldNodeCardNum);
+                        int mainTopCardNum = this.allNodes[this.mainCardStack.Peek()].CardNum;
+                        this.RemoveCardFromPool(mainTopCardNum);
                     }
                     if (this.isAddCard)
                     {
@@ -4727,8 +4725,7 @@ public class CardHandle : MonoBehaviour
         else
         {
             // Turning face down drops the value from the pool, but the node keeps it.
-            int tmpCard = oldNode.CardNum;
-            this.RemoveCardFromPool(tmpCard);
+            this.RemoveCardFromPool(oldNode.CardNum);
             newNode.Init(oldNode.Index, oldNode.CardNum, oldNode.Info, oldNode.Place, this, oldNode.NextIndex);
         }
 
@@ -4756,11 +4753,11 @@ public class CardHandle : MonoBehaviour
         ////保存卡1数据
         int tmpCard = InNode1.CardNum;
         int tmpMinCard = InNode1.Card;
-        CardSuit tmpType = InNode1.Suit;
+        CardSuit tmpSuit = InNode1.Suit;
         ////修改卡1数据
         InNode1.SwapCardNum(InNode2.CardNum, InNode2.Card, InNode2.Suit);
         ////修改卡2数据
-        InNode2.SwapCardNum(tmpCard, tmpMinCard, tmpType);
+        InNode2.SwapCardNum(tmpCard, tmpMinCard, tmpSuit);
     }
 
     public void ChangeCard(int InOldCard, int InNewCard)
@@ -5039,7 +5036,7 @@ public class CardHandle : MonoBehaviour
     {
         if (null != this.backupNode)
         {
-            var flag = false;
+            var hasMatch = false;
             // A held wildcard fits any face-up card, so all of them shake.
             if (this.backupNode.Info.Type == CardType.AlmightyCard)
             {
@@ -5047,7 +5044,7 @@ public class CardHandle : MonoBehaviour
                 {
                     this.allNodes[first.Key].PlayShakeAnim();
                 }
-                flag = true;
+                hasMatch = true;
             }
             else
             {
@@ -5055,12 +5052,12 @@ public class CardHandle : MonoBehaviour
                 {
                     if (this.allNodes[first.Key].IsMatch(this.backupNode))
                     {
-                        flag = true;
+                        hasMatch = true;
                         this.allNodes[first.Key].PlayShakeAnim();
                     }
                 }
             }
-            if (flag)
+            if (hasMatch)
             {
                 this.backupNode.PlayShakeAnim(() =>
                 {

@@ -178,7 +178,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		spine.Initialize(true);
 		MeshRenderer mr = spine.GetComponent<MeshRenderer>();
 		// Draws the background behind the cards.
-		mr.sortingOrder = -1;
+		mr.sortingOrder = Framework.Define.ConstValue.UnderDeffaultOIL;
 		spine.state.SetAnimation(0, "animation", true);
 
 		tempTrans = uiAboveTheCard.Find("BottomCenter/Back");
@@ -226,8 +226,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		cardsRootObject = Resources.Load("Prefab/Card/CardsRoot");
 		bombObject = Resources.Load("Prefab/Card/Bomb");
 
-		Transform temp = cardTrans.Find(CardParentName);
-		cardParent = (null == temp) ? UGUITools.AddChild(cardsRootObject, cardTrans).transform : temp;
+		Transform root = cardTrans.Find(CardParentName);
+		cardParent = (null == root) ? UGUITools.AddChild(cardsRootObject, cardTrans).transform : root;
 		upperParent = cardParent.Find(UpperParentName);
 		subParent = cardParent.Find(SubParentName);
 		bombParent = cardParent.Find(BombParentName);
@@ -236,7 +236,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 
 		shuffle = new Shuffle();
 		// This level id selects the tutorial level's configuration.
-		InitData(10000000);
+		InitData(Constants.LEVEL_0);
 	}
 
 	protected override void OnEnable()
@@ -363,7 +363,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		allCardInfos = new List<CardInfo>(cardMaxNum * 2);
 		poolItems = new List<CardPoolItem>();
 
-		Dictionary<int, Vector3[]> InAnimPath = new Dictionary<int, Vector3[]>(cardMaxNum);
+		Dictionary<int, Vector3[]> animPath = new Dictionary<int, Vector3[]>(cardMaxNum);
 		Vector3 outScreenPos = new Vector3(-1200, -410, 0);
 
 		// i walks all slots, k walks cardNum, and j walks the sorted joker slots.
@@ -373,8 +373,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 			{
 				allCardInfos.Add(InInfo[i]);
 
-				InAnimPath.Add(i, CardUtility.CalculateThirdOrderBezierPathCard(20, CalcutePos(allCardInfos[i].LocalPosition)));
-				poolItems.Add(CreateCardGameObject(upperParent, (allCardInfos[i].IsShow ? allCardInfos[i].Type : CardType.BackCard), InAnimPath[i][0], allCardInfos[i].LocalScale, Quaternion.identity, allCardInfos[i].SiblingIndex));
+				animPath.Add(i, CardUtility.CalculateThirdOrderBezierPathCard(20, CalcutePos(allCardInfos[i].LocalPosition)));
+				poolItems.Add(CreateCardGameObject(upperParent, (allCardInfos[i].IsShow ? allCardInfos[i].Type : CardType.BackCard), animPath[i][0], allCardInfos[i].LocalScale, Quaternion.identity, allCardInfos[i].SiblingIndex));
 				if (allCardInfos[i].IsShow)
 				{
 					frontUpperCardDict.Add(i, 0);
@@ -404,7 +404,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 			allNodes.Add(poolItems[i].TutorialNode);
 			// Only card types that show a face value take the next value from cardNum; every other
 			// card gets -100.
-			allNodes[i].Init(i, ((int)allCardInfos[i].Type == (int)CardType.Normal || allCardInfos[i].Type == CardType.SecondElimination || allCardInfos[i].Type == CardType.SecondMatchFrontElimination) ? cardNum[k++] : -100, allCardInfos[i], this);
+			allNodes[i].Init(i, (allCardInfos[i].Type == CardType.Normal || allCardInfos[i].Type == CardType.SecondElimination || allCardInfos[i].Type == CardType.SecondMatchFrontElimination) ? cardNum[k++] : -100, allCardInfos[i], this);
 
 			if (allCardInfos[i].Type == CardType.MatchBackElimination
 				|| allCardInfos[i].Type == CardType.MatchFrontElimination
@@ -419,7 +419,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		subHeadPos = allCardInfos[subCardInfosHead].LocalPosition;
 
 		AddTooltipHighLight();
-		StartCoroutine(UpperCardAnimEnumerator(InDeal, InAnimPath));
+		StartCoroutine(UpperCardAnimEnumerator(InDeal, animPath));
 		StartCoroutine(SubAndMainCardAnimEnumerator());
 	}
 	private IEnumerator UpperCardAnimEnumerator(int[] InDeal, Dictionary<int, Vector3[]> InAnimPath)
@@ -428,8 +428,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 
 		float animTime = 0.8f;
 
-		WaitForSeconds wait1 = new WaitForSeconds(0.05f);
-		WaitForSeconds wait2 = new WaitForSeconds(0.4f);
+		WaitForSeconds cardWait = new WaitForSeconds(0.05f);
+		WaitForSeconds layerWait = new WaitForSeconds(0.4f);
 
 		// Sized for at most five face-up second-elimination cards in the deal.
 		int[] secondIndexes = new int[5];
@@ -445,14 +445,14 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 			{
 				secondIndexes[++secondIndex] = index;
 			}
-			yield return wait1;
+			yield return cardWait;
 			// An extra pause is added between layers; the check starts at i = 2.
 			if (i > 1 && allCardInfos[InDeal[i - 1]].Level != allCardInfos[index].Level)
 			{
-				yield return wait2;
+				yield return layerWait;
 			}
 		}
-		yield return wait2;
+		yield return layerWait;
 		// Turns the last written index into a count.
 		secondIndex++;
 		for (int i = 0; i < secondIndex; i++)
@@ -537,16 +537,16 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
             // Only face-up cards with nothing resting on them can be played.
             if (null == InNode.Info.UpperNodes || 0 == InNode.Info.UpperNodes.Count)
             {
-                int mainTopTemp = mainCardStack.Peek();
+                int mainTopIndex = mainCardStack.Peek();
                 CardType cardType = InNode.Info.Type;
-                CardType mainTopCardType = allCardInfos[mainTopTemp].Type;
+                CardType mainTopCardType = allCardInfos[mainTopIndex].Type;
                 switch (cardType)
                 {
                     case CardType.Normal:
                         {
                             if (mainTopCardType == CardType.Normal || mainTopCardType == CardType.TimeCard)
                             {
-                                if (CardUtility.IsMatch(InNode.Card, allNodes[mainTopTemp].Card))
+                                if (CardUtility.IsMatch(InNode.Card, allNodes[mainTopIndex].Card))
                                 {
                                     // Moves the hint text forward: the first match shows the
                                     // praise line, and a match after the stock hint shows the last
@@ -581,7 +581,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
                                     // Picks the streak sound from continueTime and caps it at
                                     // Streaks10.
                                     AudioName audioName = AudioName.Streaks1 + (continueTime - 1);
-                                    if ((int)audioName > (int)AudioName.Streaks10)
+                                    if (audioName > AudioName.Streaks10)
                                     {
                                         audioName = AudioName.Streaks10;
                                     }
@@ -621,7 +621,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
                         {
                             // A second-elimination card takes either a matching normal or time
                             // card, or an almighty card, on top of the main pile.
-                            if (((mainTopCardType == CardType.Normal || mainTopCardType == CardType.TimeCard) && CardUtility.IsMatch(InNode.Card, allNodes[mainTopTemp].Card)) || mainTopCardType == CardType.AlmightyCard)
+                            if (((mainTopCardType == CardType.Normal || mainTopCardType == CardType.TimeCard) && CardUtility.IsMatch(InNode.Card, allNodes[mainTopIndex].Card)) || mainTopCardType == CardType.AlmightyCard)
                             {
                                 StartCoroutine(ClearSecondEliminationCardEnumerator(InNode));
                             }
@@ -793,7 +793,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 
 		// Only normal stock cards take one from the usable count; for a special card the buttons
 		// show only when it is the last child left in the stock.
-		if ((int)allCardInfos[subCardInfosHead].Type == (int)CardType.Normal)
+		if (allCardInfos[subCardInfosHead].Type == CardType.Normal)
 		{
 			usableCardNum -= 1;
 		}
@@ -839,9 +839,9 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
         }
 		else
 		{
-			float temp = (nodeTrans.localPosition.x < mainHeadPos.x ? -360 : 360);
+			float delta = (nodeTrans.localPosition.x < mainHeadPos.x ? -360 : 360);
 			nodeTrans.DOLocalMove(mainHeadPos, animTime).SetEase(Ease.InBack);
-			nodeTrans.DOLocalRotate(Vector3.forward * temp, animTime, RotateMode.FastBeyond360);
+			nodeTrans.DOLocalRotate(Vector3.forward * delta, animTime, RotateMode.FastBeyond360);
 		}
 
 		// Waits only half the move so cards underneath flip while the card is still travelling.
@@ -900,9 +900,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		}
 		else
 		{
-			float x = pos.x;
 			int move = (pos.x < mainHeadPos.x ? -960 : 960);
-			pos.x = x + move;
+			pos.x += move;
 			pos.y += 200;
 		}
 		node.Trans.DOLocalMove(pos, animTime);
@@ -953,10 +952,10 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 				{
 					if (allCardInfos[mainTop].Type == CardType.AlmightyCard || CardUtility.IsMatch(allNodes[pair.Key].Card, allNodes[mainTop].Card))
 					{
-						CardNodeTutorial temp = allNodes[pair.Key];
-						temp.Trans.DOShakeRotation(time, strength, 10, 90, true).OnComplete(() =>
+						CardNodeTutorial node = allNodes[pair.Key];
+						node.Trans.DOShakeRotation(time, strength, 10, 90, true).OnComplete(() =>
 						{
-							temp.Trans.localRotation = temp.Info.LocalRotation;
+							node.Trans.localRotation = node.Info.LocalRotation;
 						});
 					}
 				}
@@ -964,31 +963,31 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		}
 
 
-		foreach (var i in propDict)
+		foreach (var first in propDict)
 		{
-		    if (allCardInfos[i.Key].IsShow)
+		    if (allCardInfos[first.Key].IsShow)
             {
-		        if (null == allCardInfos[i.Key].UpperNodes || 0 == allCardInfos[i.Key].UpperNodes.Count)
+		        if (null == allCardInfos[first.Key].UpperNodes || 0 == allCardInfos[first.Key].UpperNodes.Count)
 		        {
-		            foreach (var j in propDict)
+		            foreach (var second in propDict)
 		            {
-		                if (i.Key != j.Key)
+		                if (first.Key != second.Key)
 		                {
-		                    if (allCardInfos[j.Key].IsShow)
+		                    if (allCardInfos[second.Key].IsShow)
 		                    {
-		                        if (null == allCardInfos[j.Key].UpperNodes || 0 == allCardInfos[j.Key].UpperNodes.Count)
+		                        if (null == allCardInfos[second.Key].UpperNodes || 0 == allCardInfos[second.Key].UpperNodes.Count)
 		                        {
-		                            if (CardUtility.IsMatch(allCardInfos[i.Key].Type, allCardInfos[j.Key].Type))
+		                            if (CardUtility.IsMatch(allCardInfos[first.Key].Type, allCardInfos[second.Key].Type))
 		                            {
-		                                CardNodeTutorial tempI = allNodes[i.Key];
-		                                tempI.Trans.DOShakeRotation(time, strength, 10, 90, true).OnComplete(() =>
+		                                CardNodeTutorial firstNode = allNodes[first.Key];
+		                                firstNode.Trans.DOShakeRotation(time, strength, 10, 90, true).OnComplete(() =>
 		                                {
-		                                    tempI.Trans.localRotation = tempI.Info.LocalRotation;
+		                                    firstNode.Trans.localRotation = firstNode.Info.LocalRotation;
 		                                });
-		                                CardNodeTutorial tempJ = allNodes[j.Key];
-		                                tempJ.Trans.DOShakeRotation(time, strength, 10, 90, true).OnComplete(() =>
+		                                CardNodeTutorial secondNode = allNodes[second.Key];
+		                                secondNode.Trans.DOShakeRotation(time, strength, 10, 90, true).OnComplete(() =>
 		                                {
-		                                    tempJ.Trans.localRotation = tempJ.Info.LocalRotation;
+		                                    secondNode.Trans.localRotation = secondNode.Info.LocalRotation;
 		                                });
 		                            }
 		                        }
@@ -1041,9 +1040,9 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
                         tutorialText.text = tutorialContent[2];
                     }
 
-                    CardPoolItem temp = CardPools.Instance.GetPoolItem(CardType.Tooltip);
-                    tooltipGameObj = UGUITools.AddChild(temp.GameObj, subParent);
-                    temp.Trans.localPosition = subHeadPos;
+                    CardPoolItem item = CardPools.Instance.GetPoolItem(CardType.Tooltip);
+                    tooltipGameObj = UGUITools.AddChild(item.GameObj, subParent);
+                    item.Trans.localPosition = subHeadPos;
                 }
                 else
                 {
@@ -1070,8 +1069,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 
 	private void OnClickAddCardBtn()
 	{
-		AudioName audio = AudioName.BTNClick;
-		MonoSingleton<AudioManager>.Instance.PlaySound(audio);
+		MonoSingleton<AudioManager>.Instance.PlaySound(AudioName.BTNClick);
 
 		backStepCount = 0;
 
@@ -1111,15 +1109,15 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		// New cards are added after every existing card, so their indices continue from
 		// allCardInfos.Count.
 		int index = allCardInfos.Count;
-		for (int i = 0, index1 = index; i < InAddCount; i++)
+		for (int i = 0; i < InAddCount; i++)
 		{
 			allCardInfos.Add(new CardInfo(false, CardType.Normal, allCardInfos[splitUpperAndSubIndex]));
 			poolItems.Add(CreateCardGameObject(subParent, CardType.BackCard, path[0], Vector3.one, new Quaternion(0, 0, 0.7f, 0.7f), int.MaxValue));
-			allNodes.Add(poolItems[index1].TutorialNode);
-			allNodes[index1].Init(index1, cards[i], allCardInfos[index1], this);
+			allNodes.Add(poolItems[index].TutorialNode);
+			allNodes[index].Init(index, cards[i], allCardInfos[index], this);
 
-			allNodes[index1].Trans.DOLocalPath(path, animTime);
-			allNodes[index1].Trans.DOLocalRotate(Vector3.zero, animTime);
+			allNodes[index].Trans.DOLocalPath(path, animTime);
+			allNodes[index].Trans.DOLocalRotate(Vector3.zero, animTime);
 
 			MonoSingleton<AudioManager>.Instance.PlaySound(AudioName.CardFlip);
 
@@ -1127,7 +1125,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 
 			usableCardNum = usableCardNum + 1;
 
-			index = ++index1;
+			index++;
 		}
 		// When the stock was down to its tail, the head moves to the newest added card.
 		if (subCardInfosHead == subCardInfosTail)
@@ -1569,8 +1567,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 				tempIndexes.Add(pair.Key);
 			}
 		}
-		int allTemp = tempIndexes.Count;
-		for (int i = 0; i < allTemp; i++)
+		int count = tempIndexes.Count;
+		for (int i = 0; i < count; i++)
 		{
 			if (allCardInfos[tempIndexes[i]].Type == CardType.MatchBackElimination && isUseClearAllMatchProp)
 			{
@@ -1629,8 +1627,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		}
 		else
 		{
-			int allTemp = allNodes.Count;
-			for (int i = 0; i < allTemp; i++)
+			int count = allNodes.Count;
+			for (int i = 0; i < count; i++)
 			{
 				if (allCardInfos[i].IsShow)
 				{
@@ -1647,10 +1645,10 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 	{
         // Elapsed time since InitData, rounded to 0.01 seconds. Duration keeps it positive if the
         // clock changed.
-        TimeSpan time1 = new TimeSpan(DateTime.Now.Ticks);
-        TimeSpan time2 = new TimeSpan(long.Parse(LocalDynamicData.GetInstance().TimeCost));
-        TimeSpan timeSpan = time1.Subtract(time2).Duration();
-        float time = (float)Math.Round(timeSpan.TotalSeconds, 2);
+        TimeSpan nowTime = new TimeSpan(DateTime.Now.Ticks);
+        TimeSpan startTime = new TimeSpan(long.Parse(LocalDynamicData.GetInstance().TimeCost));
+        TimeSpan elapsed = nowTime.Subtract(startTime).Duration();
+        float time = (float)Math.Round(elapsed.TotalSeconds, 2);
 
         PeltaLorLog.Instance.GpLogGuide(finishType, inLeftCardNum+string.Empty, inLeftUpperCardNum + string.Empty);
         EventTracker.Instance()
@@ -1765,11 +1763,11 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 	{
 		CardNodeTutorial oldNode = allNodes[InIndex];
 		oldNode.Info.IsShow = !oldNode.Info.IsShow;
-		CardPoolItem newNodeTemp = CreateCardGameObject(oldNode.Trans.parent, (oldNode.Info.IsShow ? CardType.Normal : CardType.BackCard), oldNode.Trans.localPosition, oldNode.Trans.localScale, oldNode.Trans.localRotation, oldNode.Trans.GetSiblingIndex());
-		allNodes[InIndex] = newNodeTemp.TutorialNode;
+		CardPoolItem newItem = CreateCardGameObject(oldNode.Trans.parent, (oldNode.Info.IsShow ? CardType.Normal : CardType.BackCard), oldNode.Trans.localPosition, oldNode.Trans.localScale, oldNode.Trans.localRotation, oldNode.Trans.GetSiblingIndex());
+		allNodes[InIndex] = newItem.TutorialNode;
 		allNodes[InIndex].Init(oldNode.Index, oldNode.CardNum, oldNode.Info, this);
 		BackGameObjectToPool(InIndex);
-		poolItems[InIndex] = newNodeTemp;
+		poolItems[InIndex] = newItem;
 		return allNodes[InIndex];
 	}
 
@@ -1833,11 +1831,11 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 		p0.y += (InEndPos.y > 0 ? 2 * (540 - InEndPos.y) : 1080 - 2 * InEndPos.y);
 		p0.x = -1100;
 		Vector3 p1 = new Vector3(-1100f, 540.0f, 0);
-		Vector3 endPos = InEndPos;
-		endPos.x = -1100;
+		Vector3 middle = InEndPos;
+		middle.x = -1100;
 		data[0] = p0;
 		data[1] = p1;
-		data[2] = endPos;
+		data[2] = middle;
 		data[3] = InEndPos;
 		return data;
 	}
