@@ -15,7 +15,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 using Utility = Framework.Tools.Utility;
 namespace Assets.Scripts.UIController
 {
@@ -146,7 +145,7 @@ namespace Assets.Scripts.UIController
       MapInfoCollection collection = LoadCollection("Map_" + planetByIndex.resId);
       ReadyMap();
       ClearMileStone();
-      if ((Object) null != (Object) collection)//判断丢失的对象是否为空
+      if (null != collection)//判断丢失的对象是否为空
       {
         // MapResource holds the glow colour as "r|g|b" with each part 0 to 255, e.g. "255|128|0"
         // gives (1, 0.5, 0).
@@ -213,17 +212,17 @@ namespace Assets.Scripts.UIController
     {
       // Constants.milestone is used as a child index, so it must be below the milestone count or
       // nothing plays.
-      if (!((Object) this.mileStone != (Object) null) || this.mileStone.childCount <= Constants.milestone)
+      if (this.mileStone == null || this.mileStone.childCount <= Constants.milestone)
         return;
       Transform child = this.mileStone.GetChild(Constants.milestone);
-      if (!((Object) child != (Object) null) || !((Object) child.GetComponent<ItemStone>() != (Object) null))
+      if (child == null || child.GetComponent<ItemStone>() == null)
         return;
       child.GetComponent<ItemStone>().PlayLock();
     }
 
     public void ReadyMap()
     {
-      if ((Object) this.mapLv == (Object) null)
+      if (this.mapLv == null)
         mapLv = this.canvas.transform.Find("MapScroll/Panel/Item/LevelMap/Maps");
       Utility.clearPanel(this.mapLv);
       panelItem.localRotation = Quaternion.identity;
@@ -258,14 +257,14 @@ namespace Assets.Scripts.UIController
 
     public void ClearMileStone()
     {
-      if ((Object) null == (Object) mileStone && (Object) canvas != (Object) null)
+      if (null == mileStone && canvas != null)
         mileStone = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/MileStone");
       Utility.clearPanel(mileStone);
     }
 
     public void ClearMap()
     {
-      if ((Object) mapLv == (Object) null)
+      if (mapLv == null)
         mapLv = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/Maps");
       Utility.clearPanel(mapLv);
       panelItem.localRotation = Quaternion.identity;
@@ -276,34 +275,34 @@ namespace Assets.Scripts.UIController
       //Resources.Load<MapInfoCollection>(inLevel):泛型方法 动态加载
       MapInfoCollection assetBundle = Resources.Load<MapInfoCollection>("MapData/" + inLevel);
       // The loaded asset is cloned and then unloaded, so only the clone is used by the caller.
-      if ((Object) null != (Object) assetBundle)
+      if (null != assetBundle)
       {
         MapInfoCollection mapInfoCollection = assetBundle.Clone();
-        Resources.UnloadAsset((Object) assetBundle);//从内存中卸载资源
+        Resources.UnloadAsset(assetBundle);//从内存中卸载资源
         return mapInfoCollection;
       }
-      return (MapInfoCollection) null;
+      return null;
     }
 
     private void CreateMileStone(int index, MapInfo inInfo, int planetId)
     {
-      if ((Object) null == (Object) canvas)
+      if (null == canvas)
         CreateCanvas();
-      if ((Object) null == (Object) mileStone && (Object) canvas != (Object) null)
+      if (null == mileStone && canvas != null)
         mileStone = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/MileStone");
       GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefab/Item_stone")) as GameObject;
-      if ((Object) gameObject != (Object) null)
+      if (gameObject != null)
       {
         // Parenting is decided by mapLv, not mileStone, so with mapLv missing the milestone stays
         // at the root.
-        if ((Object) this.mapLv != (Object) null)
+        if (this.mapLv != null)
           gameObject.transform.SetParent(this.mileStone.transform);
         gameObject.transform.SetSiblingIndex(inInfo.SiblingIndex);
         gameObject.transform.localPosition = inInfo.Position;
         gameObject.transform.localScale = Vector3.one;
         gameObject.transform.localRotation = inInfo.Rotation;
         ItemStone component = gameObject.transform.GetComponent<ItemStone>();
-        component.InitData(index, planetId, new System.Action<int, MileStone>(OnMileStoneClick));
+        component.InitData(index, planetId, OnMileStoneClick);
       }
     }
 
@@ -317,14 +316,14 @@ namespace Assets.Scripts.UIController
 
     private void CreateLevel(int index, MapInfo inInfo, string[] levelEvents, string[] levelState, string evetIcon, bool isFinished)
     {
-      if ((Object) null == (Object) canvas)
+      if (null == canvas)
         CreateCanvas();
-      if ((Object) null == (Object) mapLv && (Object) canvas != (Object) null)
+      if (null == mapLv && canvas != null)
         mapLv = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/Maps");
       GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefab/game_level")) as GameObject;
-      if ((Object) gameObject != (Object) null)
+      if (gameObject != null)
       {
-        if ((Object) this.mapLv != (Object) null)
+        if (this.mapLv != null)
           gameObject.transform.SetParent(this.mapLv.transform);
         gameObject.transform.SetSiblingIndex(inInfo.SiblingIndex);
         gameObject.transform.localPosition = inInfo.Position;
@@ -352,7 +351,7 @@ namespace Assets.Scripts.UIController
     private void CreateCanvas()
     {
       this.canvas = GameObject.Find("MapCanvas");
-      if (!((Object) null == (Object) this.canvas))
+      if (null != this.canvas)
         return;
       this.canvas = UnityEngine.Object.Instantiate(Resources.Load("Editor/MapCanvas")) as GameObject;
     }
@@ -369,7 +368,7 @@ namespace Assets.Scripts.UIController
         int levelIndex = LocalDynamicData.GetInstance().GetCurrentLevelIndex();
 
         SaleBundle sale = PlayerPrefsUtility.GetT<SaleBundle>();
-        if ((Object) null == (Object) this.mapLv && (Object) canvas != (Object) null)
+        if (null == this.mapLv && canvas != null)
           mapLv = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/Maps");
         Vector3 vector3;
         Quaternion quaternion;
@@ -426,7 +425,7 @@ namespace Assets.Scripts.UIController
             // along its own up direction.
             figureIcon.localPosition = vector35 + quaternion2 * move_pos;
             figureIcon.localRotation = quaternion2;
-            MoveFigure(vector3 + quaternion * move_pos, quaternion, new TweenCallback(EnterNextLevel));
+            MoveFigure(vector3 + quaternion * move_pos, quaternion, EnterNextLevel);
           }
           else
           {
@@ -444,7 +443,7 @@ namespace Assets.Scripts.UIController
         // The popups chain: sale, then rating, then social reward, each starting the next only
         // when the one before it finishes.
         if (isPopSale)
-          MainFrontController.Instance.CheckSale(new System.Action(JudgeRate));
+          MainFrontController.Instance.CheckSale(JudgeRate);
         else
           JudgeRate();
       }
@@ -456,7 +455,7 @@ namespace Assets.Scripts.UIController
     private void JudgeRate()
     {
       if (isPopRate)
-        MainFrontController.Instance.PopRate(new System.Action(JudgeFb));
+        MainFrontController.Instance.PopRate(JudgeFb);
       else
         JudgeFb();
     }
@@ -468,7 +467,7 @@ namespace Assets.Scripts.UIController
     {
       if (isPopFb)
       {
-        MainFrontController.Instance.PopFbReward((System.Action) null);
+        MainFrontController.Instance.PopFbReward(null);
       }
     }
 
@@ -484,14 +483,14 @@ namespace Assets.Scripts.UIController
         limit_rotate = 28f;
       Vector3 eulerAngles = rotateNew.eulerAngles;
       float num = eulerAngles.z;
-      if ((double) num < 180.0)
+      if (num < 180f)
         num = -eulerAngles.z;
       else
         num = 360f - eulerAngles.z;
       //限制地图旋转角度
-      if ((double) eulerAngles.z < 180.0 && (double) num < -(double) limit_rotate)
+      if (eulerAngles.z < 180f && num < -limit_rotate)
         num = -limit_rotate;
-      else if ((double) eulerAngles.z > 180.0 && (double) num > (double) limit_rotate)
+      else if (eulerAngles.z > 180f && num > limit_rotate)
         num = limit_rotate;
       Vector3 euler = new Vector3(eulerAngles.x, eulerAngles.y, num);
       this.panelItem.localRotation = Quaternion.Euler(euler);
@@ -508,9 +507,9 @@ namespace Assets.Scripts.UIController
       localPosition.x = 300f - postionNew.x;
 
       float num = (1920f - realWidth) / 2f;            
-      if ((double) postionNew.x < 0.0 && (double) localPosition.x > (double) num)
+      if (postionNew.x < 0f && localPosition.x > num)
         localPosition.x = num;
-      else if ((double) postionNew.x > 0.0 && (double) localPosition.x < -(double) num)
+      else if (postionNew.x > 0f && localPosition.x < -num)
         localPosition.x = -num;
 
       this.canvas.transform.Find("MapScroll/Panel").localPosition = localPosition;
@@ -548,7 +547,7 @@ namespace Assets.Scripts.UIController
           vector3 = mapLv.GetChild(mapLv.childCount - 1).transform.localPosition;
           quaternion = mapLv.GetChild(mapLv.childCount - 1).transform.localRotation;
         }
-        MoveFigure(vector3 + quaternion * move_pos, quaternion, new TweenCallback(MainFrontController.Instance.PopPlayBoard));
+        MoveFigure(vector3 + quaternion * move_pos, quaternion, MainFrontController.Instance.PopPlayBoard);
         // The current level is stored at once, before the move finishes.
         LocalDynamicData.GetInstance().CurrentLevel = levelid;
       }
