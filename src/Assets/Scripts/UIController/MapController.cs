@@ -49,18 +49,18 @@ namespace Assets.Scripts.UIController
     private void Awake()
     {
       canvas = GameObject.Find("MapCanvas");
-      Transform transform1 = this.transform.Find("MapScroll/Panel");
-      panelItem = transform1.Find("Item");
+      Transform scrollPanel = this.transform.Find("MapScroll/Panel");
+      panelItem = scrollPanel.Find("Item");
       levelMap = panelItem.Find("LevelMap");
       bgSelect = levelMap.Find("BGselect");
-      bgGuang = transform1.Find("bg_guang").GetComponent<Image>();
-      bgGuang2 = transform1.Find("bg_guang/bg_guang2").GetComponent<Image>();
+      bgGuang = scrollPanel.Find("bg_guang").GetComponent<Image>();
+      bgGuang2 = scrollPanel.Find("bg_guang/bg_guang2").GetComponent<Image>();
       // Screen width rescaled to a 1080-high reference, e.g. 1920x1080 gives 1920 and 2340x1080
       // gives 2340.
       realWidth = (float) ((double) Screen.width * 1080.0 / (double) Screen.height);
       // The scroll panel is 3840 wide less the visible width, so a 1920-wide screen leaves 1920 of
       // scroll range.
-      transform1.GetComponent<RectTransform>().sizeDelta = new Vector2(3840f - realWidth, 1080f);
+      scrollPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(3840f - realWidth, 1080f);
       panelItem.GetComponent<RectTransform>().sizeDelta = new Vector2(3840f - realWidth, 1080f);
       panelItem.localPosition = new Vector3(0.0f, panelItem.localPosition.y, 0.0f);
       mapLv = levelMap.Find("Maps");
@@ -113,8 +113,8 @@ namespace Assets.Scripts.UIController
     {
       // Icon id 0 means the head picture of the first friend entry is used instead of a figure
       // sprite; with no id on that entry the face is left unchanged.
-      int num = (int) newIconId;
-      if (num == 0)
+      int iconId = (int) newIconId;
+      if (iconId == 0)
       {
         FriendData friendDataByIndex = DynamicData.GetInstance().GetFriendDataByIndex(0);
         if (friendDataByIndex == null || friendDataByIndex.fb_id.Equals(string.Empty))
@@ -123,7 +123,7 @@ namespace Assets.Scripts.UIController
       }
       else
       {
-        Item itemById = StaticData.GetInstance().GetItemById(num);
+        Item itemById = StaticData.GetInstance().GetItemById(iconId);
         imageFace.sprite = Resources.Load("Texture/figure/" + itemById.Icon, typeof (Sprite)) as Sprite;
       }
     }
@@ -149,59 +149,59 @@ namespace Assets.Scripts.UIController
       {
         // MapResource holds the glow colour as "r|g|b" with each part 0 to 255, e.g. "255|128|0"
         // gives (1, 0.5, 0).
-        string[] strArray1 = planetByIndex.MapResource.Split('|');
-        Color color = new Color(int.Parse(strArray1[0]) / (float) byte.MaxValue, int.Parse(strArray1[1]) / (float) byte.MaxValue, int.Parse(strArray1[2]) / (float) byte.MaxValue);
+        string[] rgb = planetByIndex.MapResource.Split('|');
+        Color color = new Color(int.Parse(rgb[0]) / (float) byte.MaxValue, int.Parse(rgb[1]) / (float) byte.MaxValue, int.Parse(rgb[2]) / (float) byte.MaxValue);
         bgGuang.color = color;
         bgGuang2.color = color;
-        SkeletonAnimation component = bgSelect.GetComponent<SkeletonAnimation>();
+        SkeletonAnimation bgAnimation = bgSelect.GetComponent<SkeletonAnimation>();
         SkeletonDataAsset skeletonDataAsset = Resources.Load("Spine/BGselect/BGselect_" + planetByIndex.resId + "/SkeletonData", typeof (SkeletonDataAsset)) as SkeletonDataAsset;
 
-        component.skeletonDataAsset = skeletonDataAsset;
-        component.Initialize(true);
-        component.AnimationName = "animation";
-        bool flag = false;
-        string[] strArray2 = null;
-        string[] strArray3 = null;
+        bgAnimation.skeletonDataAsset = skeletonDataAsset;
+        bgAnimation.Initialize(true);
+        bgAnimation.AnimationName = "animation";
+        bool festivalFinished = false;
+        string[] festivalLevels = null;
+        string[] festivalStates = null;
         string evetIcon = string.Empty;
         FestivalTime festivalTime = PlayerPrefsUtility.GetT<FestivalTime>();
         // Event markers are shown only while the stored timestamp lies inside the festival's start
         // and end, both ends included.
         if (festivalTime != null)
         {
-          long result1 = long.Parse(festivalTime.StartTime);
-          long result2 = long.Parse(festivalTime.EndTime);
+          long startTime = long.Parse(festivalTime.StartTime);
+          long endTime = long.Parse(festivalTime.EndTime);
           long timeStamp = TimeUtil.GetTimeStamp();
-          if (timeStamp >= result1 && timeStamp <= result2)
+          if (timeStamp >= startTime && timeStamp <= endTime)
           {
-            ChristmasEvent festivalByPlanet1 = StaticData.GetInstance().GetChristmasEventByPlanet(planetByIndex.ID);
-            if (festivalByPlanet1 != null)
+            ChristmasEvent christmasEvent = StaticData.GetInstance().GetChristmasEventByPlanet(planetByIndex.ID);
+            if (christmasEvent != null)
             {
-              evetIcon = StaticData.GetInstance().GetItemById(festivalByPlanet1.ToolID).Icon;
-              Festival festivalByPlanet2 = DynamicData.GetInstance().GetFestivalByPlanet(planetByIndex.ID);
+              evetIcon = StaticData.GetInstance().GetItemById(christmasEvent.ToolID).Icon;
+              Festival festival = DynamicData.GetInstance().GetFestivalByPlanet(planetByIndex.ID);
               // The first visit in the window stores a new festival record, so later loads read
               // its progress.
-              if (festivalByPlanet2 == null)
+              if (festival == null)
               {
-                festivalByPlanet2 = DynamicData.GetInstance().CreateFestival(festivalByPlanet1);
-                DynamicData.GetInstance().Insert(festivalByPlanet2);
+                festival = DynamicData.GetInstance().CreateFestival(christmasEvent);
+                DynamicData.GetInstance().Insert(festival);
               }
-              flag = festivalByPlanet2.IsFinish == 1;
-              strArray2 = festivalByPlanet2.Levels.Split('|');
-              strArray3 = festivalByPlanet2.State.Split('|');
+              festivalFinished = festival.IsFinish == 1;
+              festivalLevels = festival.Levels.Split('|');
+              festivalStates = festival.State.Split('|');
             }
           }
         }
         // The level index passed on is the position in mapInfos and is also used to index levels,
         // so both lists must follow the same order.
-        int siblingIndex1 = 0;
+        int levelIndex = 0;
         foreach (MapInfo inInfo in collection.mapInfos)
-          CreateLevel(siblingIndex1++, inInfo, strArray2, strArray3, evetIcon, flag);
+          CreateLevel(levelIndex++, inInfo, festivalLevels, festivalStates, evetIcon, festivalFinished);
         MapInfo[] mileStones = collection.mileStones;
         if (mileStones != null)
         {
-          int siblingIndex2 = 0;
+          int stoneIndex = 0;
           foreach (MapInfo inInfo in mileStones)
-            CreateMileStone(siblingIndex2++, inInfo, planetByIndex.ID);
+            CreateMileStone(stoneIndex++, inInfo, planetByIndex.ID);
         }
       }
       else
