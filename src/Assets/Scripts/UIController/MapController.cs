@@ -301,8 +301,8 @@ namespace Assets.Scripts.UIController
         gameObject.transform.localPosition = inInfo.Position;
         gameObject.transform.localScale = Vector3.one;
         gameObject.transform.localRotation = inInfo.Rotation;
-        ItemStone component = gameObject.transform.GetComponent<ItemStone>();
-        component.InitData(index, planetId, OnMileStoneClick);
+        ItemStone stone = gameObject.transform.GetComponent<ItemStone>();
+        stone.InitData(index, planetId, OnMileStoneClick);
       }
     }
 
@@ -329,22 +329,22 @@ namespace Assets.Scripts.UIController
         gameObject.transform.localPosition = inInfo.Position;
         gameObject.transform.localScale = inInfo.Scale;
         gameObject.transform.localRotation = inInfo.Rotation;
-        GameLevel component = gameObject.transform.GetComponent<GameLevel>();
+        GameLevel gameLevel = gameObject.transform.GetComponent<GameLevel>();
         bool showEvent = false;
         if (levelEvents != null)
         {
-          for (int index1 = 0; index1 < levelEvents.Length; ++index1)
+          for (int i = 0; i < levelEvents.Length; ++i)
           {
             // A level shows the event marker when its ID is in the festival list, its state at the
             // same position is "0" and the festival is not finished.
-            if (levelEvents[index1].Equals(levels[index].ID + string.Empty) && levelState[index1].Equals("0") && !isFinished)
+            if (levelEvents[i].Equals(levels[index].ID + string.Empty) && levelState[i].Equals("0") && !isFinished)
             {
               showEvent = true;
               break;
             }
           }
         }
-        component.InitData(index, levels[index], showEvent, evetIcon);
+        gameLevel.InitData(index, levels[index], showEvent, evetIcon);
       }
     }
 
@@ -370,27 +370,27 @@ namespace Assets.Scripts.UIController
         SaleBundle sale = PlayerPrefsUtility.GetT<SaleBundle>();
         if (null == this.mapLv && canvas != null)
           mapLv = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/Maps");
-        Vector3 vector3;
-        Quaternion quaternion;
+        Vector3 nodePosition;
+        Quaternion nodeRotation;
         // The avatar sits on the node for levelIndex - 1; an index out of range falls back to the
         // last node.
         if (mapLv.childCount > levelIndex && levelIndex >= 1)
         {
-          vector3 = mapLv.GetChild(levelIndex - 1).transform.localPosition;
-          quaternion = mapLv.GetChild(levelIndex - 1).transform.localRotation;
+          nodePosition = mapLv.GetChild(levelIndex - 1).transform.localPosition;
+          nodeRotation = mapLv.GetChild(levelIndex - 1).transform.localRotation;
         }
         else
         {
-          vector3 = mapLv.GetChild(mapLv.childCount - 1).transform.localPosition;
-          quaternion = mapLv.GetChild(mapLv.childCount - 1).transform.localRotation;
+          nodePosition = mapLv.GetChild(mapLv.childCount - 1).transform.localPosition;
+          nodeRotation = mapLv.GetChild(mapLv.childCount - 1).transform.localRotation;
         }
         StaticData.GetInstance().ContainsMileStone();
-        bool flag = false;
+        bool popupDue = false;
         isPopSale = LocalDynamicData.GetInstance().IsPopSale();
         isPopRate = false;
         isPopFb = false;
         if (isPopSale)
-          flag = true;
+          popupDue = true;
         if (Constants.is_success_level)
         {
           Constants.is_success_level = false;
@@ -398,48 +398,48 @@ namespace Assets.Scripts.UIController
           // level was won.
           isPopRate = LocalDynamicData.GetInstance().IsPopRate(sale.RateLevel);
           if (isPopRate)
-            flag = true;
+            popupDue = true;
           //是否弹出fb
           isPopFb = Player.Instance.Level == sale.FBLevel;
           if (isPopFb)
-            flag = true;
+            popupDue = true;
           // With no popup due, the avatar starts on the previous level and walks to the current
           // one, then EnterNextLevel runs.
-          if (!flag && levelIndex > 1)
+          if (!popupDue && levelIndex > 1)
           {
             //levelIndex : 玩家当前星球关卡
             int index = levelIndex - 1;//玩家上一关 
-            Vector3 vector35;
-            Quaternion quaternion2;
+            Vector3 previousPosition;
+            Quaternion previousRotation;
             if (this.mapLv.childCount > index - 1 && index >= 1)
             {
-              vector35 = this.mapLv.GetChild(index - 1).transform.localPosition;
-              quaternion2 = this.mapLv.GetChild(index - 1).transform.localRotation;
+              previousPosition = this.mapLv.GetChild(index - 1).transform.localPosition;
+              previousRotation = this.mapLv.GetChild(index - 1).transform.localRotation;
             }
             else
             {
-              vector35 = this.mapLv.GetChild(this.mapLv.childCount - 1).transform.localPosition;
-              quaternion2 = this.mapLv.GetChild(this.mapLv.childCount - 1).transform.localRotation;
+              previousPosition = this.mapLv.GetChild(this.mapLv.childCount - 1).transform.localPosition;
+              previousRotation = this.mapLv.GetChild(this.mapLv.childCount - 1).transform.localRotation;
             }
             // move_pos is rotated with the node, so the avatar stands 140 units above the node
             // along its own up direction.
-            figureIcon.localPosition = vector35 + quaternion2 * move_pos;
-            figureIcon.localRotation = quaternion2;
-            MoveFigure(vector3 + quaternion * move_pos, quaternion, EnterNextLevel);
+            figureIcon.localPosition = previousPosition + previousRotation * move_pos;
+            figureIcon.localRotation = previousRotation;
+            MoveFigure(nodePosition + nodeRotation * move_pos, nodeRotation, EnterNextLevel);
           }
           else
           {
-            figureIcon.localPosition = vector3 + quaternion * move_pos;
-            figureIcon.localRotation = quaternion;
+            figureIcon.localPosition = nodePosition + nodeRotation * move_pos;
+            figureIcon.localRotation = nodeRotation;
           }
         }
         else
         {
-          figureIcon.localPosition = vector3 + quaternion * move_pos;
-          figureIcon.localRotation = quaternion;
+          figureIcon.localPosition = nodePosition + nodeRotation * move_pos;
+          figureIcon.localRotation = nodeRotation;
         }
-        SetMapRotate(quaternion); //设置地图朝向
-        SetMapPosition(vector3);
+        SetMapRotate(nodeRotation); //设置地图朝向
+        SetMapPosition(nodePosition);
         // The popups chain: sale, then rating, then social reward, each starting the next only
         // when the one before it finishes.
         if (isPopSale)
@@ -482,17 +482,17 @@ namespace Assets.Scripts.UIController
       if (Constants.planet_index == 6)
         limit_rotate = 28f;
       Vector3 eulerAngles = rotateNew.eulerAngles;
-      float num = eulerAngles.z;
-      if (num < 180f)
-        num = -eulerAngles.z;
+      float mapAngle = eulerAngles.z;
+      if (mapAngle < 180f)
+        mapAngle = -eulerAngles.z;
       else
-        num = 360f - eulerAngles.z;
+        mapAngle = 360f - eulerAngles.z;
       //限制地图旋转角度
-      if (eulerAngles.z < 180f && num < -limit_rotate)
-        num = -limit_rotate;
-      else if (eulerAngles.z > 180f && num > limit_rotate)
-        num = limit_rotate;
-      Vector3 euler = new Vector3(eulerAngles.x, eulerAngles.y, num);
+      if (eulerAngles.z < 180f && mapAngle < -limit_rotate)
+        mapAngle = -limit_rotate;
+      else if (eulerAngles.z > 180f && mapAngle > limit_rotate)
+        mapAngle = limit_rotate;
+      Vector3 euler = new Vector3(eulerAngles.x, eulerAngles.y, mapAngle);
       this.panelItem.localRotation = Quaternion.Euler(euler);
     }
 
@@ -506,11 +506,11 @@ namespace Assets.Scripts.UIController
       // surplus width, e.g. (1920 - 1600) / 2 = 160.
       localPosition.x = 300f - postionNew.x;
 
-      float num = (1920f - realWidth) / 2f;            
-      if (postionNew.x < 0f && localPosition.x > num)
-        localPosition.x = num;
-      else if (postionNew.x > 0f && localPosition.x < -num)
-        localPosition.x = -num;
+      float maxShift = (1920f - realWidth) / 2f;            
+      if (postionNew.x < 0f && localPosition.x > maxShift)
+        localPosition.x = maxShift;
+      else if (postionNew.x > 0f && localPosition.x < -maxShift)
+        localPosition.x = -maxShift;
 
       this.canvas.transform.Find("MapScroll/Panel").localPosition = localPosition;
     }
@@ -533,21 +533,21 @@ namespace Assets.Scripts.UIController
         return;
       if (LocalDynamicData.GetInstance().CurrentLevel != levelid)
       {
-        Vector3 vector3;
-        Quaternion quaternion;
+        Vector3 nodePosition;
+        Quaternion nodeRotation;
         // The last four digits of the level id give its 1-based position on the map, e.g. 10003 is
         // child 2; an id out of range uses the last node.
         if (mapLv.childCount > levelid % 10000)
         {
-          vector3 = mapLv.GetChild(levelid % 10000 - 1).transform.localPosition;
-          quaternion = mapLv.GetChild(levelid % 10000 - 1).transform.localRotation;
+          nodePosition = mapLv.GetChild(levelid % 10000 - 1).transform.localPosition;
+          nodeRotation = mapLv.GetChild(levelid % 10000 - 1).transform.localRotation;
         }
         else
         {
-          vector3 = mapLv.GetChild(mapLv.childCount - 1).transform.localPosition;
-          quaternion = mapLv.GetChild(mapLv.childCount - 1).transform.localRotation;
+          nodePosition = mapLv.GetChild(mapLv.childCount - 1).transform.localPosition;
+          nodeRotation = mapLv.GetChild(mapLv.childCount - 1).transform.localRotation;
         }
-        MoveFigure(vector3 + quaternion * move_pos, quaternion, MainFrontController.Instance.PopPlayBoard);
+        MoveFigure(nodePosition + nodeRotation * move_pos, nodeRotation, MainFrontController.Instance.PopPlayBoard);
         // The current level is stored at once, before the move finishes.
         LocalDynamicData.GetInstance().CurrentLevel = levelid;
       }
