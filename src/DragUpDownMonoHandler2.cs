@@ -28,7 +28,7 @@ public class DragUpDownMonoHandler2 : MonoBehaviour, IDragHandler, IEndDragHandl
   /// </summary>
   public void OnDrag(PointerEventData eventData)
   {
-    if ((double) this.start_y == 0.0)
+    if (this.start_y == 0f)
     {
       this.start_y = eventData.position.y;
       this.y = 0.0f;
@@ -38,22 +38,22 @@ public class DragUpDownMonoHandler2 : MonoBehaviour, IDragHandler, IEndDragHandl
       this.y = this.start_y - eventData.position.y;
       this.start_y = eventData.position.y;
     }
-    if ((double) this.y == 0.0)
+    if (this.y == 0f)
       return;
-    float num = this.rect.localPosition.y - this.y;
+    float y_target = this.rect.localPosition.y - this.y;
     // The panel's y is kept between the DOWN and UP markers.
-    if ((double) num > (double) this.UP.transform.localPosition.y)
-      num = this.UP.transform.localPosition.y;
-    else if ((double) num < (double) this.DOWN.transform.localPosition.y)
-      num = this.DOWN.transform.localPosition.y;
-    this.rect.localPosition = new Vector3(this.rect.localPosition.x, num, this.rect.localPosition.z);
+    if (y_target > this.UP.transform.localPosition.y)
+      y_target = this.UP.transform.localPosition.y;
+    else if (y_target < this.DOWN.transform.localPosition.y)
+      y_target = this.DOWN.transform.localPosition.y;
+    this.rect.localPosition = new Vector3(this.rect.localPosition.x, y_target, this.rect.localPosition.z);
     this.GetYRadio();
   }
 
   public void OnEndDrag(PointerEventData eventData)
   {
     // Dropping at or below DOWN closes at once; otherwise the panel slides back up to UP.
-    if ((double) this.rect.localPosition.y <= (double) this.DOWN.transform.localPosition.y)
+    if (this.rect.localPosition.y <= this.DOWN.transform.localPosition.y)
       this.ResetAtOnce();
     else
       this.Reset();
@@ -73,8 +73,8 @@ public class DragUpDownMonoHandler2 : MonoBehaviour, IDragHandler, IEndDragHandl
     this.timer += Time.deltaTime;
     // reset_height is set so the whole distance to UP is covered in 0.1 s; at the end y is snapped
     // to UP exactly.
-    float num = this.rect.localPosition.y + this.reset_height * Time.deltaTime;
-    if ((double) this.timer >= 0.100000001490116)
+    float y_next = this.rect.localPosition.y + this.reset_height * Time.deltaTime;
+    if (this.timer >= 0.1f)
     {
       this.reset = false;
       this.reset_height = 0.0f;
@@ -82,7 +82,7 @@ public class DragUpDownMonoHandler2 : MonoBehaviour, IDragHandler, IEndDragHandl
       this.rect.localPosition = new Vector3(0.0f, this.UP.transform.localPosition.y, this.rect.localPosition.z);
     }
     else
-      this.rect.localPosition = new Vector3(0.0f, num, this.rect.localPosition.z);
+      this.rect.localPosition = new Vector3(0.0f, y_next, this.rect.localPosition.z);
   }
 
   private void Reset()
@@ -102,7 +102,7 @@ public class DragUpDownMonoHandler2 : MonoBehaviour, IDragHandler, IEndDragHandl
 
   private void ResetAtOnce()
   {
-    Debug.Log((object) "At Once");
+    Debug.Log("At Once");
     this.drag.ResetAtOnce();
     this.rect.localPosition = new Vector3(0.0f, this.UP.transform.localPosition.y, this.rect.localPosition.z);
     this.gameObject.SetActive(false);
