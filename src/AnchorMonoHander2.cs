@@ -16,9 +16,9 @@ public class AnchorMonoHander2 : MonoBehaviour
   /// </summary>
   private void Start()
   {
-    if ((Object) this.L != (Object) null)
+    if (this.L != null)
       this.L.localPosition = new Vector3(this.L.localPosition.x * this.size_power, this.L.localPosition.y, this.L.localPosition.z);
-    if (!((Object) this.R != (Object) null))
+    if (this.R == null)
       return;
     this.R.localPosition = new Vector3(this.R.localPosition.x * this.size_power, this.R.localPosition.y, this.R.localPosition.z);
   }
