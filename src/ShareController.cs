@@ -30,7 +30,7 @@ public class ShareController : MonoBehaviour
             {
                 // Writes the current score onto the canvas before the capture so it appears in the
                 // image.
-                AchievementData achievementData = Framework.SQLite3.DynamicData.GetInstance().GetAchievementDataByIndex(4);
+                AchievementData achievementData = Framework.SQLite3.DynamicData.GetInstance().GetAchievementDataByIndex((int) Constants.AchieveInfo.ScoreAll);
                 if (achievementData != null)
                 {
                     ScreenCanvas.transform.Find("Score").GetComponent<Text>().text = "Score:" + achievementData.Count;

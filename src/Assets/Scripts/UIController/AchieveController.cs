@@ -73,7 +73,7 @@ namespace Assets.Scripts.UIController
 
         public void Init()
         {
-            achiData = DynamicData.GetInstance().GetAchievementDataByIndex(2);
+            achiData = DynamicData.GetInstance().GetAchievementDataByIndex((int) AchieveInfo.AchievementCount);
             isMoving = false;
             InitAchiCount();
             InitAchiList(currentTab);
@@ -101,9 +101,9 @@ namespace Assets.Scripts.UIController
         /// </summary>
         private void InitAchiCount()
         {
-            // Reloads the record at index 2, stores the total from GetAchievementCount in it and
-            // saves it. If there is no record, nothing changes.
-            achiData= DynamicData.GetInstance().GetAchievementDataByIndex(2);
+            // Reloads the AchievementCount record, stores the total from GetAchievementCount in it
+            // and saves it. If there is no record, nothing changes.
+            achiData= DynamicData.GetInstance().GetAchievementDataByIndex((int) AchieveInfo.AchievementCount);
             if (achiData != null)
             {
                 achiData.Count = DynamicData.GetInstance().GetAchievementCount();

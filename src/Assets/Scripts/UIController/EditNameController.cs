@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Utils;
+using Assets.Scripts.define;
 using Framework.SQLite3;
 
 namespace Assets.Scripts.UIController
@@ -48,7 +49,7 @@ namespace Assets.Scripts.UIController
             inputName.text = Player.Instance.Name;
             textTip.text = string.Empty;
 
-            renameTime = DynamicData.GetInstance().GetAchievementDataByIndex(21);
+            renameTime = DynamicData.GetInstance().GetAchievementDataByIndex((int) Constants.AchieveInfo.RenameTime);
             // The cost grows by Interval per past rename, capped at LimitThreshold; with Cost 100,
             // Interval 50 and 3 renames, it is 250.
             cost = Mathf.Min(nameCost.Cost + renameTime.Count * nameCost.Interval, nameCost.LimitThreshold);

@@ -2,6 +2,7 @@ using Assets.PeltaLor;
 using Assets.PeltaLor.Analysis;
 using Assets.PeltaLor.utils;
 using Assets.Scripts.Utils;
+using Assets.Scripts.define;
 using Framework.SQLite3;
 using Framework.Tools;
 using System.Collections;
@@ -151,8 +152,8 @@ namespace Assets.Scripts.UIController
 				Player.Instance.Life = Player.Instance.MaxLife;
 			}
 
-			// Each purchase adds one to achievement entry 22.
-			AchievementData achiData = DynamicData.GetInstance().GetAchievementDataByIndex(22);
+			// Each purchase adds one to the PurchaseHeart achievement entry.
+			AchievementData achiData = DynamicData.GetInstance().GetAchievementDataByIndex((int) Constants.AchieveInfo.PurchaseHeart);
 			achiData.Count += 1;
 			DynamicData.GetInstance().UpdateAchievementData(achiData, true);
 
