@@ -343,7 +343,7 @@ namespace Assets.Scripts.UIController
             // compare against.
             if (Player.Instance.Level == 0)
             {
-                Player.Instance.Level = 10010001;
+                Player.Instance.Level = Constants.LEVEL_1;
             }
             // Level ids split into planet part and the last four digits; for 10020003 the planet
             // id is 10020000.

@@ -75,7 +75,7 @@ namespace Assets.Scripts.UIController
 			if (Player.Instance.Gold >= heartInfo.ActualNeedNum)
 			{
 				// Five counts as full lives here, so nothing is sold while lives are full.
-				if (Player.Instance.Life == 5)
+				if (Player.Instance.Life == Constants.HEART_MAX)
 				{
 					MainFrontController.Instance.PopNeedNotLive();
 					clickAble = true;
@@ -111,7 +111,7 @@ namespace Assets.Scripts.UIController
 
 			if (Player.Instance.Gold >= fullheartInfo.ActualNeedNum)
 			{
-				if (Player.Instance.Life == 5)
+				if (Player.Instance.Life == Constants.HEART_MAX)
 				{
 					MainFrontController.Instance.PopNeedNotLive();
 					clickAble = true;

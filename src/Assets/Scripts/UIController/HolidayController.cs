@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Utils;
+using Assets.Scripts.define;
 
 namespace Assets.Scripts.UIController
 {
@@ -243,7 +244,7 @@ namespace Assets.Scripts.UIController
                         // never works from zero.
                         if (Player.Instance.Level == 0)
                         {
-                            Player.Instance.Level = 10010001;
+                            Player.Instance.Level = Constants.LEVEL_1;
                         }
                         // Level is split with % 10000: for 10010001 the zone is 1 and
                         // currentPlanetNum is 10010000, which is then compared with the event's
@@ -361,8 +362,8 @@ namespace Assets.Scripts.UIController
 
         private void GetSantaGift()
         {
-            var santa = DynamicData.GetInstance().GetItemData(30000001);
-            // The bonus gift is granted only while item 30000001 has a count of zero; SantaBox
+            var santa = DynamicData.GetInstance().GetItemData(Constants.ITEM_SANTA);
+            // The bonus gift is granted only while the Santa item (ITEM_SANTA) has a count of zero; SantaBox
             // later sets that count to 1, so the gift comes at most once.
             if (DynamicData.GetInstance().GainFestivalGifts() && santa != null && santa.Count == 0)
             {
@@ -386,7 +387,7 @@ namespace Assets.Scripts.UIController
             Assets.Scripts.Utils.ClaimUtil.ClaimRewards(rewardId, rewardNum, "Santa", transform, null);
             // Recording the flag item straight after claiming stops the Init check and the
             // AfterOpenBox check from granting the gift twice.
-            DynamicData.GetInstance().UpdateItemData(30000001, 1, true);
+            DynamicData.GetInstance().UpdateItemData(Constants.ITEM_SANTA, 1, true);
 
             //stop santa reset
             MainFrontController.Instance.StopFestReset();
@@ -414,10 +415,10 @@ namespace Assets.Scripts.UIController
             if (now >= startTime && now <= endTime)
             {
                 // When ResetHintShow is 1 the confirm popup is skipped and the reset happens
-                // straight away, but only if the cost currency is 20000001.
+                // straight away, but only if the cost currency is gold (ITEM_GOLD).
                 if (Assets.Scripts.Data.LocalDynamicData.GetInstance().ResetHintShow == 1)
                 {
-                    if (christmasEvent.ResetCostCur == 20000001)
+                    if (christmasEvent.ResetCostCur == Constants.ITEM_GOLD)
                     {
                         if (Player.Instance.Gold >= christmasEvent.ResetCost)
                         {

@@ -120,11 +120,11 @@ namespace Assets.Scripts.UIController
                 Item item = StaticData.GetInstance().GetItemById(int.Parse(strID[i]));
                 itemTrans.Find("Text_name").GetComponent<Text>().text = item.Name;
                 // The coin item is renamed "Coins" and keeps the prefab's own image.
-                if (item.ID == 20000001)
+                if (item.ID == Constants.ITEM_GOLD)
                 {
                     itemTrans.Find("Text_name").GetComponent<Text>().text = "Coins";
                 }
-                if (item.ID != 20000001)
+                if (item.ID != Constants.ITEM_GOLD)
                 {
                     // These ids and every id from 20500001 up use the card texture at the fixed
                     // card size; other items use the UI texture.

@@ -10,6 +10,7 @@ using System;
 using Assets.PeltaLor.listner;
 using Assets.PeltaLor.utils;
 using Assets.Scripts.Data;
+using Assets.Scripts.define;
 using Assets.Scripts.Utils;
 
 namespace Assets.Scripts.UIController
@@ -178,7 +179,7 @@ namespace Assets.Scripts.UIController
                     continue;
                 }
 
-                if (itemid == 20000001)
+                if (itemid == Constants.ITEM_GOLD)
                 {
                     subscribe.Find("panel1/Text").GetComponent<Text>().text = "RECEIVE " + num + " GOLD COINS DAILY";
                     break;
@@ -242,7 +243,7 @@ namespace Assets.Scripts.UIController
             long curTime = TimeUtil.GetTimeStamp();
             if (long.TryParse(saveTime, out payTime) )
             {
-                if (Player.Instance.Level <= 10020012 && curTime > startTime && curTime < endTime && payTime < startTime)
+                if (Player.Instance.Level <= Constants.LEVEL_2_12 && curTime > startTime && curTime < endTime && payTime < startTime)
                 {
                     //设置可购买状态消失
                     payTime = curTime;
@@ -497,7 +498,7 @@ namespace Assets.Scripts.UIController
                             {
                                 continue;
                             }
-                            if (itemid != 20000001)
+                            if (itemid != Constants.ITEM_GOLD)
                             {
                                 DynamicData.GetInstance().UpdateTmpItemData(itemid, 1);
                             }                           
@@ -533,13 +534,13 @@ namespace Assets.Scripts.UIController
                                 continue;
                             }
 
-                            if (itemid != 20000001)
+                            if (itemid != Constants.ITEM_GOLD)
                             {
                                  DynamicData.GetInstance().UpdateTmpItemData(itemid, 0);
 
                                 if (Player.Instance.CardBack == itemid)
                                 {
-                                    Player.Instance.CardBack = 20500005;
+                                    Player.Instance.CardBack = Constants.CARDBACK_DEFAULT;
                                 }
                             }
                         }

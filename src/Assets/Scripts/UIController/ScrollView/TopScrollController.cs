@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.define;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
@@ -473,7 +474,7 @@ namespace Assets.Scripts.UIController.ScrollView
                                 // Items and nums are paired by position; if nums is shorter than
                                 // items this index throws.
                                 if (!int.TryParse(nums[i], out num)) continue;
-                                if (id == 20000001)
+                                if (id == Constants.ITEM_GOLD)
                                 {
                                     // Only the first entry with this reward id is used.
                                     MainFrontController.Instance.PopSubReward(num);
