@@ -515,7 +515,7 @@ namespace Assets.Scripts.UIController
                 {
                    
                     LocalDynamicData.GetInstance().IsSubscriber = 0;
-                    MainFrontController.Instance.ChangeTopItem(3, false);
+                    MainFrontController.Instance.ChangeTopItem((int) Constants.TopItem.Subscription, false);
                    
                     if (this.subData != null )
                     {

@@ -213,7 +213,7 @@ namespace Assets.Scripts.UIController.ScrollView
             nodeTransform.gameObject.SetActive(true);
             // Code 2 is the festival countdown; only it carries a topTime child, which is created
             // once per node and removed from any other code's node.
-            if (code.Equals(2))//节日倒计时
+            if (code.Equals((int) Constants.TopItem.Holiday))//节日倒计时
             {
                 if (nodeTransform.Find("topTime") == null)
                 {
@@ -364,7 +364,7 @@ namespace Assets.Scripts.UIController.ScrollView
             // An empty countdown string means the festival ended, so its icon is removed.
             if (string.Empty.Equals(newStr.ToString()))
             {
-                ChangeItem(2, false);
+                ChangeItem((int) Constants.TopItem.Holiday, false);
             }
             else
             {
@@ -401,7 +401,7 @@ namespace Assets.Scripts.UIController.ScrollView
                         currentContent.Find("Panel/" + (i + 1) + "/Image/redIcon").gameObject.SetActive(isActive);
                         board.Find((i + 1) + "/redIcon").gameObject.SetActive(isActive);
                         // Code 3 gets a cover over its icon when its red dot is turned off.
-                        if (!isActive && code == 3)//需要显示遮罩
+                        if (!isActive && code == (int) Constants.TopItem.Subscription)//需要显示遮罩
                         {
                             if (currentContent.Find("Panel/" + (i + 1) + "/Image/cover") != null)
                             {
@@ -451,13 +451,13 @@ namespace Assets.Scripts.UIController.ScrollView
             }
             switch (code)
             {
-                case 1:
+                case (int) Constants.TopItem.Mail:
                     MainFrontController.Instance.OnEmailClick(null);
                     break;
-                case 2:
+                case (int) Constants.TopItem.Holiday:
                     MainFrontController.Instance.OnHolidayClick(null);
                     break;
-                case 3:
+                case (int) Constants.TopItem.Subscription:
                     // The subscription reward pops only while code 3 still has its red dot.
                     if (iconState.ContainsKey(code) && iconState[code])
                     {
