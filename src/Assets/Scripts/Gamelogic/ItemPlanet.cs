@@ -166,7 +166,7 @@ namespace Assets.Scripts.Gamelogic
                 transform.Find("root/Text_star").GetComponent<Text>().text = currentStars + "/" + (count * 3);
             }
 
-			wxObj.Find("Text_gold").GetComponent<Text>().text = StringUtil.ProcessNumOver3(1000);
+			wxObj.Find("Text_gold").GetComponent<Text>().text = StringUtil.ProcessNumOver3(Constants.AD_REWARD_GOLD);
             ChangeAdCount();
             // Planets are laid out 600 units apart, starting at x 900. The current planet is
             // lowered and shown larger, with its reward panel visible.
@@ -190,7 +190,7 @@ namespace Assets.Scripts.Gamelogic
 	    {
 		    int playCount = PlayerPrefs.GetInt("AD_PLAY_COUNT", 0);
 		    // The ad count is always shown against a fixed limit of 5.
-		    wxObj.Find("Text_count").GetComponent<Text>().text = "" + playCount + "/"+5;
+		    wxObj.Find("Text_count").GetComponent<Text>().text = "" + playCount + "/"+Constants.AD_PLAY_OFFSET;
 		}
 
 	}

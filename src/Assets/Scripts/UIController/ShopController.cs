@@ -91,7 +91,7 @@ namespace Assets.Scripts.UIController
             shopBundle = goldPanel.Find("Shop_bundle");
             saleTime = goldPanel.Find("Shop_bundle/Text_time").GetComponent<Text>();
             buttonClose = root.Find("Button_close").GetComponent<Button>();
-            goldPanel.Find("Shop_ad/Text_reward").GetComponent<Text>().text = 1000 + string.Empty;
+            goldPanel.Find("Shop_ad/Text_reward").GetComponent<Text>().text = Constants.AD_REWARD_GOLD + string.Empty;
             priceOringin = shopBundle.Find("Text_price1").GetComponent<Text>();
             priceCurrent = shopBundle.Find("Text_price2").GetComponent<Text>();
             saleOff = shopBundle.Find("Text_sale").GetComponent<Text>();
@@ -122,7 +122,7 @@ namespace Assets.Scripts.UIController
             base.Invoke("DelayCheckSub", 0.5f);
 
 
-            goldPanel.Find("Shop_ad/Button/Text").GetComponent<Text>().text = "[  /" + 5 +"]";
+            goldPanel.Find("Shop_ad/Button/Text").GetComponent<Text>().text = "[  /" + Constants.AD_PLAY_OFFSET +"]";
         }
 
         // Use this for initialization
