@@ -27,9 +27,9 @@ namespace Assets.Scripts.Utils
             windStack = new Stack<GameObject>();
 			// Example: 1920x1080 gives 1.78, which is not greater than 1280/720, so mode 0 (match
 			// width). 2340x1080 gives 2.17, so mode 1 (match height).
-			float a = (float)Screen.width / Screen.height;
-            float b = 1280.0f / 720.0f;
-            _matchMode = a > b ?  1 : 0;
+			float aspect = (float)Screen.width / Screen.height;
+            float referenceAspect = 1280.0f / 720.0f;
+            _matchMode = aspect > referenceAspect ?  1 : 0;
         }
 
 		public static PopWinManager Instance {
