@@ -61,7 +61,7 @@ namespace Assets.Scripts.UIController
             tools = StaticData.GetInstance().GetLevelTools(levelId);
             // Stars are cleared before the lookup so an invalid level shows no stars from a
             // previous level.
-            Close();
+            HideStars();
             level = StaticData.GetInstance().GetLevelById(levelId);
             if (level == null)
             {
@@ -86,9 +86,9 @@ namespace Assets.Scripts.UIController
                     Sprite sprite = Resources.Load("Texture/UI/" + tools[i].Icon, typeof(Sprite)) as Sprite;
                     Props[i].transform.Find("Image").GetComponent<Image>().sprite = sprite;
                     Props[i].transform.Find("Image").GetComponent<RectTransform>().sizeDelta = sprite.textureRect.size;
-                    int num = DynamicData.GetInstance().GetItemData(tools[i].ID).Count;
+                    int count = DynamicData.GetInstance().GetItemData(tools[i].ID).Count;
 
-                    Props[i].transform.Find("Text").GetComponent<Text>().text = num + string.Empty;
+                    Props[i].transform.Find("Text").GetComponent<Text>().text = count + string.Empty;
 
                     int index = i;
                     Button btn = Props[i].GetComponent<Button>();
@@ -111,7 +111,7 @@ namespace Assets.Scripts.UIController
 
                     // With stock the button toggles selection (State 1 or 0); with none it opens
                     // the booster purchase window instead.
-                    if (num > 0)
+                    if (count > 0)
                     {
                         addGo.SetActive(false);
                         checkGo.SetActive(1 == propInfos[index].State);
@@ -143,7 +143,7 @@ namespace Assets.Scripts.UIController
             }
 
             int star = StaticData.GetInstance().GetLevelStarBylevel(level);
-            // Stars has to hold at least as many entries as the level's star count; Close assumes
+            // Stars has to hold at least as many entries as the level's star count; HideStars assumes
             // three.
             for (int i = 0; i < star; i++)
             {
@@ -192,7 +192,7 @@ namespace Assets.Scripts.UIController
             OnBoardClose();
             MainFrontController.Instance.EnterGame();
         }
-        void Close()
+        void HideStars()
         {
             for (int i = 0; i < 3; i++)
             {
