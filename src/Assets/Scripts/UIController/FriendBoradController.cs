@@ -118,8 +118,8 @@ namespace Assets.Scripts.UIController
 		public void OnSelectAllClick()
 		{
 			// The check-all icon holds the state, and every item is set to its opposite.
-			bool temp = IconCheckall.gameObject.activeSelf;
-			IconCheckall.gameObject.SetActive(!temp);
+			bool allSelected = IconCheckall.gameObject.activeSelf;
+			IconCheckall.gameObject.SetActive(!allSelected);
 
 			for (int i = 0; i < panel.childCount; i++)
 			{
@@ -127,11 +127,11 @@ namespace Assets.Scripts.UIController
 
 				if (item != null)
 				{
-					item.changeSelect(!temp);
+					item.changeSelect(!allSelected);
 				}
 			}
 
-			IconCheckall.gameObject.SetActive(!temp);
+			IconCheckall.gameObject.SetActive(!allSelected);
 		}
 
 		/// <summary>
