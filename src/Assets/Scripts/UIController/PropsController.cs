@@ -64,12 +64,12 @@ namespace Assets.Scripts.UIController
             Assets.Scripts.Utils.PopWinManager.Instance.HideWind(gameObject, false);
             if (unlock != null)
             {
-                string data;
+                string status;
                 // The log call comes before the deduction, and the coins are taken before the item
                 // is added. The changeProps and success callbacks run only after both.
                 if (Player.Instance.Gold >= unlock.NeedINum)
                 {
-                    data = "succes";
+                    status = "succes";
   PeltaLorLog.Instance.GpLogGoldSpend(unlock.NeedINum, item.ID+"", true);                  
                     
                     Player.Instance.Gold-=unlock.NeedINum;
@@ -88,12 +88,12 @@ namespace Assets.Scripts.UIController
                 }
                 else
                 {
-                    data = "PopNeedGold";
+                    status = "PopNeedGold";
                     MainFrontController.Instance.PopNeedGold();
                 }
 
                 EventTracker.Instance().Add("ButtonClick", "OnBuyClick").Add("Id", item.ID)
-                    .Add("Count", unlock.NeedINum).Add("Status", data)
+                    .Add("Count", unlock.NeedINum).Add("Status", status)
                     .LogEvent("PropsBaoard");
             }
         }
