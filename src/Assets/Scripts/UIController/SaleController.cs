@@ -139,17 +139,17 @@ namespace Assets.Scripts.UIController
                     }
                 }
             }
-            Vector2 vector2 = bundlePanel.GetComponent<RectTransform>().sizeDelta;
+            Vector2 panelSize = bundlePanel.GetComponent<RectTransform>().sizeDelta;
             // Each entry takes 234 units, minus 17 for the missing trailing gap: three items give
             // 3 × 234 − 17 = 685.
-            vector2.x = bundlePanel.childCount * 234 - 17;
-            bundlePanel.GetComponent<RectTransform>().sizeDelta = vector2;
+            panelSize.x = bundlePanel.childCount * 234 - 17;
+            bundlePanel.GetComponent<RectTransform>().sizeDelta = panelSize;
 
             // The scroll view only shrinks to fit a short list and never grows past its scene
             // size.
-            if (bundleScroll.transform.GetComponent<RectTransform>().sizeDelta.x > vector2.x)
+            if (bundleScroll.transform.GetComponent<RectTransform>().sizeDelta.x > panelSize.x)
             {
-                bundleScroll.transform.GetComponent<RectTransform>().sizeDelta = vector2;
+                bundleScroll.transform.GetComponent<RectTransform>().sizeDelta = panelSize;
             }
         }
 
