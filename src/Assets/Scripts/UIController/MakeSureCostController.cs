@@ -27,13 +27,13 @@ namespace Assets.Scripts.UIController
             transform.Find("animator/root/Button_no").GetComponent<Button>().onClick.AddListener(OnQuitNoClick);
         }
 
-        public void Init(int num, int id, CostType type, System.Action callback = null)
+        public void Init(int cost, int id, CostType type, System.Action callback = null)
         {
-            goldNum = num;
+            goldNum = cost;
             itemId = id;
             costType = type;
             callBackAction = callback;
-            transform.Find("animator/root/GoldShower").GetComponent<Text>().text = num + string.Empty;
+            transform.Find("animator/root/GoldShower").GetComponent<Text>().text = cost + string.Empty;
         }
 
         public void OnQuitYesClick()
