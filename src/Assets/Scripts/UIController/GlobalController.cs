@@ -29,7 +29,7 @@ namespace Assets.Scripts.UIController
         
         private Button buttonAd;
 
-        private int role;
+        private int bandIndex;
 
         private int currentId;
         private int preId;
@@ -196,23 +196,23 @@ namespace Assets.Scripts.UIController
             for (int j = 0; j < panel.childCount; j++)
             {
                 // Finds the planet whose band contains the scroll value; for count = 4 planet 2
-                // covers 0.375 up to 0.625. If none fits, role keeps its last value.
+                // covers 0.375 up to 0.625. If none fits, bandIndex keeps its last value.
                 if (value.x >= 1f / count * j-deltaX && value.x < 1f / count * j + deltaX)
                 {
-                    role = j;
+                    bandIndex = j;
                     break;
                 }
             }
 
-            if (role != currentId)
+            if (bandIndex != currentId)
             {
-                currentId = role;
+                currentId = bandIndex;
             }
             else
             {
                 // Offset from the selected planet's center in units of one band width, signed by
                 // scroll direction; n is its fractional part used to blend position and scale.
-                float m = (float)((value.x - 1f / count * currentId) / deltaX / 2f);
+                float m = (value.x - 1f / count * currentId) / deltaX / 2f;
                 float n = Mathf.Abs(m) % 1f;
                 for (int z = 0; z < panel.childCount; z++)
                 {
