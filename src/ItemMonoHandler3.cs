@@ -214,22 +214,22 @@ public class ItemMonoHandler3 : MonoBehaviour {
 				rect.localScale = new Vector3 (size, size, 1);
 			}
 		}
-		bool r = false;
+		bool reparented = false;
 		if (rect.localPosition.x < anchor_root.L.localPosition.x) {
 			anchor_root = anchor_root.anchor_L;
 			// SetParent keeps the world position by default, so the local x read next is already
 			// in the new anchor's space.
 			rect.SetParent(this.anchor_root.transform);
 			slide = true;
-			r = true;
+			reparented = true;
 		} 
 		if (rect.localPosition.x > anchor_root.R.localPosition.x) {
 			anchor_root = anchor_root.anchor_R;
 			rect.SetParent(this.anchor_root.transform);
 			slide = true;
-			r = true;
+			reparented = true;
 		}
-		if (r == true) {
+		if (reparented == true) {
 			// Entry position and scale are captured after reparenting and become the start of the
 			// slide.
 			slide_high = rect.localPosition.y;
