@@ -54,14 +54,14 @@ namespace Assets.Scripts.Utils {
 		{
 			if (define.Constants.planet_index >= 5)
 			{
-				float eulerAngles = rotateItem.localRotation.eulerAngles.z;
+				float angle = rotateItem.localRotation.eulerAngles.z;
 				// An angle ending inside the band snaps back to lowAngle, mirrored near 360 for
 				// negative rotation.
-				if (eulerAngles < highAngle && eulerAngles > lowAngle)
+				if (angle < highAngle && angle > lowAngle)
 				{
 					rotateItem.DOLocalRotate(new Vector3(0,0,lowAngle), .3f);
 				}
-				else if (eulerAngles > 360 - highAngle && eulerAngles < 360 - lowAngle)
+				else if (angle > 360 - highAngle && angle < 360 - lowAngle)
 				{
 					rotateItem.DOLocalRotate(new Vector3(0, 0, 360-lowAngle), .3f);
 				}
@@ -81,14 +81,14 @@ namespace Assets.Scripts.Utils {
 			if (define.Constants.planet_index >= 5) {
 				if (rotateItem.localRotation.eulerAngles.z < highAngle ||
 					rotateItem.localRotation.eulerAngles.z > 360 - highAngle) {
-					int x = eventData.delta.x >= 0 ? -1 : 1;
+					int direction = eventData.delta.x >= 0 ? -1 : 1;
 					tmpItem.localRotation = rotateItem.localRotation;
 					// The rotation is tested on tmpItem first, and only applied if it stays inside
 					// ±highAngle.
-					tmpItem.Rotate(0, 0, eventData.delta.magnitude / 180 * x);
+					tmpItem.Rotate(0, 0, eventData.delta.magnitude / 180 * direction);
 					if (tmpItem.localRotation.eulerAngles.z < highAngle ||
 					    tmpItem.localRotation.eulerAngles.z > 360 - highAngle) {
-						rotateItem.Rotate(0, 0, eventData.delta.magnitude / 180 * x);
+						rotateItem.Rotate(0, 0, eventData.delta.magnitude / 180 * direction);
 					}
 				}
 			} else {
