@@ -21,10 +21,10 @@ public class BoardMonoHandler : MonoBehaviour
   /// </summary>
   public void OnPointerClick()
   {
-    SkeletonAnimation component = GetComponent<SkeletonAnimation>();
-    if (component.skeleton != null)
-      component.skeleton.SetToSetupPose();
-    component.state.SetAnimation(0, "back", false);
+    SkeletonAnimation skeletonAnimation = GetComponent<SkeletonAnimation>();
+    if (skeletonAnimation.skeleton != null)
+      skeletonAnimation.skeleton.SetToSetupPose();
+    skeletonAnimation.state.SetAnimation(0, "back", false);
     this.image1.enabled = false;
     this.image2.enabled = false;
     this.image3.enabled = false;
