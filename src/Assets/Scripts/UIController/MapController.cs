@@ -290,18 +290,18 @@ namespace Assets.Scripts.UIController
         CreateCanvas();
       if (null == mileStone && canvas != null)
         mileStone = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/MileStone");
-      GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefab/Item_stone")) as GameObject;
-      if (gameObject != null)
+      GameObject stoneObject = UnityEngine.Object.Instantiate(Resources.Load("Prefab/Item_stone")) as GameObject;
+      if (stoneObject != null)
       {
         // Parenting is decided by mapLv, not mileStone, so with mapLv missing the milestone stays
         // at the root.
         if (this.mapLv != null)
-          gameObject.transform.SetParent(this.mileStone.transform);
-        gameObject.transform.SetSiblingIndex(inInfo.SiblingIndex);
-        gameObject.transform.localPosition = inInfo.Position;
-        gameObject.transform.localScale = Vector3.one;
-        gameObject.transform.localRotation = inInfo.Rotation;
-        ItemStone stone = gameObject.transform.GetComponent<ItemStone>();
+          stoneObject.transform.SetParent(this.mileStone.transform);
+        stoneObject.transform.SetSiblingIndex(inInfo.SiblingIndex);
+        stoneObject.transform.localPosition = inInfo.Position;
+        stoneObject.transform.localScale = Vector3.one;
+        stoneObject.transform.localRotation = inInfo.Rotation;
+        ItemStone stone = stoneObject.transform.GetComponent<ItemStone>();
         stone.InitData(index, planetId, OnMileStoneClick);
       }
     }
@@ -320,16 +320,16 @@ namespace Assets.Scripts.UIController
         CreateCanvas();
       if (null == mapLv && canvas != null)
         mapLv = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/Maps");
-      GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefab/game_level")) as GameObject;
-      if (gameObject != null)
+      GameObject levelObject = UnityEngine.Object.Instantiate(Resources.Load("Prefab/game_level")) as GameObject;
+      if (levelObject != null)
       {
         if (this.mapLv != null)
-          gameObject.transform.SetParent(this.mapLv.transform);
-        gameObject.transform.SetSiblingIndex(inInfo.SiblingIndex);
-        gameObject.transform.localPosition = inInfo.Position;
-        gameObject.transform.localScale = inInfo.Scale;
-        gameObject.transform.localRotation = inInfo.Rotation;
-        GameLevel gameLevel = gameObject.transform.GetComponent<GameLevel>();
+          levelObject.transform.SetParent(this.mapLv.transform);
+        levelObject.transform.SetSiblingIndex(inInfo.SiblingIndex);
+        levelObject.transform.localPosition = inInfo.Position;
+        levelObject.transform.localScale = inInfo.Scale;
+        levelObject.transform.localRotation = inInfo.Rotation;
+        GameLevel gameLevel = levelObject.transform.GetComponent<GameLevel>();
         bool showEvent = false;
         if (levelEvents != null)
         {
