@@ -167,21 +167,21 @@ namespace Assets.Scripts.UIController
             string[] lockRewardIDs = this.subData.UnlockRewardID.Split('|');
             string[] lockRewardNums = this.subData.UnlockRewardNum.Split('|');
             int itemid = 0;
-            int num = 0;
+            int itemNum = 0;
             for (int i = 0; i < lockRewardIDs.Length; i++)
             {
                 if (!int.TryParse(lockRewardIDs[i], out itemid))
                 {
                     continue;
                 }
-                if (!int.TryParse(lockRewardNums[i], out num))
+                if (!int.TryParse(lockRewardNums[i], out itemNum))
                 {
                     continue;
                 }
 
                 if (itemid == Constants.ITEM_GOLD)
                 {
-                    subscribe.Find("panel1/Text").GetComponent<Text>().text = "RECEIVE " + num + " GOLD COINS DAILY";
+                    subscribe.Find("panel1/Text").GetComponent<Text>().text = "RECEIVE " + itemNum + " GOLD COINS DAILY";
                     break;
                 }
             }
