@@ -211,44 +211,44 @@ namespace Assets.Scripts.UIController
             else
             {
                 // Offset from the selected planet's center in units of one band width, signed by
-                // scroll direction; n is its fractional part used to blend position and scale.
-                float m = (value.x - 1f / count * currentId) / deltaX / 2f;
-                float n = Mathf.Abs(m) % 1f;
+                // scroll direction; blend, its fractional part, mixes position and scale.
+                float offset = (value.x - 1f / count * currentId) / deltaX / 2f;
+                float blend = Mathf.Abs(offset) % 1f;
                 for (int z = 0; z < panel.childCount; z++)
                 {
                     item = panel.GetChild(z);
                     Vector3 itemPos = item.transform.localPosition;
                     if (currentId == z)
                     {
-                        item.transform.localPosition = Vector3.Lerp(new Vector3(itemPos.x, posY3, itemPos.z), new Vector3(itemPos.x, posY2, itemPos.z), n);
-                        item.transform.Find("root").localScale = Vector3.Lerp(new Vector3(0.9f, 0.9f, 0.9f), new Vector3(0.6f, 0.6f, 0.6f), n);
+                        item.transform.localPosition = Vector3.Lerp(new Vector3(itemPos.x, posY3, itemPos.z), new Vector3(itemPos.x, posY2, itemPos.z), blend);
+                        item.transform.Find("root").localScale = Vector3.Lerp(new Vector3(0.9f, 0.9f, 0.9f), new Vector3(0.6f, 0.6f, 0.6f), blend);
                     }
                     else if (Mathf.Abs(z - currentId) == 1)
                     {
-                        // The sign of (z - currentId) * m tells whether this neighbour lies on the
+                        // The sign of (z - currentId) * offset tells whether this neighbour lies on the
                         // side the scroll is moving away from.
-                        if ((z - currentId) * m < 0)
+                        if ((z - currentId) * offset < 0)
                         {
-                            item.transform.localPosition = Vector3.Lerp(new Vector3(itemPos.x, posY2, itemPos.z), new Vector3(itemPos.x, posY1, itemPos.z), n);
-                            item.transform.Find("root").localScale = Vector3.Lerp(new Vector3(0.6f, 0.6f, 0.6f), new Vector3(0.4f, 0.4f, 0.4f), n);
+                            item.transform.localPosition = Vector3.Lerp(new Vector3(itemPos.x, posY2, itemPos.z), new Vector3(itemPos.x, posY1, itemPos.z), blend);
+                            item.transform.Find("root").localScale = Vector3.Lerp(new Vector3(0.6f, 0.6f, 0.6f), new Vector3(0.4f, 0.4f, 0.4f), blend);
                         }
                         else
                         {
-                            item.transform.localPosition = Vector3.Lerp(new Vector3(itemPos.x, posY2, itemPos.z), new Vector3(itemPos.x, posY3, itemPos.z), n);
-                            item.transform.Find("root").localScale = Vector3.Lerp(new Vector3(0.6f, 0.6f, 0.6f), new Vector3(0.9f, 0.9f, 0.9f), n);
+                            item.transform.localPosition = Vector3.Lerp(new Vector3(itemPos.x, posY2, itemPos.z), new Vector3(itemPos.x, posY3, itemPos.z), blend);
+                            item.transform.Find("root").localScale = Vector3.Lerp(new Vector3(0.6f, 0.6f, 0.6f), new Vector3(0.9f, 0.9f, 0.9f), blend);
                         }
                     }
                     else
                     {
-                        if ((z - currentId) * m < 0)
+                        if ((z - currentId) * offset < 0)
                         {
                             item.transform.localPosition = new Vector3(item.transform.localPosition.x, posY1, item.transform.localPosition.z);
                             item.transform.Find("root").localScale = new Vector3(0.4f, 0.4f, 0.4f);
                         }
                         else
                         {
-                            item.transform.localPosition = Vector3.Lerp(new Vector3(itemPos.x, posY1, itemPos.z), new Vector3(itemPos.x, posY2, itemPos.z), n);
-                            item.transform.Find("root").localScale = Vector3.Lerp(new Vector3(0.4f, 0.4f, 0.4f), new Vector3(0.6f, 0.6f, 0.6f), n);
+                            item.transform.localPosition = Vector3.Lerp(new Vector3(itemPos.x, posY1, itemPos.z), new Vector3(itemPos.x, posY2, itemPos.z), blend);
+                            item.transform.Find("root").localScale = Vector3.Lerp(new Vector3(0.4f, 0.4f, 0.4f), new Vector3(0.6f, 0.6f, 0.6f), blend);
                         }
                     }
                 }
