@@ -116,45 +116,45 @@ namespace Assets.Scripts.UIController
       int iconId = (int) newIconId;
       if (iconId == 0)
       {
-        FriendData friendDataByIndex = DynamicData.GetInstance().GetFriendDataByIndex(0);
-        if (friendDataByIndex == null || friendDataByIndex.fb_id.Equals(string.Empty))
+        FriendData firstFriend = DynamicData.GetInstance().GetFriendDataByIndex(0);
+        if (firstFriend == null || firstFriend.fb_id.Equals(string.Empty))
           return;
-        ImageUtil.Instance.SetHeadImage(friendDataByIndex.fb_id, imageFace);
+        ImageUtil.Instance.SetHeadImage(firstFriend.fb_id, imageFace);
       }
       else
       {
-        Item itemById = StaticData.GetInstance().GetItemById(iconId);
-        imageFace.sprite = Resources.Load("Texture/figure/" + itemById.Icon, typeof (Sprite)) as Sprite;
+        Item iconItem = StaticData.GetInstance().GetItemById(iconId);
+        imageFace.sprite = Resources.Load("Texture/figure/" + iconItem.Icon, typeof (Sprite)) as Sprite;
       }
     }
 
-    private void UpdateBorder(object oldIconId, object newIconId)
+    private void UpdateBorder(object oldBorderId, object newBorderId)
     {
-      Item itemById = StaticData.GetInstance().GetItemById((int) newIconId);
+      Item borderItem = StaticData.GetInstance().GetItemById((int) newBorderId);
       if (iconBorder == null)
         iconBorder = figureIcon.Find("Image").GetComponent<Image>();
-      iconBorder.sprite = Resources.Load("Texture/figure/" + itemById.Icon + "_small", typeof (Sprite)) as Sprite;
+      iconBorder.sprite = Resources.Load("Texture/figure/" + borderItem.Icon + "_small", typeof (Sprite)) as Sprite;
     }
 
     public void LoadMap()
     {
       levels = StaticData.GetInstance().GetLevelsByPlanetId(Constants.planet_index);
-      Planet planetByIndex = StaticData.GetInstance().GetPlanetByIndex(Constants.planet_index);
+      Planet planet = StaticData.GetInstance().GetPlanetByIndex(Constants.planet_index);
       // The map layout asset is found by the planet's resId, while the error below prints
       // planet_index + 1.
-      MapInfoCollection collection = LoadCollection("Map_" + planetByIndex.resId);
+      MapInfoCollection collection = LoadCollection("Map_" + planet.resId);
       ReadyMap();
       ClearMileStone();
       if (null != collection)//判断丢失的对象是否为空
       {
         // MapResource holds the glow colour as "r|g|b" with each part 0 to 255, e.g. "255|128|0"
         // gives (1, 0.5, 0).
-        string[] rgb = planetByIndex.MapResource.Split('|');
+        string[] rgb = planet.MapResource.Split('|');
         Color color = new Color(int.Parse(rgb[0]) / (float) byte.MaxValue, int.Parse(rgb[1]) / (float) byte.MaxValue, int.Parse(rgb[2]) / (float) byte.MaxValue);
         bgGuang.color = color;
         bgGuang2.color = color;
         SkeletonAnimation bgAnimation = bgSelect.GetComponent<SkeletonAnimation>();
-        SkeletonDataAsset skeletonDataAsset = Resources.Load("Spine/BGselect/BGselect_" + planetByIndex.resId + "/SkeletonData", typeof (SkeletonDataAsset)) as SkeletonDataAsset;
+        SkeletonDataAsset skeletonDataAsset = Resources.Load("Spine/BGselect/BGselect_" + planet.resId + "/SkeletonData", typeof (SkeletonDataAsset)) as SkeletonDataAsset;
 
         bgAnimation.skeletonDataAsset = skeletonDataAsset;
         bgAnimation.Initialize(true);
@@ -173,11 +173,11 @@ namespace Assets.Scripts.UIController
           long timeStamp = TimeUtil.GetTimeStamp();
           if (timeStamp >= startTime && timeStamp <= endTime)
           {
-            ChristmasEvent christmasEvent = StaticData.GetInstance().GetChristmasEventByPlanet(planetByIndex.ID);
+            ChristmasEvent christmasEvent = StaticData.GetInstance().GetChristmasEventByPlanet(planet.ID);
             if (christmasEvent != null)
             {
               evetIcon = StaticData.GetInstance().GetItemById(christmasEvent.ToolID).Icon;
-              Festival festival = DynamicData.GetInstance().GetFestivalByPlanet(planetByIndex.ID);
+              Festival festival = DynamicData.GetInstance().GetFestivalByPlanet(planet.ID);
               // The first visit in the window stores a new festival record, so later loads read
               // its progress.
               if (festival == null)
@@ -201,7 +201,7 @@ namespace Assets.Scripts.UIController
         {
           int stoneIndex = 0;
           foreach (MapInfo inInfo in mileStones)
-            CreateMileStone(stoneIndex++, inInfo, planetByIndex.ID);
+            CreateMileStone(stoneIndex++, inInfo, planet.ID);
         }
       }
       else
