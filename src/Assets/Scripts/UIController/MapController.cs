@@ -15,7 +15,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 using Utility = Framework.Tools.Utility;
 namespace Assets.Scripts.UIController
 {
@@ -50,18 +49,18 @@ namespace Assets.Scripts.UIController
     private void Awake()
     {
       canvas = GameObject.Find("MapCanvas");
-      Transform transform1 = this.transform.Find("MapScroll/Panel");
-      panelItem = transform1.Find("Item");
+      Transform scrollPanel = this.transform.Find("MapScroll/Panel");
+      panelItem = scrollPanel.Find("Item");
       levelMap = panelItem.Find("LevelMap");
       bgSelect = levelMap.Find("BGselect");
-      bgGuang = transform1.Find("bg_guang").GetComponent<Image>();
-      bgGuang2 = transform1.Find("bg_guang/bg_guang2").GetComponent<Image>();
+      bgGuang = scrollPanel.Find("bg_guang").GetComponent<Image>();
+      bgGuang2 = scrollPanel.Find("bg_guang/bg_guang2").GetComponent<Image>();
       // Screen width rescaled to a 1080-high reference, e.g. 1920x1080 gives 1920 and 2340x1080
       // gives 2340.
       realWidth = (float) ((double) Screen.width * 1080.0 / (double) Screen.height);
       // The scroll panel is 3840 wide less the visible width, so a 1920-wide screen leaves 1920 of
       // scroll range.
-      transform1.GetComponent<RectTransform>().sizeDelta = new Vector2(3840f - realWidth, 1080f);
+      scrollPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(3840f - realWidth, 1080f);
       panelItem.GetComponent<RectTransform>().sizeDelta = new Vector2(3840f - realWidth, 1080f);
       panelItem.localPosition = new Vector3(0.0f, panelItem.localPosition.y, 0.0f);
       mapLv = levelMap.Find("Maps");
@@ -114,95 +113,95 @@ namespace Assets.Scripts.UIController
     {
       // Icon id 0 means the head picture of the first friend entry is used instead of a figure
       // sprite; with no id on that entry the face is left unchanged.
-      int num = (int) newIconId;
-      if (num == 0)
+      int iconId = (int) newIconId;
+      if (iconId == 0)
       {
-        FriendData friendDataByIndex = DynamicData.GetInstance().GetFriendDataByIndex(0);
-        if (friendDataByIndex == null || friendDataByIndex.fb_id.Equals(string.Empty))
+        FriendData firstFriend = DynamicData.GetInstance().GetFriendDataByIndex(0);
+        if (firstFriend == null || firstFriend.fb_id.Equals(string.Empty))
           return;
-        ImageUtil.Instance.SetHeadImage(friendDataByIndex.fb_id, imageFace);
+        ImageUtil.Instance.SetHeadImage(firstFriend.fb_id, imageFace);
       }
       else
       {
-        Item itemById = StaticData.GetInstance().GetItemById(num);
-        imageFace.sprite = Resources.Load("Texture/figure/" + itemById.Icon, typeof (Sprite)) as Sprite;
+        Item iconItem = StaticData.GetInstance().GetItemById(iconId);
+        imageFace.sprite = Resources.Load("Texture/figure/" + iconItem.Icon, typeof (Sprite)) as Sprite;
       }
     }
 
-    private void UpdateBorder(object oldIconId, object newIconId)
+    private void UpdateBorder(object oldBorderId, object newBorderId)
     {
-      Item itemById = StaticData.GetInstance().GetItemById((int) newIconId);
+      Item borderItem = StaticData.GetInstance().GetItemById((int) newBorderId);
       if (iconBorder == null)
         iconBorder = figureIcon.Find("Image").GetComponent<Image>();
-      iconBorder.sprite = Resources.Load("Texture/figure/" + itemById.Icon + "_small", typeof (Sprite)) as Sprite;
+      iconBorder.sprite = Resources.Load("Texture/figure/" + borderItem.Icon + "_small", typeof (Sprite)) as Sprite;
     }
 
     public void LoadMap()
     {
       levels = StaticData.GetInstance().GetLevelsByPlanetId(Constants.planet_index);
-      Planet planetByIndex = StaticData.GetInstance().GetPlanetByIndex(Constants.planet_index);
+      Planet planet = StaticData.GetInstance().GetPlanetByIndex(Constants.planet_index);
       // The map layout asset is found by the planet's resId, while the error below prints
       // planet_index + 1.
-      MapInfoCollection collection = LoadCollection("Map_" + planetByIndex.resId);
+      MapInfoCollection collection = LoadCollection("Map_" + planet.resId);
       ReadyMap();
       ClearMileStone();
-      if ((Object) null != (Object) collection)//判断丢失的对象是否为空
+      if (null != collection)//判断丢失的对象是否为空
       {
         // MapResource holds the glow colour as "r|g|b" with each part 0 to 255, e.g. "255|128|0"
         // gives (1, 0.5, 0).
-        string[] strArray1 = planetByIndex.MapResource.Split('|');
-        Color color = new Color(int.Parse(strArray1[0]) / (float) byte.MaxValue, int.Parse(strArray1[1]) / (float) byte.MaxValue, int.Parse(strArray1[2]) / (float) byte.MaxValue);
+        string[] rgb = planet.MapResource.Split('|');
+        Color color = new Color(int.Parse(rgb[0]) / (float) byte.MaxValue, int.Parse(rgb[1]) / (float) byte.MaxValue, int.Parse(rgb[2]) / (float) byte.MaxValue);
         bgGuang.color = color;
         bgGuang2.color = color;
-        SkeletonAnimation component = bgSelect.GetComponent<SkeletonAnimation>();
-        SkeletonDataAsset skeletonDataAsset = Resources.Load("Spine/BGselect/BGselect_" + planetByIndex.resId + "/SkeletonData", typeof (SkeletonDataAsset)) as SkeletonDataAsset;
+        SkeletonAnimation bgAnimation = bgSelect.GetComponent<SkeletonAnimation>();
+        SkeletonDataAsset skeletonDataAsset = Resources.Load("Spine/BGselect/BGselect_" + planet.resId + "/SkeletonData", typeof (SkeletonDataAsset)) as SkeletonDataAsset;
 
-        component.skeletonDataAsset = skeletonDataAsset;
-        component.Initialize(true);
-        component.AnimationName = "animation";
-        bool flag = false;
-        string[] strArray2 = null;
-        string[] strArray3 = null;
+        bgAnimation.skeletonDataAsset = skeletonDataAsset;
+        bgAnimation.Initialize(true);
+        bgAnimation.AnimationName = "animation";
+        bool festivalFinished = false;
+        string[] festivalLevels = null;
+        string[] festivalStates = null;
         string evetIcon = string.Empty;
         FestivalTime festivalTime = PlayerPrefsUtility.GetT<FestivalTime>();
         // Event markers are shown only while the stored timestamp lies inside the festival's start
         // and end, both ends included.
         if (festivalTime != null)
         {
-          long result1 = long.Parse(festivalTime.StartTime);
-          long result2 = long.Parse(festivalTime.EndTime);
+          long startTime = long.Parse(festivalTime.StartTime);
+          long endTime = long.Parse(festivalTime.EndTime);
           long timeStamp = TimeUtil.GetTimeStamp();
-          if (timeStamp >= result1 && timeStamp <= result2)
+          if (timeStamp >= startTime && timeStamp <= endTime)
           {
-            ChristmasEvent festivalByPlanet1 = StaticData.GetInstance().GetChristmasEventByPlanet(planetByIndex.ID);
-            if (festivalByPlanet1 != null)
+            ChristmasEvent christmasEvent = StaticData.GetInstance().GetChristmasEventByPlanet(planet.ID);
+            if (christmasEvent != null)
             {
-              evetIcon = StaticData.GetInstance().GetItemById(festivalByPlanet1.ToolID).Icon;
-              Festival festivalByPlanet2 = DynamicData.GetInstance().GetFestivalByPlanet(planetByIndex.ID);
+              evetIcon = StaticData.GetInstance().GetItemById(christmasEvent.ToolID).Icon;
+              Festival festival = DynamicData.GetInstance().GetFestivalByPlanet(planet.ID);
               // The first visit in the window stores a new festival record, so later loads read
               // its progress.
-              if (festivalByPlanet2 == null)
+              if (festival == null)
               {
-                festivalByPlanet2 = DynamicData.GetInstance().CreateFestival(festivalByPlanet1);
-                DynamicData.GetInstance().Insert(festivalByPlanet2);
+                festival = DynamicData.GetInstance().CreateFestival(christmasEvent);
+                DynamicData.GetInstance().Insert(festival);
               }
-              flag = festivalByPlanet2.IsFinish == 1;
-              strArray2 = festivalByPlanet2.Levels.Split('|');
-              strArray3 = festivalByPlanet2.State.Split('|');
+              festivalFinished = festival.IsFinish == 1;
+              festivalLevels = festival.Levels.Split('|');
+              festivalStates = festival.State.Split('|');
             }
           }
         }
         // The level index passed on is the position in mapInfos and is also used to index levels,
         // so both lists must follow the same order.
-        int siblingIndex1 = 0;
+        int levelIndex = 0;
         foreach (MapInfo inInfo in collection.mapInfos)
-          CreateLevel(siblingIndex1++, inInfo, strArray2, strArray3, evetIcon, flag);
+          CreateLevel(levelIndex++, inInfo, festivalLevels, festivalStates, evetIcon, festivalFinished);
         MapInfo[] mileStones = collection.mileStones;
         if (mileStones != null)
         {
-          int siblingIndex2 = 0;
+          int stoneIndex = 0;
           foreach (MapInfo inInfo in mileStones)
-            CreateMileStone(siblingIndex2++, inInfo, planetByIndex.ID);
+            CreateMileStone(stoneIndex++, inInfo, planet.ID);
         }
       }
       else
@@ -213,17 +212,17 @@ namespace Assets.Scripts.UIController
     {
       // Constants.milestone is used as a child index, so it must be below the milestone count or
       // nothing plays.
-      if (!((Object) this.mileStone != (Object) null) || this.mileStone.childCount <= Constants.milestone)
+      if (this.mileStone == null || this.mileStone.childCount <= Constants.milestone)
         return;
       Transform child = this.mileStone.GetChild(Constants.milestone);
-      if (!((Object) child != (Object) null) || !((Object) child.GetComponent<ItemStone>() != (Object) null))
+      if (child == null || child.GetComponent<ItemStone>() == null)
         return;
       child.GetComponent<ItemStone>().PlayLock();
     }
 
     public void ReadyMap()
     {
-      if ((Object) this.mapLv == (Object) null)
+      if (this.mapLv == null)
         mapLv = this.canvas.transform.Find("MapScroll/Panel/Item/LevelMap/Maps");
       Utility.clearPanel(this.mapLv);
       panelItem.localRotation = Quaternion.identity;
@@ -258,14 +257,14 @@ namespace Assets.Scripts.UIController
 
     public void ClearMileStone()
     {
-      if ((Object) null == (Object) mileStone && (Object) canvas != (Object) null)
+      if (null == mileStone && canvas != null)
         mileStone = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/MileStone");
       Utility.clearPanel(mileStone);
     }
 
     public void ClearMap()
     {
-      if ((Object) mapLv == (Object) null)
+      if (mapLv == null)
         mapLv = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/Maps");
       Utility.clearPanel(mapLv);
       panelItem.localRotation = Quaternion.identity;
@@ -276,34 +275,34 @@ namespace Assets.Scripts.UIController
       //Resources.Load<MapInfoCollection>(inLevel):泛型方法 动态加载
       MapInfoCollection assetBundle = Resources.Load<MapInfoCollection>("MapData/" + inLevel);
       // The loaded asset is cloned and then unloaded, so only the clone is used by the caller.
-      if ((Object) null != (Object) assetBundle)
+      if (null != assetBundle)
       {
         MapInfoCollection mapInfoCollection = assetBundle.Clone();
-        Resources.UnloadAsset((Object) assetBundle);//从内存中卸载资源
+        Resources.UnloadAsset(assetBundle);//从内存中卸载资源
         return mapInfoCollection;
       }
-      return (MapInfoCollection) null;
+      return null;
     }
 
     private void CreateMileStone(int index, MapInfo inInfo, int planetId)
     {
-      if ((Object) null == (Object) canvas)
+      if (null == canvas)
         CreateCanvas();
-      if ((Object) null == (Object) mileStone && (Object) canvas != (Object) null)
+      if (null == mileStone && canvas != null)
         mileStone = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/MileStone");
-      GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefab/Item_stone")) as GameObject;
-      if ((Object) gameObject != (Object) null)
+      GameObject stoneObject = UnityEngine.Object.Instantiate(Resources.Load("Prefab/Item_stone")) as GameObject;
+      if (stoneObject != null)
       {
         // Parenting is decided by mapLv, not mileStone, so with mapLv missing the milestone stays
         // at the root.
-        if ((Object) this.mapLv != (Object) null)
-          gameObject.transform.SetParent(this.mileStone.transform);
-        gameObject.transform.SetSiblingIndex(inInfo.SiblingIndex);
-        gameObject.transform.localPosition = inInfo.Position;
-        gameObject.transform.localScale = Vector3.one;
-        gameObject.transform.localRotation = inInfo.Rotation;
-        ItemStone component = gameObject.transform.GetComponent<ItemStone>();
-        component.InitData(index, planetId, new System.Action<int, MileStone>(OnMileStoneClick));
+        if (this.mapLv != null)
+          stoneObject.transform.SetParent(this.mileStone.transform);
+        stoneObject.transform.SetSiblingIndex(inInfo.SiblingIndex);
+        stoneObject.transform.localPosition = inInfo.Position;
+        stoneObject.transform.localScale = Vector3.one;
+        stoneObject.transform.localRotation = inInfo.Rotation;
+        ItemStone stone = stoneObject.transform.GetComponent<ItemStone>();
+        stone.InitData(index, planetId, OnMileStoneClick);
       }
     }
 
@@ -317,42 +316,42 @@ namespace Assets.Scripts.UIController
 
     private void CreateLevel(int index, MapInfo inInfo, string[] levelEvents, string[] levelState, string evetIcon, bool isFinished)
     {
-      if ((Object) null == (Object) canvas)
+      if (null == canvas)
         CreateCanvas();
-      if ((Object) null == (Object) mapLv && (Object) canvas != (Object) null)
+      if (null == mapLv && canvas != null)
         mapLv = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/Maps");
-      GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefab/game_level")) as GameObject;
-      if ((Object) gameObject != (Object) null)
+      GameObject levelObject = UnityEngine.Object.Instantiate(Resources.Load("Prefab/game_level")) as GameObject;
+      if (levelObject != null)
       {
-        if ((Object) this.mapLv != (Object) null)
-          gameObject.transform.SetParent(this.mapLv.transform);
-        gameObject.transform.SetSiblingIndex(inInfo.SiblingIndex);
-        gameObject.transform.localPosition = inInfo.Position;
-        gameObject.transform.localScale = inInfo.Scale;
-        gameObject.transform.localRotation = inInfo.Rotation;
-        GameLevel component = gameObject.transform.GetComponent<GameLevel>();
+        if (this.mapLv != null)
+          levelObject.transform.SetParent(this.mapLv.transform);
+        levelObject.transform.SetSiblingIndex(inInfo.SiblingIndex);
+        levelObject.transform.localPosition = inInfo.Position;
+        levelObject.transform.localScale = inInfo.Scale;
+        levelObject.transform.localRotation = inInfo.Rotation;
+        GameLevel gameLevel = levelObject.transform.GetComponent<GameLevel>();
         bool showEvent = false;
         if (levelEvents != null)
         {
-          for (int index1 = 0; index1 < levelEvents.Length; ++index1)
+          for (int i = 0; i < levelEvents.Length; ++i)
           {
             // A level shows the event marker when its ID is in the festival list, its state at the
             // same position is "0" and the festival is not finished.
-            if (levelEvents[index1].Equals(levels[index].ID + string.Empty) && levelState[index1].Equals("0") && !isFinished)
+            if (levelEvents[i].Equals(levels[index].ID + string.Empty) && levelState[i].Equals("0") && !isFinished)
             {
               showEvent = true;
               break;
             }
           }
         }
-        component.InitData(index, levels[index], showEvent, evetIcon);
+        gameLevel.InitData(index, levels[index], showEvent, evetIcon);
       }
     }
 
     private void CreateCanvas()
     {
       this.canvas = GameObject.Find("MapCanvas");
-      if (!((Object) null == (Object) this.canvas))
+      if (null != this.canvas)
         return;
       this.canvas = UnityEngine.Object.Instantiate(Resources.Load("Editor/MapCanvas")) as GameObject;
     }
@@ -369,29 +368,29 @@ namespace Assets.Scripts.UIController
         int levelIndex = LocalDynamicData.GetInstance().GetCurrentLevelIndex();
 
         SaleBundle sale = PlayerPrefsUtility.GetT<SaleBundle>();
-        if ((Object) null == (Object) this.mapLv && (Object) canvas != (Object) null)
+        if (null == this.mapLv && canvas != null)
           mapLv = canvas.transform.Find("MapScroll/Panel/Item/LevelMap/Maps");
-        Vector3 vector3;
-        Quaternion quaternion;
+        Vector3 nodePosition;
+        Quaternion nodeRotation;
         // The avatar sits on the node for levelIndex - 1; an index out of range falls back to the
         // last node.
         if (mapLv.childCount > levelIndex && levelIndex >= 1)
         {
-          vector3 = mapLv.GetChild(levelIndex - 1).transform.localPosition;
-          quaternion = mapLv.GetChild(levelIndex - 1).transform.localRotation;
+          nodePosition = mapLv.GetChild(levelIndex - 1).transform.localPosition;
+          nodeRotation = mapLv.GetChild(levelIndex - 1).transform.localRotation;
         }
         else
         {
-          vector3 = mapLv.GetChild(mapLv.childCount - 1).transform.localPosition;
-          quaternion = mapLv.GetChild(mapLv.childCount - 1).transform.localRotation;
+          nodePosition = mapLv.GetChild(mapLv.childCount - 1).transform.localPosition;
+          nodeRotation = mapLv.GetChild(mapLv.childCount - 1).transform.localRotation;
         }
         StaticData.GetInstance().ContainsMileStone();
-        bool flag = false;
+        bool popupDue = false;
         isPopSale = LocalDynamicData.GetInstance().IsPopSale();
         isPopRate = false;
         isPopFb = false;
         if (isPopSale)
-          flag = true;
+          popupDue = true;
         if (Constants.is_success_level)
         {
           Constants.is_success_level = false;
@@ -399,52 +398,52 @@ namespace Assets.Scripts.UIController
           // level was won.
           isPopRate = LocalDynamicData.GetInstance().IsPopRate(sale.RateLevel);
           if (isPopRate)
-            flag = true;
+            popupDue = true;
           //是否弹出fb
           isPopFb = Player.Instance.Level == sale.FBLevel;
           if (isPopFb)
-            flag = true;
+            popupDue = true;
           // With no popup due, the avatar starts on the previous level and walks to the current
           // one, then EnterNextLevel runs.
-          if (!flag && levelIndex > 1)
+          if (!popupDue && levelIndex > 1)
           {
             //levelIndex : 玩家当前星球关卡
             int index = levelIndex - 1;//玩家上一关 
-            Vector3 vector35;
-            Quaternion quaternion2;
+            Vector3 previousPosition;
+            Quaternion previousRotation;
             if (this.mapLv.childCount > index - 1 && index >= 1)
             {
-              vector35 = this.mapLv.GetChild(index - 1).transform.localPosition;
-              quaternion2 = this.mapLv.GetChild(index - 1).transform.localRotation;
+              previousPosition = this.mapLv.GetChild(index - 1).transform.localPosition;
+              previousRotation = this.mapLv.GetChild(index - 1).transform.localRotation;
             }
             else
             {
-              vector35 = this.mapLv.GetChild(this.mapLv.childCount - 1).transform.localPosition;
-              quaternion2 = this.mapLv.GetChild(this.mapLv.childCount - 1).transform.localRotation;
+              previousPosition = this.mapLv.GetChild(this.mapLv.childCount - 1).transform.localPosition;
+              previousRotation = this.mapLv.GetChild(this.mapLv.childCount - 1).transform.localRotation;
             }
             // move_pos is rotated with the node, so the avatar stands 140 units above the node
             // along its own up direction.
-            figureIcon.localPosition = vector35 + quaternion2 * move_pos;
-            figureIcon.localRotation = quaternion2;
-            MoveFigure(vector3 + quaternion * move_pos, quaternion, new TweenCallback(EnterNextLevel));
+            figureIcon.localPosition = previousPosition + previousRotation * move_pos;
+            figureIcon.localRotation = previousRotation;
+            MoveFigure(nodePosition + nodeRotation * move_pos, nodeRotation, EnterNextLevel);
           }
           else
           {
-            figureIcon.localPosition = vector3 + quaternion * move_pos;
-            figureIcon.localRotation = quaternion;
+            figureIcon.localPosition = nodePosition + nodeRotation * move_pos;
+            figureIcon.localRotation = nodeRotation;
           }
         }
         else
         {
-          figureIcon.localPosition = vector3 + quaternion * move_pos;
-          figureIcon.localRotation = quaternion;
+          figureIcon.localPosition = nodePosition + nodeRotation * move_pos;
+          figureIcon.localRotation = nodeRotation;
         }
-        SetMapRotate(quaternion); //设置地图朝向
-        SetMapPosition(vector3);
+        SetMapRotate(nodeRotation); //设置地图朝向
+        SetMapPosition(nodePosition);
         // The popups chain: sale, then rating, then social reward, each starting the next only
         // when the one before it finishes.
         if (isPopSale)
-          MainFrontController.Instance.CheckSale(new System.Action(JudgeRate));
+          MainFrontController.Instance.CheckSale(JudgeRate);
         else
           JudgeRate();
       }
@@ -456,7 +455,7 @@ namespace Assets.Scripts.UIController
     private void JudgeRate()
     {
       if (isPopRate)
-        MainFrontController.Instance.PopRate(new System.Action(JudgeFb));
+        MainFrontController.Instance.PopRate(JudgeFb);
       else
         JudgeFb();
     }
@@ -468,7 +467,7 @@ namespace Assets.Scripts.UIController
     {
       if (isPopFb)
       {
-        MainFrontController.Instance.PopFbReward((System.Action) null);
+        MainFrontController.Instance.PopFbReward(null);
       }
     }
 
@@ -483,17 +482,17 @@ namespace Assets.Scripts.UIController
       if (Constants.planet_index == 6)
         limit_rotate = 28f;
       Vector3 eulerAngles = rotateNew.eulerAngles;
-      float num = eulerAngles.z;
-      if ((double) num < 180.0)
-        num = -eulerAngles.z;
+      float mapAngle = eulerAngles.z;
+      if (mapAngle < 180f)
+        mapAngle = -eulerAngles.z;
       else
-        num = 360f - eulerAngles.z;
+        mapAngle = 360f - eulerAngles.z;
       //限制地图旋转角度
-      if ((double) eulerAngles.z < 180.0 && (double) num < -(double) limit_rotate)
-        num = -limit_rotate;
-      else if ((double) eulerAngles.z > 180.0 && (double) num > (double) limit_rotate)
-        num = limit_rotate;
-      Vector3 euler = new Vector3(eulerAngles.x, eulerAngles.y, num);
+      if (eulerAngles.z < 180f && mapAngle < -limit_rotate)
+        mapAngle = -limit_rotate;
+      else if (eulerAngles.z > 180f && mapAngle > limit_rotate)
+        mapAngle = limit_rotate;
+      Vector3 euler = new Vector3(eulerAngles.x, eulerAngles.y, mapAngle);
       this.panelItem.localRotation = Quaternion.Euler(euler);
     }
 
@@ -507,11 +506,11 @@ namespace Assets.Scripts.UIController
       // surplus width, e.g. (1920 - 1600) / 2 = 160.
       localPosition.x = 300f - postionNew.x;
 
-      float num = (1920f - realWidth) / 2f;            
-      if ((double) postionNew.x < 0.0 && (double) localPosition.x > (double) num)
-        localPosition.x = num;
-      else if ((double) postionNew.x > 0.0 && (double) localPosition.x < -(double) num)
-        localPosition.x = -num;
+      float maxShift = (1920f - realWidth) / 2f;            
+      if (postionNew.x < 0f && localPosition.x > maxShift)
+        localPosition.x = maxShift;
+      else if (postionNew.x > 0f && localPosition.x < -maxShift)
+        localPosition.x = -maxShift;
 
       this.canvas.transform.Find("MapScroll/Panel").localPosition = localPosition;
     }
@@ -534,21 +533,21 @@ namespace Assets.Scripts.UIController
         return;
       if (LocalDynamicData.GetInstance().CurrentLevel != levelid)
       {
-        Vector3 vector3;
-        Quaternion quaternion;
+        Vector3 nodePosition;
+        Quaternion nodeRotation;
         // The last four digits of the level id give its 1-based position on the map, e.g. 10003 is
         // child 2; an id out of range uses the last node.
         if (mapLv.childCount > levelid % 10000)
         {
-          vector3 = mapLv.GetChild(levelid % 10000 - 1).transform.localPosition;
-          quaternion = mapLv.GetChild(levelid % 10000 - 1).transform.localRotation;
+          nodePosition = mapLv.GetChild(levelid % 10000 - 1).transform.localPosition;
+          nodeRotation = mapLv.GetChild(levelid % 10000 - 1).transform.localRotation;
         }
         else
         {
-          vector3 = mapLv.GetChild(mapLv.childCount - 1).transform.localPosition;
-          quaternion = mapLv.GetChild(mapLv.childCount - 1).transform.localRotation;
+          nodePosition = mapLv.GetChild(mapLv.childCount - 1).transform.localPosition;
+          nodeRotation = mapLv.GetChild(mapLv.childCount - 1).transform.localRotation;
         }
-        MoveFigure(vector3 + quaternion * move_pos, quaternion, new TweenCallback(MainFrontController.Instance.PopPlayBoard));
+        MoveFigure(nodePosition + nodeRotation * move_pos, nodeRotation, MainFrontController.Instance.PopPlayBoard);
         // The current level is stored at once, before the move finishes.
         LocalDynamicData.GetInstance().CurrentLevel = levelid;
       }

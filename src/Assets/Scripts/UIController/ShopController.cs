@@ -10,6 +10,7 @@ using System;
 using Assets.PeltaLor.listner;
 using Assets.PeltaLor.utils;
 using Assets.Scripts.Data;
+using Assets.Scripts.define;
 using Assets.Scripts.Utils;
 
 namespace Assets.Scripts.UIController
@@ -90,7 +91,7 @@ namespace Assets.Scripts.UIController
             shopBundle = goldPanel.Find("Shop_bundle");
             saleTime = goldPanel.Find("Shop_bundle/Text_time").GetComponent<Text>();
             buttonClose = root.Find("Button_close").GetComponent<Button>();
-            goldPanel.Find("Shop_ad/Text_reward").GetComponent<Text>().text = 1000 + string.Empty;
+            goldPanel.Find("Shop_ad/Text_reward").GetComponent<Text>().text = Constants.AD_REWARD_GOLD + string.Empty;
             priceOringin = shopBundle.Find("Text_price1").GetComponent<Text>();
             priceCurrent = shopBundle.Find("Text_price2").GetComponent<Text>();
             saleOff = shopBundle.Find("Text_sale").GetComponent<Text>();
@@ -121,7 +122,7 @@ namespace Assets.Scripts.UIController
             base.Invoke("DelayCheckSub", 0.5f);
 
 
-            goldPanel.Find("Shop_ad/Button/Text").GetComponent<Text>().text = "[  /" + 5 +"]";
+            goldPanel.Find("Shop_ad/Button/Text").GetComponent<Text>().text = "[  /" + Constants.AD_PLAY_OFFSET +"]";
         }
 
         // Use this for initialization
@@ -166,21 +167,21 @@ namespace Assets.Scripts.UIController
             string[] lockRewardIDs = this.subData.UnlockRewardID.Split('|');
             string[] lockRewardNums = this.subData.UnlockRewardNum.Split('|');
             int itemid = 0;
-            int num = 0;
+            int itemNum = 0;
             for (int i = 0; i < lockRewardIDs.Length; i++)
             {
                 if (!int.TryParse(lockRewardIDs[i], out itemid))
                 {
                     continue;
                 }
-                if (!int.TryParse(lockRewardNums[i], out num))
+                if (!int.TryParse(lockRewardNums[i], out itemNum))
                 {
                     continue;
                 }
 
-                if (itemid == 20000001)
+                if (itemid == Constants.ITEM_GOLD)
                 {
-                    subscribe.Find("panel1/Text").GetComponent<Text>().text = "RECEIVE " + num + " GOLD COINS DAILY";
+                    subscribe.Find("panel1/Text").GetComponent<Text>().text = "RECEIVE " + itemNum + " GOLD COINS DAILY";
                     break;
                 }
             }
@@ -242,7 +243,7 @@ namespace Assets.Scripts.UIController
             long curTime = TimeUtil.GetTimeStamp();
             if (long.TryParse(saveTime, out payTime) )
             {
-                if (Player.Instance.Level <= 10020012 && curTime > startTime && curTime < endTime && payTime < startTime)
+                if (Player.Instance.Level <= Constants.LEVEL_2_12 && curTime > startTime && curTime < endTime && payTime < startTime)
                 {
                     //设置可购买状态消失
                     payTime = curTime;
@@ -497,7 +498,7 @@ namespace Assets.Scripts.UIController
                             {
                                 continue;
                             }
-                            if (itemid != 20000001)
+                            if (itemid != Constants.ITEM_GOLD)
                             {
                                 DynamicData.GetInstance().UpdateTmpItemData(itemid, 1);
                             }                           
@@ -514,7 +515,7 @@ namespace Assets.Scripts.UIController
                 {
                    
                     LocalDynamicData.GetInstance().IsSubscriber = 0;
-                    MainFrontController.Instance.ChangeTopItem(3, false);
+                    MainFrontController.Instance.ChangeTopItem((int) Constants.TopItem.Subscription, false);
                    
                     if (this.subData != null )
                     {
@@ -533,13 +534,13 @@ namespace Assets.Scripts.UIController
                                 continue;
                             }
 
-                            if (itemid != 20000001)
+                            if (itemid != Constants.ITEM_GOLD)
                             {
                                  DynamicData.GetInstance().UpdateTmpItemData(itemid, 0);
 
                                 if (Player.Instance.CardBack == itemid)
                                 {
-                                    Player.Instance.CardBack = 20500005;
+                                    Player.Instance.CardBack = Constants.CARDBACK_DEFAULT;
                                 }
                             }
                         }
