@@ -220,14 +220,14 @@ namespace Assets.Scripts.UIController
         {
             // Clamps both level counters to the first level id, 10010001. Lower values, including
             // a default 0, are raised to it.
-            if (LocalDynamicData.GetInstance().CurrentLevel < 10010001)
+            if (LocalDynamicData.GetInstance().CurrentLevel < Constants.LEVEL_1)
             {
-                LocalDynamicData.GetInstance().CurrentLevel = 10010001;
+                LocalDynamicData.GetInstance().CurrentLevel = Constants.LEVEL_1;
             }
 
-            if (Player.Instance.Level < 10010001)
+            if (Player.Instance.Level < Constants.LEVEL_1)
             {
-                Player.Instance.Level = 10010001;
+                Player.Instance.Level = Constants.LEVEL_1;
             }
             // This also stops the WindLogic, CheckAchievement or reset-timer coroutines of this
             // instance, so AwakeLoad must start its own coroutines after this call, as it does.
@@ -487,7 +487,7 @@ namespace Assets.Scripts.UIController
             {
 
                 // Comparisons on both ends of the window are strict.
-                if (Player.Instance.Level <= 10020012 && curTime > saleStartTime && curTime < saleEndTime && saleActiveTime < saleStartTime)
+                if (Player.Instance.Level <= Constants.LEVEL_2_12 && curTime > saleStartTime && curTime < saleEndTime && saleActiveTime < saleStartTime)
                 {
                     saleActiveTime = curTime;
                     Player.Instance.SaleActiveTime = saleActiveTime + string.Empty;
@@ -497,7 +497,7 @@ namespace Assets.Scripts.UIController
 
             // Activation time 0 also reaches here when the stored text does not parse. Then
             // curTime − 0 far exceeds the limit, so the badge stays hidden.
-            if (curTime - saleActiveTime >= 0 && curTime - saleActiveTime < (long)(saleBundle.TimeLimit * 60))
+            if (curTime - saleActiveTime >= 0 && curTime - saleActiveTime < saleBundle.TimeLimit * 60)
             {
                 // Discount percent, truncated. Example: cost 20.78 and price 1.99 gives
                 // (18.79·100/20.78)=90.4, shown as "90%". A cost price of 0 would divide by zero
@@ -981,8 +981,8 @@ namespace Assets.Scripts.UIController
                 }
                 else
                 {
-                    Player.Instance.IconId = 20400002;
-                    Item item = StaticData.GetInstance().GetItemById(20400002);
+                    Player.Instance.IconId = Constants.ICONID_DEFAULT;
+                    Item item = StaticData.GetInstance().GetItemById(Constants.ICONID_DEFAULT);
                     if (item != null)
                     {
                         topFace.sprite = Resources.Load("Texture/figure/" + item.Icon, typeof(Sprite)) as Sprite;
@@ -1863,7 +1863,7 @@ namespace Assets.Scripts.UIController
             adCallback = adFinishCallback;
             if (PlayerPrefs.GetInt("CAN_SHOW_AD", 0) == 1)
             {
-                if (PlayerPrefs.GetInt("AD_PLAY_COUNT", 0) >= PlayerPrefs.GetInt("REMOTE_ADD_OFFSET", 5))
+                if (PlayerPrefs.GetInt("AD_PLAY_COUNT", 0) >= PlayerPrefs.GetInt("REMOTE_ADD_OFFSET", Constants.AD_PLAY_OFFSET))
                 {
                     Debug.Log("已经超过每日播放次数限制");
                     OnSatelliteClick(true);
@@ -1895,7 +1895,7 @@ namespace Assets.Scripts.UIController
             {
                 case ShowResult.Finished:
                     Debug.Log("Ad Finished. Rewarding player...");
-                    Player.Instance.Gold += 1000;
+                    Player.Instance.Gold += Constants.AD_REWARD_GOLD;
                     AdSuc();
                     break;
                 default:
