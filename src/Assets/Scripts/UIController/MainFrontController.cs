@@ -191,7 +191,7 @@ namespace Assets.Scripts.UIController
 
         public void Start()
         {
-            borderTop.GetComponent<TopScrollController>().ChangeItem(1,true);
+            borderTop.GetComponent<TopScrollController>().ChangeItem((int)Constants.TopItem.Mail,true);
             CheckEmailState();
         }
 
@@ -305,8 +305,8 @@ namespace Assets.Scripts.UIController
 
         public void AddSubscriptionToTop()
         {
-            borderTop.GetComponent<TopScrollController>().AddEmptyItem(3);
-            Instance.SetTopIconActive(3, true);
+            borderTop.GetComponent<TopScrollController>().AddEmptyItem((int)Constants.TopItem.Subscription);
+            Instance.SetTopIconActive((int)Constants.TopItem.Subscription, true);
         }
 
         /// <summary>
@@ -361,11 +361,11 @@ namespace Assets.Scripts.UIController
                         }
                     }
                 }
-                borderTop.GetComponent<TopScrollController>().ChangeItem(2, true);
+                borderTop.GetComponent<TopScrollController>().ChangeItem((int)Constants.TopItem.Holiday, true);
             }
             else if (curTime >= endTime && curTime <= lastTime)
             {
-                borderTop.GetComponent<TopScrollController>().ShowItems(new int[] { 2 });
+                borderTop.GetComponent<TopScrollController>().ShowItems(new int[] { (int)Constants.TopItem.Holiday });
                 Player.Instance.FestivalTime = "close soon";
             }
             else
@@ -396,16 +396,16 @@ namespace Assets.Scripts.UIController
             Debug.Log("Player.Instance.SubscribeCounts:"+ Player.Instance.SubscribeCounts);
             if (LocalDynamicData.GetInstance().IsSubscriber > 0)
             {
-                borderTop.GetComponent<TopScrollController>().ChangeItem(3,true);
+                borderTop.GetComponent<TopScrollController>().ChangeItem((int)Constants.TopItem.Subscription,true);
                 if (TimeUtil.IsSameDay(Player.Instance.SubscribeTime))
                 {
-                    Instance.SetTopIconActive(3, false);
+                    Instance.SetTopIconActive((int)Constants.TopItem.Subscription, false);
                 }
                 else
                 {
                     bool isOpen = Player.Instance.SubCltNums <= 7;
                     Debug.Log("SubCltNums " + Player.Instance.SubCltNums);
-                    Instance.SetTopIconActive(3, isOpen);
+                    Instance.SetTopIconActive((int)Constants.TopItem.Subscription, isOpen);
                 }
                 CheckFbReward();
             }
@@ -696,7 +696,7 @@ namespace Assets.Scripts.UIController
 
         public void ShowHolidayIcon(bool isActive)
         {
-            Instance.SetTopIconActive(2, isActive);
+            Instance.SetTopIconActive((int)Constants.TopItem.Holiday, isActive);
         }
 
         /// <summary>
@@ -807,7 +807,7 @@ namespace Assets.Scripts.UIController
                     status = true;
                 }
             }
-            Instance.SetTopIconActive(1, status);
+            Instance.SetTopIconActive((int)Constants.TopItem.Mail, status);
         }
 
         /// <summary>
@@ -823,7 +823,7 @@ namespace Assets.Scripts.UIController
             }
             else
             {
-                Instance.SetTopIconActive(1, true);
+                Instance.SetTopIconActive((int)Constants.TopItem.Mail, true);
                 JudgeDayFirstLogin();
             }
         }
@@ -1533,7 +1533,7 @@ namespace Assets.Scripts.UIController
 
             if (FB.IsLoggedIn)
             {
-                AchievementData achieveData = DynamicData.GetInstance().GetAchievementDataByIndex(4);
+                AchievementData achieveData = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.ScoreAll);
                 if (achieveData != null)
                 {
                     string content = "Score:" + achieveData.Count + " ,Come to Join this fantastic journey!";
@@ -1914,9 +1914,9 @@ namespace Assets.Scripts.UIController
             PlayerPrefs.SetInt("AD_PLAY_COUNT", adCount);
 
             // Achievement index 17 counts watched ads; a null record would throw here.
-            AchievementData tmp = DynamicData.GetInstance().GetAchievementDataByIndex(17);
-            tmp.Count++;
-            DynamicData.GetInstance().UpdateAchievementData(tmp, true);
+            AchievementData watchAdData = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.WatchAdCount);
+            watchAdData.Count++;
+            DynamicData.GetInstance().UpdateAchievementData(watchAdData, true);
                
             if (adCallback != null)
             {
@@ -2040,7 +2040,7 @@ namespace Assets.Scripts.UIController
 
         void FbUserNameCallback(string fbname)
         {
-            AchievementData achieData = DynamicData.GetInstance().GetAchievementDataByIndex(21);
+            AchievementData achieData = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.RenameTime);
             // Copies the Facebook name only while achievement 21's count is below 1, and never for
             // an empty name.
             if (achieData != null && achieData.Count < 1 && !string.Empty.Equals(fbname))
@@ -2058,11 +2058,11 @@ namespace Assets.Scripts.UIController
         }
 
         /// <summary>
-        /// The code argument is ignored; item 3 is always changed.
+        /// The code argument is ignored; the subscription item is always changed.
         /// </summary>
         public void ChangeTopItem(int code,bool isActive)
         {
-            borderTop.GetComponent<TopScrollController>().ChangeItem(3,isActive);
+            borderTop.GetComponent<TopScrollController>().ChangeItem((int)Constants.TopItem.Subscription,isActive);
         }
 
         public void SetTopIconActive(int code,bool isActive)
