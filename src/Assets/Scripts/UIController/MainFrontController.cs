@@ -974,10 +974,10 @@ namespace Assets.Scripts.UIController
             Debug.Log("id:"+ iconID);
             if (iconID == 0)
             {
-                FriendData fd = DynamicData.GetInstance().GetFriendDataByIndex(0);
-                if (fd != null && !fd.fb_id.Equals(string.Empty)&&fd.fb_id.Length > 3)
+                FriendData friendData = DynamicData.GetInstance().GetFriendDataByIndex(0);
+                if (friendData != null && !friendData.fb_id.Equals(string.Empty)&&friendData.fb_id.Length > 3)
                 {
-                    ImageUtil.Instance.SetHeadImage(fd.fb_id, topFace);
+                    ImageUtil.Instance.SetHeadImage(friendData.fb_id, topFace);
                 }
                 else
                 {
