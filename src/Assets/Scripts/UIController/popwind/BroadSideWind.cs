@@ -1,4 +1,5 @@
 using Assets.Scripts.Data;
+using Assets.Scripts.define;
 using DG.Tweening;
 using Framework.SQLite3;
 using UnityEngine;
@@ -39,18 +40,18 @@ namespace Assets.Scripts.UIController.popwind
             christmasEvent = inChristmasEvent;
             festival = inFestival;
             textGold.text = christmasEvent.ResetCost + "";
-            int num = DynamicData.GetInstance().GetItemData(christmasEvent.ToolID).Count;
-            textProcess.text = num+ "/" + christmasEvent.NeedToolNum;
+            int toolCount = DynamicData.GetInstance().GetItemData(christmasEvent.ToolID).Count;
+            textProcess.text = toolCount+ "/" + christmasEvent.NeedToolNum;
 
-            var currentItem = Resources.Load("Texture/UI/" + StaticData.GetInstance().GetItemById(inChristmasEvent.ToolID).Icon, typeof(Sprite)) as Sprite;
-            imageTool.sprite = currentItem;
+            var toolSprite = Resources.Load("Texture/UI/" + StaticData.GetInstance().GetItemById(inChristmasEvent.ToolID).Icon, typeof(Sprite)) as Sprite;
+            imageTool.sprite = toolSprite;
             // Sizes the image to the sprite's own rect.
-            imageTool.gameObject.GetComponent<RectTransform>().sizeDelta = currentItem.textureRect.size;
-            Vector3 posImage = root.localPosition;
+            imageTool.gameObject.GetComponent<RectTransform>().sizeDelta = toolSprite.textureRect.size;
+            Vector3 rootPos = root.localPosition;
             float width = root.GetComponent<RectTransform>().sizeDelta.x;
             // Starts with the right edge at x = -960 and ends with the left edge there. For width
             // 400 it moves from -1160 to -760.
-            root.localPosition = new Vector3(-width/2-960, posImage.y, posImage.z);
+            root.localPosition = new Vector3(-width/2-960, rootPos.y, rootPos.z);
             root.DOLocalMoveX(width/2 - 960, 0.5f);
             // Invoke looks the method up by name, so renaming HideBroadSide stops the auto-hide
             // without any error.
@@ -70,7 +71,7 @@ namespace Assets.Scripts.UIController.popwind
             {
                 // Gold is charged only when ResetCostCur equals this ID. For any other value the
                 // click does nothing.
-                if (christmasEvent.ResetCostCur == 20000001)
+                if (christmasEvent.ResetCostCur == Constants.ITEM_GOLD)
                 {
                     if (Player.Instance.Gold >= christmasEvent.ResetCost)
                     {
