@@ -48,9 +48,9 @@ namespace Assets.Scripts.UIController.popwind
             // id.
             textGold.text = $"{christmasEvent.ResetCost}";
             buttonYes.gameObject.SetActive(true);
-            Sprite sp = Resources.Load("Texture/UI/" + StaticData.GetInstance().GetItemById(inChristmasEvent.ToolID).Icon, typeof(Sprite)) as Sprite;
-            imageFest.sprite = sp;
-            imageFest.GetComponent<RectTransform>().sizeDelta = sp.textureRect.size;
+            Sprite toolSprite = Resources.Load("Texture/UI/" + StaticData.GetInstance().GetItemById(inChristmasEvent.ToolID).Icon, typeof(Sprite)) as Sprite;
+            imageFest.sprite = toolSprite;
+            imageFest.GetComponent<RectTransform>().sizeDelta = toolSprite.textureRect.size;
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace Assets.Scripts.UIController.popwind
         public void OnBuyClick()
         {
             // Any currency other than the coin id does nothing here, and the window just closes.
-            if (christmasEvent.ResetCostCur == 20000001)
+            if (christmasEvent.ResetCostCur == Constants.ITEM_GOLD)
             {
                 if (Player.Instance.Gold >= christmasEvent.ResetCost)
                 {
