@@ -52,27 +52,27 @@ namespace Assets.Scripts.UIController.popwind
         {
             for (int i = 0; i < rewardId.Length; i++)
             {
-                Transform transform = GameObject.Instantiate(itemCollect0).transform;
-                transform.SetParent(bundlePanel, false);
+                Transform itemTrans = GameObject.Instantiate(itemCollect0).transform;
+                itemTrans.SetParent(bundlePanel, false);
                 Item item = StaticData.GetInstance().GetItemById(int.Parse(rewardId[i]));
                 // These ids use card art and the taller card size; the next range uses figure art,
                 // and everything else uses UI art at the gold size.
                 if (item.ID == 20300001 || item.ID == 20300002 || (item.ID >= 20500001 && item.ID < 20600000))
                 {
-                    transform.Find("Image").GetComponent<Image>().sprite = Resources.Load("Texture/Card/" + item.Icon, typeof(Sprite)) as Sprite;
-                    transform.Find("Image").GetComponent<RectTransform>().sizeDelta = cardSize;
+                    itemTrans.Find("Image").GetComponent<Image>().sprite = Resources.Load("Texture/Card/" + item.Icon, typeof(Sprite)) as Sprite;
+                    itemTrans.Find("Image").GetComponent<RectTransform>().sizeDelta = cardSize;
                 }
                 else if (item.ID >= 20400001 && item.ID < 20500000)
                 {
-                    transform.Find("Image").GetComponent<Image>().sprite = Resources.Load("Texture/figure/" + item.Icon, typeof(Sprite)) as Sprite;
-                    transform.Find("Image").GetComponent<RectTransform>().sizeDelta = goldSize;
+                    itemTrans.Find("Image").GetComponent<Image>().sprite = Resources.Load("Texture/figure/" + item.Icon, typeof(Sprite)) as Sprite;
+                    itemTrans.Find("Image").GetComponent<RectTransform>().sizeDelta = goldSize;
                 }
                 else
                 {
-                    transform.Find("Image").GetComponent<Image>().sprite = Resources.Load("Texture/UI/" + item.Icon, typeof(Sprite)) as Sprite;
-                    transform.Find("Image").GetComponent<RectTransform>().sizeDelta = goldSize;
+                    itemTrans.Find("Image").GetComponent<Image>().sprite = Resources.Load("Texture/UI/" + item.Icon, typeof(Sprite)) as Sprite;
+                    itemTrans.Find("Image").GetComponent<RectTransform>().sizeDelta = goldSize;
                 }
-                transform.Find("Text_count").GetComponent<Text>().text = "x" + rewardNum[i];
+                itemTrans.Find("Text_count").GetComponent<Text>().text = "x" + rewardNum[i];
             }
             Vector2 size = bundlePanel.GetComponent<RectTransform>().sizeDelta;
             // Each item takes 192 units of width, so six items give a 1152-wide panel.
