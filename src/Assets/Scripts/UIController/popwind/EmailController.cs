@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Utils;
 using Assets.PeltaLor.Analysis;
+using Assets.Scripts.define;
 
  namespace Assets.Scripts.UIController.popwind { 
 	/// <summary>
@@ -160,7 +161,7 @@ using Assets.PeltaLor.Analysis;
 			} else {
 				emailIcon.SetActive (false);
 				if (!dailyIcon.activeSelf) {
-					MainFrontController.Instance.SetTopIconActive(1,false);
+					MainFrontController.Instance.SetTopIconActive((int)Constants.TopItem.Mail,false);
 				}
 			}
 		}
@@ -274,59 +275,59 @@ using Assets.PeltaLor.Analysis;
 			globalEmails = DynamicData.GetInstance ().GetGlobalEmails ();
 			emails = DynamicData.GetInstance ().GetEmailDatas ();
 
-			int count = globalEmails.Count;
-			int count2 = emails.Count;
-			List<EmailStruct> g_commonItems = new List<EmailStruct> (count + count2);
-			List<EmailStruct> g_uncommonItems = new List<EmailStruct>(count + count2);
+			int globalCount = globalEmails.Count;
+			int emailCount = emails.Count;
+			List<EmailStruct> claimedItems = new List<EmailStruct> (globalCount + emailCount);
+			List<EmailStruct> unclaimedItems = new List<EmailStruct>(globalCount + emailCount);
 
 
-			for (int i = 0; i < count; i++) {
+			for (int i = 0; i < globalCount; i++) {
 				// For broadcast emails, "claimed" means the key is in the player's key string. For
 				// personal emails, it means ReceiveTime is set.
 				if (Array.IndexOf (Player.Instance.EmailKey.Split ('|'), globalEmails [i].EmailKey) >= 0) {
-					g_commonItems.Add (new EmailStruct (i, globalEmails[i], this.OnGlobalEmailClick));
+					claimedItems.Add (new EmailStruct (i, globalEmails[i], this.OnGlobalEmailClick));
 				} else {
-					g_uncommonItems.Add (new EmailStruct (i, globalEmails[i], this.OnGlobalEmailClick));
+					unclaimedItems.Add (new EmailStruct (i, globalEmails[i], this.OnGlobalEmailClick));
 				}
 			}
-			for (int i = 0; i < count2; i++) {
+			for (int i = 0; i < emailCount; i++) {
 				if (string.IsNullOrEmpty (emails[i].ReceiveTime)) {
-					g_uncommonItems.Add (new EmailStruct (i, emails[i], this.OnEmailClick));
+					unclaimedItems.Add (new EmailStruct (i, emails[i], this.OnEmailClick));
 				} else {
-					g_commonItems.Add (new EmailStruct (i, emails[i], this.OnEmailClick));
+					claimedItems.Add (new EmailStruct (i, emails[i], this.OnEmailClick));
 				}
 			}
 
-			for (int i = 0; i < g_uncommonItems.Count; i++) {
+			for (int i = 0; i < unclaimedItems.Count; i++) {
 				// The index and the action are copied into locals, so each listener captures its
 				// own values and not the loop variable.
-				int index = g_uncommonItems[i].id;
-				var card = GameObject.Instantiate(this.emailPrefab);
-				card.name = g_uncommonItems[i].Type;
-				Transform card_icon = card.transform;
-				card_icon.SetParent(this.emailPanel, false);
-				card_icon.Find ("Text_title").GetComponent<Text> ().text = g_uncommonItems [i].Name;
-				card_icon.Find ("Text_time").GetComponent<Text> ().text = TimeUtil.ConvertLongToDateTime (long.Parse(g_uncommonItems [i].SendTime)).ToString ("yyyy-MM-dd");
-				card_icon.Find ("Image_ball").GetComponent<Image> ().sprite = this.emailClose;
-				Action<int> action = g_uncommonItems[i].OnClickAction;
-				card_icon.GetComponent<Button>().onClick.AddListener (() => {
+				int index = unclaimedItems[i].id;
+				var row = GameObject.Instantiate(this.emailPrefab);
+				row.name = unclaimedItems[i].Type;
+				Transform rowTrans = row.transform;
+				rowTrans.SetParent(this.emailPanel, false);
+				rowTrans.Find ("Text_title").GetComponent<Text> ().text = unclaimedItems [i].Name;
+				rowTrans.Find ("Text_time").GetComponent<Text> ().text = TimeUtil.ConvertLongToDateTime (long.Parse(unclaimedItems [i].SendTime)).ToString ("yyyy-MM-dd");
+				rowTrans.Find ("Image_ball").GetComponent<Image> ().sprite = this.emailClose;
+				Action<int> action = unclaimedItems[i].OnClickAction;
+				rowTrans.GetComponent<Button>().onClick.AddListener (() => {
 					MonoSingleton<AudioManager>.Instance.PlaySound(AudioName.BTNClick);
 					action (index);
 				});
 			}
 
-			for (int i = 0; i < g_commonItems.Count; i++) {
-				int index = g_commonItems[i].id;
-				var card = GameObject.Instantiate(this.emailPrefab);
-				card.name = g_commonItems[i].Type;
-				Transform card_icon = card.transform;
-				card_icon.SetParent(this.emailPanel, false);
-				card_icon.Find ("Text_title").GetComponent<Text> ().text = g_commonItems [i].Name;
-				card_icon.Find ("Text_time").GetComponent<Text> ().text = TimeUtil.ConvertLongToDateTime (long.Parse(g_commonItems [i].SendTime)).ToString ("yyyy-MM-dd");
-				card_icon.Find ("Image_ball").GetComponent<Image> ().sprite = this.emailOpen;
+			for (int i = 0; i < claimedItems.Count; i++) {
+				int index = claimedItems[i].id;
+				var row = GameObject.Instantiate(this.emailPrefab);
+				row.name = claimedItems[i].Type;
+				Transform rowTrans = row.transform;
+				rowTrans.SetParent(this.emailPanel, false);
+				rowTrans.Find ("Text_title").GetComponent<Text> ().text = claimedItems [i].Name;
+				rowTrans.Find ("Text_time").GetComponent<Text> ().text = TimeUtil.ConvertLongToDateTime (long.Parse(claimedItems [i].SendTime)).ToString ("yyyy-MM-dd");
+				rowTrans.Find ("Image_ball").GetComponent<Image> ().sprite = this.emailOpen;
 
-				Action<int> action = g_commonItems[i].OnClickAction;
-				card_icon.GetComponent<Button>().onClick.AddListener (() => {
+				Action<int> action = claimedItems[i].OnClickAction;
+				rowTrans.GetComponent<Button>().onClick.AddListener (() => {
 					MonoSingleton<AudioManager>.Instance.PlaySound(AudioName.BTNClick);
 					action (index);
 				});
@@ -559,7 +560,7 @@ using Assets.PeltaLor.Analysis;
 		}
 
 		private void ReceiveDailyGift(int index, Item item, bool isNewUser = false) {
-			if(Player.Instance.Level > 10010001){
+			if(Player.Instance.Level > Constants.LEVEL_1){
 				isNewUser = false;
 			}else{
 			}
@@ -576,7 +577,7 @@ using Assets.PeltaLor.Analysis;
 				Player.Instance.DailyTime = TimeUtil.GetTimeStamp ().ToString ();
 				this.dailyIcon.SetActive (false);
 				if (!emailIcon.activeSelf) {
-					MainFrontController.Instance.SetTopIconActive (1, false);
+					MainFrontController.Instance.SetTopIconActive ((int)Constants.TopItem.Mail, false);
 				}
 				
 				this.AutoCloseWindow ();
@@ -595,7 +596,7 @@ using Assets.PeltaLor.Analysis;
 			long.TryParse (Player.Instance.DailyTime, out time);
 			// A first-time player who closes without ever claiming (no DailyTime) is still sent
 			// through JumpPlanet.
-			if(time <= 0 && Player.Instance.Level <= 10010001){
+			if(time <= 0 && Player.Instance.Level <= Constants.LEVEL_1){
 					StartCoroutine(MainFrontController.Instance.JumpPlanet());
 			}
 		}
