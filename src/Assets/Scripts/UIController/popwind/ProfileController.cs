@@ -166,7 +166,7 @@ namespace Assets.Scripts.UIController.popwind
         /// </summary>
         public void Init()
         {
-            starCount = DynamicData.GetInstance().GetAchievementDataByIndex(1).Count;
+            starCount = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.StarCount).Count;
             // A new list is made on each open, before the front tab collects the ids it shows as
             // new; ids collected before it are kept only if OnProfileClose ran.
             newItemIds = new List<int>();
@@ -192,10 +192,10 @@ namespace Assets.Scripts.UIController.popwind
         /// Any value other than 1 shows the back-design tab. The list is rebuilt on every click,
         /// not cached.
         /// </summary>
-        public void OnTabClick(int i)
+        public void OnTabClick(int tab)
         {
             AudioManager.Instance.PlaySound(AudioName.BTNClick);
-            if (i == 1)
+            if (tab == 1)
             {
                 InitFrontCards();
                 cardFrontScroll.SetActive(true);
@@ -216,7 +216,7 @@ namespace Assets.Scripts.UIController.popwind
                 buttonTab2.transform.Find("Image_gray").gameObject.SetActive(false);
             }
 
-            EventTracker.Instance().Add("ButtonClick", "OnTabClick").Add("Status", string.Empty + i)
+            EventTracker.Instance().Add("ButtonClick", "OnTabClick").Add("Status", string.Empty + tab)
                 .LogEvent("ProfileBaoard");
         }
 
@@ -230,14 +230,14 @@ namespace Assets.Scripts.UIController.popwind
             // get a valid key.
             if (Player.Instance.Level == 0)
             {
-                Player.Instance.Level = 10010001;
+                Player.Instance.Level = Constants.LEVEL_1;
             }
 
             textFullLv.text = StaticData.GetInstance().GetLevelFullName(Player.Instance.Level);
             imagePlanet.sprite = Resources.Load(StaticData.GetInstance().GetPlanetImage(Player.Instance.Level),
                 typeof(Sprite)) as Sprite;
-            // Shows the same star total as Init, read here from achievement index 1.
-            textStar.text = DynamicData.GetInstance().GetAchievementDataByIndex(1).Count + string.Empty;
+            // Shows the same star total as Init, read here from the star count achievement.
+            textStar.text = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.StarCount).Count + string.Empty;
         }
 
         private void InitFrontCards()
@@ -246,7 +246,7 @@ namespace Assets.Scripts.UIController.popwind
             frontList = StaticData.GetInstance().GetCardFront();
             // Index 19 holds the owned face count and index 20 the owned back count. Both are
             // refreshed before each rebuild.
-            CalcCardsCount(frontList, 19);
+            CalcCardsCount(frontList, (int)Constants.AchieveInfo.CardFrontCount);
             SetCardData(frontList, frontPanel, true);
         }
 
@@ -254,7 +254,7 @@ namespace Assets.Scripts.UIController.popwind
         {
             Utility.clearPanel(backPanel);
             backList = StaticData.GetInstance().GetCardBack();
-            CalcCardsCount(backList, 20);
+            CalcCardsCount(backList, (int)Constants.AchieveInfo.CardBackCount);
             SetCardData(backList, backPanel, false);
         }
 
@@ -333,7 +333,7 @@ namespace Assets.Scripts.UIController.popwind
                     itemTrans.Find("icon_hot").gameObject.SetActive(unlockItem.Type == 1);
                     itemTrans.Find("cover").gameObject.SetActive(true);
                     itemTrans.Find("cover/Text_num").GetComponent<Text>().text = unlockItem.ActualNeedNum + string.Empty;
-                    itemTrans.Find("icon_fest").gameObject.SetActive(unlockItem.UnlockType == 8);
+                    itemTrans.Find("icon_fest").gameObject.SetActive(unlockItem.UnlockType == GameConstants.Unlock_Type.FESTIVALSEND);
                     InitUnlockItem(unlockItem, itemTrans, item, isFront);
                 }
             }
@@ -443,27 +443,27 @@ namespace Assets.Scripts.UIController.popwind
                 .LogEvent("ProfileBaoard");
         }
 
-        private void OnGoldLockClick(int num, Item item, bool isFront)
+        private void OnGoldLockClick(int cost, Item item, bool isFront)
 
         {
-            string data;
-            if (Player.Instance.Gold >= num)
+            string status;
+            if (Player.Instance.Gold >= cost)
             {
                 // InitCardList runs as the callback, so after a confirmed purchase the lists
                 // rebuild to show the new design as owned.
-                MainFrontController.Instance.PopMakeSureCostPanel(num, item.ID,
+                MainFrontController.Instance.PopMakeSureCostPanel(cost, item.ID,
                     isFront ? MakeSureCostController.CostType.CardFront : MakeSureCostController.CostType.CardBack,
                     InitCardList);
-                data = "PopMakeSureCostPanel";
+                status = "PopMakeSureCostPanel";
             }
             else
             {
                 MainFrontController.Instance.PopNeedGold();
-                data = "PopNeedGold";
+                status = "PopNeedGold";
             }
 
             EventTracker.Instance().Add("ButtonClick", "OnGoldLockClick").Add("Type", string.Empty + isFront)
-                .Add("Item", string.Empty + item.ID).Add("Status", data)
+                .Add("Item", string.Empty + item.ID).Add("Status", status)
                 .LogEvent("ProfileBaoard");
         }
 
@@ -489,9 +489,9 @@ namespace Assets.Scripts.UIController.popwind
         private void UpdatePhoto(object oldIconId, object newIconId)
         {
             // The boxed value must be an int, or this cast throws.
-            int index = (int)newIconId;
+            int iconId = (int)newIconId;
             Debug.Log("newIconId:" + newIconId);
-            if (index == 0)
+            if (iconId == 0)
             {
                 FriendData friendData = DynamicData.GetInstance().GetFriendDataByIndex(0);
                 if (friendData != null)
@@ -504,7 +504,7 @@ namespace Assets.Scripts.UIController.popwind
             }
             else
             {
-                Item item = StaticData.GetInstance().GetItemById(index);
+                Item item = StaticData.GetInstance().GetItemById(iconId);
                 if (item != null)
                 {
                     imageFace.sprite = Resources.Load("Texture/figure/" + item.Icon, typeof(Sprite)) as Sprite;
@@ -594,11 +594,11 @@ namespace Assets.Scripts.UIController.popwind
         }
 
 
-        private void NetDetectUtils_PingPass(bool arg1, int arg2)
+        private void NetDetectUtils_PingPass(bool success, int requestCode)
         {
-            if (arg2 == 100)
+            if (requestCode == 100)
             {
-                if (arg1)
+                if (success)
                 {
                     // Set before binding, so repeated taps are ignored until a login result
                     // arrives.
