@@ -1,5 +1,6 @@
 using Assets.PeltaLor.utils;
 using Assets.Scripts.Data;
+using Assets.Scripts.define;
 using Assets.Scripts.Utils;
 using DG.Tweening;
 using Framework.SQLite3;
@@ -41,7 +42,7 @@ namespace Assets.Scripts.UIController.popwind
         private GameObject tab1Image;
         private GameObject tab2Image;
         private FriendData friendData;
-        private int role = 0;
+        private int nearestPage = 0;
 
         private bool isScrollMoving = false;
         private bool isItemClick = false;
@@ -114,7 +115,7 @@ namespace Assets.Scripts.UIController.popwind
             friendData = DynamicData.GetInstance().GetFriendDataByIndex(0);
             currentIndex = 0;
             newItemIds = new List<int>();
-            starCount = DynamicData.GetInstance().GetAchievementDataByIndex(1).Count;
+            starCount = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.StarCount).Count;
             OnTabClick(1);
         }
 
@@ -137,13 +138,13 @@ namespace Assets.Scripts.UIController.popwind
             {
                 if (value.x >= ((1f / panelAmount) * i) - deltaX && value.x < ((1f / panelAmount) * i) + deltaX)
                 {
-                    role = i;
+                    nearestPage = i;
                     break;
                 }
             }
-            if (role != currentPage)
+            if (nearestPage != currentPage)
             {
-                currentPage = role;
+                currentPage = nearestPage;
             }
         }
         // Update is called once per frame
@@ -204,26 +205,26 @@ namespace Assets.Scripts.UIController.popwind
         void InitList()
         {
 
-            int id;
-            List<Item> photos1;
+            int currentId;
+            List<Item> unsortedItems;
             GameObject itemClone;
 
             if (tab1Image.activeSelf)
             {
-                id = Player.Instance.IconId;
-                photos1 = StaticData.GetInstance().GetPhotoItem();
+                currentId = Player.Instance.IconId;
+                unsortedItems = StaticData.GetInstance().GetPhotoItem();
                 itemClone = itemPhoto0;
             }
             else
             {
-                id = Player.Instance.BorderId;
-                photos1 = StaticData.GetInstance().GetPhotoBorderItem();
+                currentId = Player.Instance.BorderId;
+                unsortedItems = StaticData.GetInstance().GetPhotoBorderItem();
                 itemClone = itemBorder0;
             }
 
            
             // Sorting depends on starCount, so items reorder as the player earns stars.
-            photos = SortUtil.SortItems(photos1, starCount);
+            photos = SortUtil.SortItems(unsortedItems, starCount);
 
             // If a cover image for the Facebook id is cached, a blank Item is put first; its ID is
             // left at default, which the itemId == 0 branch treats as the player's own picture.
@@ -268,20 +269,20 @@ namespace Assets.Scripts.UIController.popwind
                     Transform itemTrans = Instantiate<GameObject>(itemClone).transform;
                     itemTrans.SetParent(photoGroup.transform, false);
 
-                    bool b = id == itemId;
+                    bool isCurrent = currentId == itemId;
                     // preItem is set only when null, so it keeps the earlier highlight across
                     // rebuilds until a click replaces it.
-                    if (preItem == null && b)
+                    if (preItem == null && isCurrent)
                     {
                         preItem = itemTrans;
                     }
 
-                    if (b)
+                    if (isCurrent)
                     {
                         currentIndex = index;
                     }
-                    itemTrans.Find("icon_check").gameObject.SetActive(b);
-                    itemTrans.Find("icon_light").gameObject.SetActive(b);
+                    itemTrans.Find("icon_check").gameObject.SetActive(isCurrent);
+                    itemTrans.Find("icon_light").gameObject.SetActive(isCurrent);
                     itemTrans.Find("icon_fest").gameObject.SetActive(false);
                     itemTrans.Find("icon_hot").gameObject.SetActive(false);
                     itemTrans.Find("icon_new").gameObject.SetActive(false);
@@ -299,8 +300,8 @@ namespace Assets.Scripts.UIController.popwind
                         itemTrans.Find("icon_fest").gameObject.SetActive(false);
                         itemTrans.Find("icon_hot").gameObject.SetActive(false);
                         itemTrans.Find("icon_new").gameObject.SetActive(false);
-                        ItemUnlockInfo item = StaticData.GetInstance().GetUnlockInfoById(photos[index].UnlockInfo);
-                        if (item == null)
+                        ItemUnlockInfo unlockItem = StaticData.GetInstance().GetUnlockInfoById(photos[index].UnlockInfo);
+                        if (unlockItem == null)
                         {
                             itemTrans.Find("cover").gameObject.SetActive(false);
                             itemTrans.GetComponent<Button>().onClick.RemoveAllListeners();
@@ -308,7 +309,7 @@ namespace Assets.Scripts.UIController.popwind
                         }
                         else
                         {
-                            itemTrans.Find("icon_fest").gameObject.SetActive((item.UnlockType == UnlockType.FEST));
+                            itemTrans.Find("icon_fest").gameObject.SetActive((unlockItem.UnlockType == UnlockType.FEST));
 
                             // Owned items are selectable even though they have an unlock rule.
                             if (DynamicData.GetInstance().ContainsItem(itemId))
@@ -319,34 +320,34 @@ namespace Assets.Scripts.UIController.popwind
                             }
                             else
                             {
-                                itemTrans.Find("icon_hot").gameObject.SetActive(item.Type == 1);
+                                itemTrans.Find("icon_hot").gameObject.SetActive(unlockItem.Type == 1);
                                 itemTrans.Find("icon_check").gameObject.SetActive(false);
                                 itemTrans.Find("icon_light").gameObject.SetActive(false);
 
                                 itemTrans.Find("cover").gameObject.SetActive(true);
                                 // Only gold locks get a click handler; star-locked items are shown
                                 // with their required count but can't be clicked.
-                                if (item.UnlockType == UnlockType.GOLD || item.UnlockType == UnlockType.STAR)
+                                if (unlockItem.UnlockType == UnlockType.GOLD || unlockItem.UnlockType == UnlockType.STAR)
                                 {
 
-                                    if (item.UnlockType == UnlockType.GOLD)
+                                    if (unlockItem.UnlockType == UnlockType.GOLD)
                                     {
                                         itemTrans.GetComponent<Button>().onClick.RemoveAllListeners();
                                         itemTrans.GetComponent<Button>().onClick.AddListener(delegate
                                         {
-                                            OnGoldLockClick(item.ActualNeedNum, itemId);
+                                            OnGoldLockClick(unlockItem.ActualNeedNum, itemId);
                                         });
                                     }
                                    
                                     itemTrans.Find("cover/normal").gameObject.SetActive(true);
-                                    if (item.UnlockType == UnlockType.GOLD)
+                                    if (unlockItem.UnlockType == UnlockType.GOLD)
                                     {
                                         itemTrans.Find("cover/normal/icon").GetComponent<Image>().sprite = goldSprite;
                                     }
                                     else {
                                         itemTrans.Find("cover/normal/icon").GetComponent<Image>().sprite = starSprite;
                                     }
-                                    itemTrans.Find("cover/normal/Text").GetComponent<Text>().text = item.ActualNeedNum + string.Empty;
+                                    itemTrans.Find("cover/normal/Text").GetComponent<Text>().text = unlockItem.ActualNeedNum + string.Empty;
                                 }
                                 else if (!DynamicData.GetInstance().HaveFinalGift()
                                         && DynamicData.GetInstance().GainFestivalGifts())
@@ -394,16 +395,16 @@ namespace Assets.Scripts.UIController.popwind
             preItem = item;
         }
 
-        void OnGoldLockClick(int num, int itemId)
+        void OnGoldLockClick(int cost, int itemId)
         {
             isScrollMoving = false;
             isItemClick = true;
             MonoSingleton<AudioManager>.Instance.PlaySound(AudioName.BTNClick);
             // Purchase goes through a confirm pop-up; GoldCallback rebuilds the list so the bought
             // item shows as owned.
-            if (Player.Instance.Gold >= num)
+            if (Player.Instance.Gold >= cost)
             {
-                MainFrontController.Instance.PopMakeSureCostPanel(num, itemId, currentTab == 1 ? MakeSureCostController.CostType.ICON : MakeSureCostController.CostType.ICON_BORDER, new Action(GoldCallback));
+                MainFrontController.Instance.PopMakeSureCostPanel(cost, itemId, currentTab == 1 ? MakeSureCostController.CostType.ICON : MakeSureCostController.CostType.ICON_BORDER, GoldCallback);
                 // After a gold purchase, Save closes without changing the selection.
                 isPurchase = true;
             }
