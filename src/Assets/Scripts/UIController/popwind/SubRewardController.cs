@@ -1,5 +1,6 @@
 using Assets.PeltaLor.support;
 using Assets.PeltaLor.Analysis;
+using Assets.Scripts.define;
 using Assets.Scripts.Utils;
 using Framework.SQLite3;
 using Framework.Tools;
@@ -34,7 +35,7 @@ namespace Assets.Scripts.UIController.popwind
             StartCoroutine(MainFrontController.Instance.ScrollGold(coins));
             Player.Instance.SubCltNums++;
             Player.Instance.SubscribeTime = TimeUtil.GetTimeStamp().ToString();
-            MainFrontController.Instance.SetTopIconActive(3, false);
+            MainFrontController.Instance.SetTopIconActive((int)Constants.TopItem.Subscription, false);
             PopWinManager.Instance.HideWind(gameObject, false);
             chest.SetActive(false);
         }
