@@ -188,10 +188,10 @@ namespace Assets.Scripts.UIController.popwind
 		/// <summary>
 		/// 网络检测回调事件
 		/// </summary>
-		void NetDetectUtils_PingPass(bool success, int index)
+		void NetDetectUtils_PingPass(bool success, int requestCode)
 		{
 			// Ping results for other ids belong to other callers and are ignored.
-			if (index == 101)
+			if (requestCode == 101)
 			{ 
                 if (success)
                 {
