@@ -181,9 +181,9 @@ using Assets.Scripts.define;
 					if (emails [i].ReceiveTime != null && !emails [i].ReceiveTime.Equals (string.Empty)) {
 					    // The cutoff is now minus seven days. A ReceiveTime older than that is
 					    // deleted. Unclaimed emails are never deleted here.
-					    DateTime oDateTime = DateTime.Now.AddDays (-7);   
-						long timeStamp = TimeUtil.GetTimeStampByDate (oDateTime);
-						if (timeStamp > long.Parse (emails [i].ReceiveTime)) {
+					    DateTime cutoff = DateTime.Now.AddDays (-7);   
+						long cutoffTime = TimeUtil.GetTimeStampByDate (cutoff);
+						if (cutoffTime > long.Parse (emails [i].ReceiveTime)) {
 							Debug.Log ("deleteEmails presonal");
 							DynamicData.GetInstance ().Delete<Email> (emails[i]);
 						}
