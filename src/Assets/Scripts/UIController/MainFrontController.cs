@@ -191,7 +191,7 @@ namespace Assets.Scripts.UIController
 
         public void Start()
         {
-            borderTop.GetComponent<TopScrollController>().ChangeItem(1,true);
+            borderTop.GetComponent<TopScrollController>().ChangeItem((int)Constants.TopItem.Mail,true);
             CheckEmailState();
         }
 
@@ -220,14 +220,14 @@ namespace Assets.Scripts.UIController
         {
             // Clamps both level counters to the first level id, 10010001. Lower values, including
             // a default 0, are raised to it.
-            if (LocalDynamicData.GetInstance().CurrentLevel < 10010001)
+            if (LocalDynamicData.GetInstance().CurrentLevel < Constants.LEVEL_1)
             {
-                LocalDynamicData.GetInstance().CurrentLevel = 10010001;
+                LocalDynamicData.GetInstance().CurrentLevel = Constants.LEVEL_1;
             }
 
-            if (Player.Instance.Level < 10010001)
+            if (Player.Instance.Level < Constants.LEVEL_1)
             {
-                Player.Instance.Level = 10010001;
+                Player.Instance.Level = Constants.LEVEL_1;
             }
             // This also stops the WindLogic, CheckAchievement or reset-timer coroutines of this
             // instance, so AwakeLoad must start its own coroutines after this call, as it does.
@@ -305,8 +305,8 @@ namespace Assets.Scripts.UIController
 
         public void AddSubscriptionToTop()
         {
-            borderTop.GetComponent<TopScrollController>().AddEmptyItem(3);
-            Instance.SetTopIconActive(3, true);
+            borderTop.GetComponent<TopScrollController>().AddEmptyItem((int)Constants.TopItem.Subscription);
+            Instance.SetTopIconActive((int)Constants.TopItem.Subscription, true);
         }
 
         /// <summary>
@@ -361,11 +361,11 @@ namespace Assets.Scripts.UIController
                         }
                     }
                 }
-                borderTop.GetComponent<TopScrollController>().ChangeItem(2, true);
+                borderTop.GetComponent<TopScrollController>().ChangeItem((int)Constants.TopItem.Holiday, true);
             }
             else if (curTime >= endTime && curTime <= lastTime)
             {
-                borderTop.GetComponent<TopScrollController>().ShowItems(new int[] { 2 });
+                borderTop.GetComponent<TopScrollController>().ShowItems(new int[] { (int)Constants.TopItem.Holiday });
                 Player.Instance.FestivalTime = "close soon";
             }
             else
@@ -396,16 +396,16 @@ namespace Assets.Scripts.UIController
             Debug.Log("Player.Instance.SubscribeCounts:"+ Player.Instance.SubscribeCounts);
             if (LocalDynamicData.GetInstance().IsSubscriber > 0)
             {
-                borderTop.GetComponent<TopScrollController>().ChangeItem(3,true);
+                borderTop.GetComponent<TopScrollController>().ChangeItem((int)Constants.TopItem.Subscription,true);
                 if (TimeUtil.IsSameDay(Player.Instance.SubscribeTime))
                 {
-                    Instance.SetTopIconActive(3, false);
+                    Instance.SetTopIconActive((int)Constants.TopItem.Subscription, false);
                 }
                 else
                 {
                     bool isOpen = Player.Instance.SubCltNums <= 7;
                     Debug.Log("SubCltNums " + Player.Instance.SubCltNums);
-                    Instance.SetTopIconActive(3, isOpen);
+                    Instance.SetTopIconActive((int)Constants.TopItem.Subscription, isOpen);
                 }
                 CheckFbReward();
             }
@@ -487,7 +487,7 @@ namespace Assets.Scripts.UIController
             {
 
                 // Comparisons on both ends of the window are strict.
-                if (Player.Instance.Level <= 10020012 && curTime > saleStartTime && curTime < saleEndTime && saleActiveTime < saleStartTime)
+                if (Player.Instance.Level <= Constants.LEVEL_2_12 && curTime > saleStartTime && curTime < saleEndTime && saleActiveTime < saleStartTime)
                 {
                     saleActiveTime = curTime;
                     Player.Instance.SaleActiveTime = saleActiveTime + string.Empty;
@@ -497,7 +497,7 @@ namespace Assets.Scripts.UIController
 
             // Activation time 0 also reaches here when the stored text does not parse. Then
             // curTime − 0 far exceeds the limit, so the badge stays hidden.
-            if (curTime - saleActiveTime >= 0 && curTime - saleActiveTime < (long)(saleBundle.TimeLimit * 60))
+            if (curTime - saleActiveTime >= 0 && curTime - saleActiveTime < saleBundle.TimeLimit * 60)
             {
                 // Discount percent, truncated. Example: cost 20.78 and price 1.99 gives
                 // (18.79·100/20.78)=90.4, shown as "90%". A cost price of 0 would divide by zero
@@ -696,7 +696,7 @@ namespace Assets.Scripts.UIController
 
         public void ShowHolidayIcon(bool isActive)
         {
-            Instance.SetTopIconActive(2, isActive);
+            Instance.SetTopIconActive((int)Constants.TopItem.Holiday, isActive);
         }
 
         /// <summary>
@@ -807,7 +807,7 @@ namespace Assets.Scripts.UIController
                     status = true;
                 }
             }
-            Instance.SetTopIconActive(1, status);
+            Instance.SetTopIconActive((int)Constants.TopItem.Mail, status);
         }
 
         /// <summary>
@@ -823,7 +823,7 @@ namespace Assets.Scripts.UIController
             }
             else
             {
-                Instance.SetTopIconActive(1, true);
+                Instance.SetTopIconActive((int)Constants.TopItem.Mail, true);
                 JudgeDayFirstLogin();
             }
         }
@@ -974,15 +974,15 @@ namespace Assets.Scripts.UIController
             Debug.Log("id:"+ iconID);
             if (iconID == 0)
             {
-                FriendData fd = DynamicData.GetInstance().GetFriendDataByIndex(0);
-                if (fd != null && !fd.fb_id.Equals(string.Empty)&&fd.fb_id.Length > 3)
+                FriendData friendData = DynamicData.GetInstance().GetFriendDataByIndex(0);
+                if (friendData != null && !friendData.fb_id.Equals(string.Empty)&&friendData.fb_id.Length > 3)
                 {
-                    ImageUtil.Instance.SetHeadImage(fd.fb_id, topFace);
+                    ImageUtil.Instance.SetHeadImage(friendData.fb_id, topFace);
                 }
                 else
                 {
-                    Player.Instance.IconId = 20400002;
-                    Item item = StaticData.GetInstance().GetItemById(20400002);
+                    Player.Instance.IconId = Constants.ICONID_DEFAULT;
+                    Item item = StaticData.GetInstance().GetItemById(Constants.ICONID_DEFAULT);
                     if (item != null)
                     {
                         topFace.sprite = Resources.Load("Texture/figure/" + item.Icon, typeof(Sprite)) as Sprite;
@@ -1533,7 +1533,7 @@ namespace Assets.Scripts.UIController
 
             if (FB.IsLoggedIn)
             {
-                AchievementData achieveData = DynamicData.GetInstance().GetAchievementDataByIndex(4);
+                AchievementData achieveData = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.ScoreAll);
                 if (achieveData != null)
                 {
                     string content = "Score:" + achieveData.Count + " ,Come to Join this fantastic journey!";
@@ -1863,7 +1863,7 @@ namespace Assets.Scripts.UIController
             adCallback = adFinishCallback;
             if (PlayerPrefs.GetInt("CAN_SHOW_AD", 0) == 1)
             {
-                if (PlayerPrefs.GetInt("AD_PLAY_COUNT", 0) >= PlayerPrefs.GetInt("REMOTE_ADD_OFFSET", 5))
+                if (PlayerPrefs.GetInt("AD_PLAY_COUNT", 0) >= PlayerPrefs.GetInt("REMOTE_ADD_OFFSET", Constants.AD_PLAY_OFFSET))
                 {
                     Debug.Log("已经超过每日播放次数限制");
                     OnSatelliteClick(true);
@@ -1895,7 +1895,7 @@ namespace Assets.Scripts.UIController
             {
                 case ShowResult.Finished:
                     Debug.Log("Ad Finished. Rewarding player...");
-                    Player.Instance.Gold += 1000;
+                    Player.Instance.Gold += Constants.AD_REWARD_GOLD;
                     AdSuc();
                     break;
                 default:
@@ -1914,9 +1914,9 @@ namespace Assets.Scripts.UIController
             PlayerPrefs.SetInt("AD_PLAY_COUNT", adCount);
 
             // Achievement index 17 counts watched ads; a null record would throw here.
-            AchievementData tmp = DynamicData.GetInstance().GetAchievementDataByIndex(17);
-            tmp.Count++;
-            DynamicData.GetInstance().UpdateAchievementData(tmp, true);
+            AchievementData watchAdData = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.WatchAdCount);
+            watchAdData.Count++;
+            DynamicData.GetInstance().UpdateAchievementData(watchAdData, true);
                
             if (adCallback != null)
             {
@@ -2040,7 +2040,7 @@ namespace Assets.Scripts.UIController
 
         void FbUserNameCallback(string fbname)
         {
-            AchievementData achieData = DynamicData.GetInstance().GetAchievementDataByIndex(21);
+            AchievementData achieData = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.RenameTime);
             // Copies the Facebook name only while achievement 21's count is below 1, and never for
             // an empty name.
             if (achieData != null && achieData.Count < 1 && !string.Empty.Equals(fbname))
@@ -2058,11 +2058,11 @@ namespace Assets.Scripts.UIController
         }
 
         /// <summary>
-        /// The code argument is ignored; item 3 is always changed.
+        /// The code argument is ignored; the subscription item is always changed.
         /// </summary>
         public void ChangeTopItem(int code,bool isActive)
         {
-            borderTop.GetComponent<TopScrollController>().ChangeItem(3,isActive);
+            borderTop.GetComponent<TopScrollController>().ChangeItem((int)Constants.TopItem.Subscription,isActive);
         }
 
         public void SetTopIconActive(int code,bool isActive)
